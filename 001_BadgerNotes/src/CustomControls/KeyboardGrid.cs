@@ -1,0 +1,10 @@
+namespace BadgerNotes.CustomControls;
+/// <summary>
+/// Adds no behaviour over Grid; only the type differs.
+/// </summary>
+public class KeyboardGrid:Grid
+{
+    public KeyboardGrid()
+    {
+    }
+}

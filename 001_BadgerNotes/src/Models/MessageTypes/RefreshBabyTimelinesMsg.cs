@@ -1,0 +1,9 @@
+using Prism.Events;
+
+namespace BadgerNotes.Models.MessageTypes
+{
+    /// <summary>
+    /// Tells the baby timelines to reload.
+    /// </summary>
+    public class RefreshBabyTimelinesMsg : PubSubEvent { }
+}

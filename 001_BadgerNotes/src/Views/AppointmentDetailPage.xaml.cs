@@ -1,0 +1,10 @@
+namespace BadgerNotes.Views;
+
+public partial class AppointmentDetailPage : ContentPage
+{
+    public AppointmentDetailPage()
+    {
+        // Builds the layout from the XAML; named elements are null before this runs.
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,8 @@
+using Microsoft.Maui.Controls;
+
+namespace BadgerNotes.Views
+{
+	public partial class SystemTourPage : ContentPage
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace Priderel.PatientPortal.ServiceModels.Diary
+{
+    public class DiaryResponseModel
+    {
+        public Diary Diary { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Priderel.PatientPortal.ServiceModels.Leaflets
+{
+	/// <summary>
+	/// Serialises as a plain JSON array of leaflets.
+	/// </summary>
+	public class LeafletResponseModel : List<LeafletModel>
+	{ }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms.DataTemplates
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DigDateTemplate : DataTemplate
+    {
+        public DigDateTemplate()
+        {
+            // Loads the XAML cell layout; without it the template creates nothing.
+            InitializeComponent();
+        }
+    }
+}

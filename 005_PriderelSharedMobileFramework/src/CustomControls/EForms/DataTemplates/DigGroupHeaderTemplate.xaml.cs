@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms.DataTemplates
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DigGroupHeaderTemplate : DataTemplate
+    {
+        public DigGroupHeaderTemplate()
+        {
+            // Loads the XAML row layout; its StaticResource keys must resolve here.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms.DataTemplates
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DigSinglePickerTemplate : DataTemplate
+    {
+        public DigSinglePickerTemplate()
+        {
+            // Loads the paired XAML layout, whose compiled bindings expect an EFormFieldModel.
+            InitializeComponent();
+        }
+    }
+}

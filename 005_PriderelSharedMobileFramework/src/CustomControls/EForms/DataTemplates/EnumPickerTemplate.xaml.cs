@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms.DataTemplates
+{
+	public partial class EnumPickerTemplate : DataTemplate
+	{
+		public EnumPickerTemplate()
+		{
+			
+			// Builds the bordered row from the XAML; without this the template is empty.
+			InitializeComponent();
+		}
+	}
+}

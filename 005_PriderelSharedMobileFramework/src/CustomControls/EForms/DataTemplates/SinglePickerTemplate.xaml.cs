@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms.DataTemplates
+{
+    public partial class SinglePickerTemplate : DataTemplate
+    {
+        public SinglePickerTemplate()
+        {
+            // Loads the XAML layout; without it, the template builds no row.
+            InitializeComponent();
+        }
+    }
+}

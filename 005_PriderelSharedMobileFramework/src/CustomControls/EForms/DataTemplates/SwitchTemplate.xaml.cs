@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms.DataTemplates
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SwitchTemplate : DataTemplate
+    {
+        public SwitchTemplate()
+        {
+            // Loads the bordered row layout and its bindings from the XAML.
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms.DataTemplates
+{
+    
+    public partial class TimePickerTemplate : DataTemplate
+    {
+        public TimePickerTemplate()
+        {
+            // Loads the XAML cell layout; without it the template produces nothing.
+            InitializeComponent();
+        }
+    }
+}

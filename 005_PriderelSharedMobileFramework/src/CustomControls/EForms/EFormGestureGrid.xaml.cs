@@ -1,0 +1,158 @@
+using Priderel.Shared.Mobile.Framework.CustomControls.EForms;
+using System;
+using Xamarin.Forms;
+
+namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
+{
+    public partial class EFormGestureGrid : Grid
+    {
+        public EFormGestureGrid()
+        {
+            InitializeComponent();
+        }
+
+
+        /// <summary>
+        /// Activates the input control under a tap anywhere in the row. It looks at direct children
+        /// and at the children of direct StackLayout children. Other layouts and deeper nesting are
+        /// not searched, so a control inside them is never activated.
+        /// </summary>
+        void TapGestureRecognizer_OnTapped(object sender, EventArgs e)
+        {
+            foreach (Xamarin.Forms.Element c in this.LogicalChildren)
+            {
+                // Only an exact StackLayout matches. A subclass of StackLayout is skipped, and so
+                // are its children.
+                if (c.GetType() == typeof(StackLayout))
+                {
+                    StackLayout stackChild = c as StackLayout;
+                    if (stackChild?.Children != null)
+                        foreach (View gChild in stackChild.Children)
+                        {
+                            {
+                                // Exact type comparison. A subclass of any listed control matches
+                                // none of these checks and is ignored.
+                                if (gChild.GetType() == typeof(BorderlessEntry))
+                                {
+                                    BorderlessEntry be = gChild as BorderlessEntry;
+                                    if (gChild is BorderlessEntry)
+                                    {
+                                        be.Focus();
+                                    }
+                                    // This break leaves only the inner loop, so only the first
+                                    // matching control in this StackLayout is activated. The outer
+                                    // scan still goes on to the next direct child, so one tap can
+                                    // activate a control in several StackLayouts, or a later
+                                    // direct child as well.
+                                    break;
+                                }
+                                if (gChild.GetType() == typeof(MinMaxIntEntry))
+                                {
+                                    MinMaxIntEntry be = gChild as MinMaxIntEntry;
+                                    if (gChild is MinMaxIntEntry)
+                                    {
+                                        be.Focus();
+                                    }
+                                    break;
+                                }
+                                if (gChild.GetType() == typeof(MultiEditPickerEntry))
+                                {
+                                    MultiEditPickerEntry be = gChild as MultiEditPickerEntry;
+                                    if (gChild is MultiEditPickerEntry)
+                                    {
+                                        be.ShowPicker();
+                                    }
+                                    break;
+                                }
+                                if (gChild.GetType() == typeof(TextEntry))
+                                {
+                                    TextEntry be = gChild as TextEntry;
+                                    if (gChild is TextEntry)
+                                    {
+                                        be.ShowTextEditor();
+                                    }
+                                    break;
+                                }
+                                if (gChild.GetType() == typeof(BaselineDatePicker))
+                                {
+                                    BaselineDatePicker be = gChild as BaselineDatePicker;
+                                    if (gChild is BaselineDatePicker)
+                                    {
+                                        be.ShowDatePicker();
+                                    }
+                                    break;
+                                }
+                                if (gChild.GetType() == typeof(ToggleSwitch))
+                                {
+                                    ToggleSwitch be = gChild as ToggleSwitch;
+                                    if (gChild is ToggleSwitch)
+                                    {
+                                        be.ToggleSwitchValue();
+                                    }
+                                    break;
+                                }
+                            }
+                        }
+                }
+                // A direct child that is a listed control ends the whole scan. Children after it
+                // are never examined.
+                if (c.GetType() == typeof(BorderlessEntry))
+                {
+                    BorderlessEntry be = c as BorderlessEntry;
+                    if (c is BorderlessEntry)
+                    {
+                        be.Focus();
+                    }
+                    break;
+                }
+                if (c.GetType() == typeof(MultiEditPickerEntry))
+                {
+                    MultiEditPickerEntry be = c as MultiEditPickerEntry;
+                    if (c is MultiEditPickerEntry)
+                    {
+                        be.ShowPicker();
+                    }
+                    break;
+                }
+                if (c.GetType() == typeof(TextEntry))
+                {
+                    TextEntry be = c as TextEntry;
+                    if (c is TextEntry)
+                    {
+                        be.ShowTextEditor();
+                    }
+                    break;
+                }
+                if (c.GetType() == typeof(BaselineDatePicker))
+                {
+                    BaselineDatePicker be = c as BaselineDatePicker;
+                    if (c is BaselineDatePicker)
+                    {
+                        be.ShowDatePicker();
+                    }
+                    break;
+                }
+                if (c.GetType() == typeof(MinMaxIntEntry))
+                {
+                    MinMaxIntEntry be = c as MinMaxIntEntry;
+                    if (c is MinMaxIntEntry)
+                    {
+                        be.Focus();
+                    }
+                    break;
+                }
+                // Each tap that reaches a ToggleSwitch flips its value once, so a tap on the row
+                // changes state rather than only moving focus.
+                if (c.GetType() == typeof(ToggleSwitch))
+                {
+                    ToggleSwitch be = c as ToggleSwitch;
+                    if (c is ToggleSwitch)
+                    {
+                        be.ToggleSwitchValue();
+                    }
+                    break;
+                }
+            }
+        }
+    }
+}
