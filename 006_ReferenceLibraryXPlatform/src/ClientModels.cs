@@ -65,9 +65,28 @@ namespace ReferenceLibraryXPlatform
         IncludeRptBlkInfo = 0x100
     }
 
-    public delegate KnibbletType ElasticTypeToKnibbletType(string knibbletType);
     internal delegate string GenerateErrorMessage<TRequest>(TRequest missing);
     internal delegate TResult GetItemFromCache<TResult, TRequest>(TRequest request);
+    internal delegate IServerResponse<TResult> QueryServer<TResult, TRequest>(IEnumerable<TRequest> requests);
+    internal delegate void Persist<TResult, TRequest>(TRequest request, TResult item);
+
+    /// <summary>
+    /// A request for one cached item: its id, and the time of the copy the client holds.
+    /// </summary>
+    public interface IRequestItem
+    {
+        Guid Id { get; }
+        DateTime LastUpdatedUtc { get; set; }
+    }
+
+    /// <summary>
+    /// The server's answer to a batch request: the items, and whether the call succeeded.
+    /// </summary>
+    public interface IServerResponse<T>
+    {
+        List<T> Results { get; set; }
+        bool SearchSucceeded { get; set; }
+    }
 
     public interface ICacheItem
     {

@@ -55,7 +55,7 @@ namespace ReferenceLibraryXPlatform
         }
 
         /// <summary>
-        /// Linear scan over all members; on no match returns false with Document as the out value,
+        /// Linear scan over all members; on no match returns false with Unknown as the out value,
         /// so callers must check the result.
         /// </summary>
         public static bool TryParseFromStoredValue(string value, out KnibbletType knibbletType)
@@ -69,7 +69,7 @@ namespace ReferenceLibraryXPlatform
                 }
             }
 
-            knibbletType = KnibbletType.Document;
+            knibbletType = KnibbletType.Unknown;
             return false;
         }
     }

@@ -31,8 +31,8 @@ namespace ReferenceLibraryXPlatform
             KnibbletType = typeConverter(searchDoc.ElasticType);
             LastUpdatedUtc = searchDoc.LastUpdatedUtc;
             // Only the exact store value "Smart" gives a smart heading; a null SectionType or any
-            // other value is regular.
-            HeadingType = searchDoc.SectionType?.StoreValue == "Smart" ? HeadingType.Smart : HeadingType.Regular;
+            // other value is a plain (Dumb) heading.
+            HeadingType = searchDoc.SectionType?.StoreValue == "Smart" ? HeadingType.Smart : HeadingType.Dumb;
             Children = new List<TreeNode>();
         }
     }

@@ -1,4 +1,4 @@
-using Priderel.PatientPortal.ServiceModels.Helpers.MobileAppHelpers;
+using static Priderel.PatientPortal.ServiceModels.Helpers.MobileAppHelpers;
 using System;
 using System.Collections.Generic;
 
