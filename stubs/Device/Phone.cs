@@ -1,0 +1,76 @@
+// Stand-in for the phone itself: holds one instance of each Essentials stand-in and installs them
+// as Essentials' defaults. The only place that reaches Essentials' internal SetDefault/SetCurrent.
+using System.Reflection;
+using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.ApplicationModel.DataTransfer;
+using Microsoft.Maui.Devices;
+using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Networking;
+using Microsoft.Maui.Storage;
+
+namespace BadgerNotes.Device;
+
+public static class Phone
+{
+    public static string AppDataFolder { get; private set; } = "";
+    public static FilePreferences Preferences { get; private set; } = null!;
+    public static FileSecureStorage SecureStorage { get; private set; } = null!;
+    public static PhoneConnectivity Connectivity { get; private set; } = null!;
+    public static AndroidPhoneInfo DeviceInfo { get; } = new();
+    public static PhoneDisplay Display { get; } = new();
+    public static PhoneBattery Battery { get; } = new();
+    public static PhoneAppInfo AppInfo { get; } = new();
+    public static PhoneFileSystem FileSystem { get; private set; } = null!;
+    public static PhoneBrowser Browser { get; private set; } = null!;
+    public static PhoneLauncher Launcher { get; private set; } = null!;
+    public static PhoneShare Share { get; private set; } = null!;
+    public static PhonePermissions Permissions { get; private set; } = null!;
+    public static InlineDispatcherProvider DispatcherProvider { get; } = new();
+
+    /// <summary>The picture the camera takes and the gallery picks (Plugin.Media); null = the user cancels.</summary>
+    public static string? PictureFile { get; set; }
+
+    /// <summary>
+    /// Makes a fresh phone whose stored state lives under <paramref name="appDataFolder"/> and installs it as
+    /// Essentials' defaults and MAUI's dispatcher. Call before building the app; calling again replaces the phone.
+    /// </summary>
+    public static void Install(string appDataFolder)
+    {
+        AppDataFolder = Path.GetFullPath(appDataFolder);
+        Directory.CreateDirectory(AppDataFolder);
+        Preferences = new FilePreferences(Path.Combine(AppDataFolder, "Preferences"));
+        SecureStorage = new FileSecureStorage(Path.Combine(AppDataFolder, "SecureStorage.json"));
+        Connectivity = new PhoneConnectivity();
+        FileSystem = new PhoneFileSystem(AppDataFolder);
+        Browser = new PhoneBrowser();
+        Launcher = new PhoneLauncher();
+        Share = new PhoneShare();
+        Permissions = new PhonePermissions();
+        PictureFile = null;
+
+        Set(typeof(Microsoft.Maui.Storage.Preferences), Preferences);
+        Set(typeof(Microsoft.Maui.Storage.SecureStorage), SecureStorage);
+        Set(typeof(Microsoft.Maui.Networking.Connectivity), Connectivity);
+        Set(typeof(Microsoft.Maui.Devices.DeviceInfo), DeviceInfo);
+        Set(typeof(DeviceDisplay), Display);
+        Set(typeof(Microsoft.Maui.Devices.Battery), Battery);
+        Set(typeof(Microsoft.Maui.ApplicationModel.AppInfo), AppInfo);
+        Set(typeof(Microsoft.Maui.Storage.FileSystem), FileSystem);
+        Set(typeof(Microsoft.Maui.ApplicationModel.Browser), Browser);
+        Set(typeof(Microsoft.Maui.ApplicationModel.Launcher), Launcher);
+        Set(typeof(Microsoft.Maui.ApplicationModel.DataTransfer.Share), Share);
+
+        Microsoft.Maui.Dispatching.DispatcherProvider.SetCurrent(DispatcherProvider);
+        // MainThread has no dispatcher fallback on plain net10.0: every thread counts as the main thread
+        // and work runs at once, as the dispatcher does.
+        typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)!
+            .Invoke(null, [(Func<bool>)(() => true), (Action<Action>)(action => action())]);
+    }
+
+    static void Set(Type essentialsClass, object implementation)
+    {
+        var setter = essentialsClass.GetMethods(BindingFlags.Static | BindingFlags.NonPublic)
+            .Single(m => m.Name is "SetDefault" or "SetCurrent" && m.GetParameters().Length == 1);
+        setter.Invoke(null, [implementation]);
+    }
+}
