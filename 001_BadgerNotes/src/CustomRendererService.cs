@@ -25,6 +25,7 @@ namespace BadgerNotes
         {
             EditorHandler.Mapper.AppendToMapping("BorderlessEditor", (handler, view) =>
             {
+#if ANDROID
                 // The null check keeps Length from being read on missing text. Only views of this
                 // type get the cursor move.
                 if (view is Priderel.Shared.Mobile.Framework.CustomControls.BorderlessEntry && handler.PlatformView.Text != null)
@@ -33,6 +34,7 @@ namespace BadgerNotes
                     // cursor after the last character. With "abc", both are 3.
                     handler.PlatformView.SetSelection(handler.PlatformView.Text.Length, handler.PlatformView.Text.Length);
                 }
+#endif
             });
         }
 

@@ -38,7 +38,10 @@ namespace ReferenceLibraryXPlatform
         Hyperlink,
 
         [Description("leafAdapter")]
-        LeafAdapter
+        LeafAdapter,
+
+        [Description("chart")]
+        Chart
     }
 
     public enum HeadingType

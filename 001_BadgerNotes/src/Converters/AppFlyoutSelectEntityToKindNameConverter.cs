@@ -21,7 +21,7 @@ namespace BadgerNotes.Converters
             {
                 return $"{AppResources.FlyoutCareRecordTypeBabyDiary} {(value as CareRecordModel)?.SubHeaderText}";
             }
-            else if ((value as CareRecordModel).RecordType == CareRecordModel.EnumCareRecordType.Maternity)
+            else if ((value as CareRecordModel).RecordType == CareRecordType.MaternityNotes)
             {
                 return $"{AppResources.FlyoutCareRecordTypeMaternity} {(value as CareRecordModel).SubHeaderText}";
             }

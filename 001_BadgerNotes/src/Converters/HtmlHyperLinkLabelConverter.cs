@@ -12,8 +12,6 @@ using Priderel.Shared.Mobile.Framework.Popup;
 using BadgerNotes.Resources.Strings;
 using Microsoft.Maui.Storage;
 using Microsoft.Maui.Devices;
-using BadgerNotes.Views.Timeline.Templates;
-using BadgerNotes.Views.Timeline;
 using System.Reflection.Metadata;
 using System.Diagnostics.Metrics;
 

@@ -14,23 +14,23 @@ namespace BadgerNotes.Converters
         {
             // The value must be a MessageType. Null or any other type throws when unboxed.
             MessageType messageType = (MessageType)value;
-            if (messageType == Priderel.PatientPortal.ServiceModels.PushNotifications.MessageType.Buddy)
+            if (messageType == Priderel.PatientPortal.ServiceModels.PushNotifications.MessageType.Notification)
             {
                 Application.Current.Resources.TryGetValue("BuddySecondary", out var color);
                 return (Color)color;
             }
-            else if (messageType == Priderel.PatientPortal.ServiceModels.PushNotifications.MessageType.Critical)
+            else if (messageType == Priderel.PatientPortal.ServiceModels.PushNotifications.MessageType.RedWarningReading)
             {
                 Application.Current.Resources.TryGetValue("SevereWarning", out var color);
                 return (Color)color;
 
             }
-            else if (messageType == Priderel.PatientPortal.ServiceModels.PushNotifications.MessageType.Warning)
+            else if (messageType == Priderel.PatientPortal.ServiceModels.PushNotifications.MessageType.AmberWarningReading)
             {
                 Application.Current.Resources.TryGetValue("Warning", out var color);
                 return (Color)color;
             }
-            else if (messageType == Priderel.PatientPortal.ServiceModels.PushNotifications.MessageType.Information)
+            else if (messageType == Priderel.PatientPortal.ServiceModels.PushNotifications.MessageType.InformationalReading)
             {
                 Application.Current.Resources.TryGetValue("Info", out var color);
                 return (Color)color;

@@ -7,6 +7,7 @@ namespace BadgerNotes.Enums
         /// </summary>
         NewDig = 0,
         EditDig = 1,
-        ViewDig = 2
+        ViewDig = 2,
+        RestrictedEditDig = 3
     }
 }

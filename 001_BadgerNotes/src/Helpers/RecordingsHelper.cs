@@ -1,5 +1,4 @@
 using Priderel.PatientPortal.ServiceModels.MotherRegistrationDetailsDataItemGroup;
-using Priderel.PatientPortal.ServiceModels.PatientDetailRecording;
 using Priderel.PatientPortal.ServiceModels.PushNotifications;
 using Priderel.Shared.Mobile.Framework.Popup;
 using BadgerNotes.Resources.Strings;
@@ -110,22 +109,22 @@ namespace BadgerNotes.Helpers
         }
 
         /// <summary>
-        /// CriticallyUrgent maps to an emergency alert and ImmediatelyUrgent to a warning. Every
+        /// Severe maps to a red warning and Warn to an amber warning. Every
         /// other severity, including any added later, falls back to informational.
         /// </summary>
         public MessageType MapSeverityToMessageType(Severity severity)
         {
-            if (severity == Severity.CriticallyUrgent)
+            if (severity == Severity.Severe)
             {
-                return MessageType.EmergencyAlert;
+                return MessageType.RedWarningReading;
             }
             
-            if (severity == Severity.ImmediatelyUrgent)
+            if (severity == Severity.Warn)
             {
-                return MessageType.WarningAlert;
+                return MessageType.AmberWarningReading;
             }
 
-            return MessageType.InformationalAlert;
+            return MessageType.InformationalReading;
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ public class ConversationService : IConversationService
         // Reads are sent as POST with an empty body; the entity and type travel only in the path.
         var url = $"api/PregPlannerApi/GetSupportConversationList/{entityId}/{conversationType}";
 
-        var result = await _httpService.Post<SupportConversationListContainer>(url, [], cancellationToken).ConfigureAwait(false);
+        var result = await _httpService.Post<SupportConversationListContainer>(url, new Dictionary<string, string>(), cancellationToken).ConfigureAwait(false);
 
         return result.Success ? result.Value : null;
     }
@@ -46,7 +46,7 @@ public class ConversationService : IConversationService
             ? $"api/PregPlannerApi/GetSupportConversation/{entityId}/{conversationType}/{noteCreatedOnLocalUrlSafe}"
             : $"api/PregPlannerApi/GetSupportConversation/{entityId}/{conversationType}";
 
-        var result = await _httpService.Post<SupportConversation>(url, [], cancellationToken).ConfigureAwait(false);
+        var result = await _httpService.Post<SupportConversation>(url, new Dictionary<string, string>(), cancellationToken).ConfigureAwait(false);
 
         return result.Success ? result.Value : null;
     }
@@ -59,7 +59,7 @@ public class ConversationService : IConversationService
         var url = $"api/PregPlannerApi/SetSupportConversation/{entityId}";
 
         // No cancellation token is passed here, so a save cannot be cancelled by the caller.
-        var result = await _httpService.Post<bool>(url, conversation).ConfigureAwait(false);
+        var result = await _httpService.Post<bool>(url, conversation, CancellationToken.None).ConfigureAwait(false);
 
         // Only transport success is reported; the bool the server returns in the body is not
         // checked.

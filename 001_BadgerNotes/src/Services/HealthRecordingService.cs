@@ -34,7 +34,7 @@ namespace BadgerNotes.Services
 
             // Error messages are turned off for the blood pressure and urinalysis calls; the
             // thrown exception carries the message to the caller instead.
-            var httpResponse = await _httpService.Post<BloodPressureUrinalysisRecording>(url, [], cancellationToken, showMessageOnError: false).ConfigureAwait(false);
+            var httpResponse = await _httpService.Post<BloodPressureUrinalysisRecording>(url, new Dictionary<string, string>(), cancellationToken).ConfigureAwait(false);
 
             if (httpResponse.Success && httpResponse.HasValue)
                 return httpResponse.Value;
@@ -51,7 +51,7 @@ namespace BadgerNotes.Services
 
             var url = $"api/HealthRecordingApi/SetBloodPressureUrinalysisRecording/{entityId}";
 
-            var result = await _httpService.Post<bool>(url, model, cancellationToken, showMessageOnError: false).ConfigureAwait(false);
+            var result = await _httpService.Post<bool>(url, model, cancellationToken).ConfigureAwait(false);
 
             // The returned bool is the server's own answer; false from the server is returned, not
             // thrown.
@@ -68,7 +68,7 @@ namespace BadgerNotes.Services
 
             var url = $"api/HealthRecordingApi/GetHypertensiveRecordingList/{entityId}";
 
-            var result = await _httpService.Post<HypertensiveBloodPressureRecordingListContainer>(url, [], cancellationToken).ConfigureAwait(false);
+            var result = await _httpService.Post<HypertensiveBloodPressureRecordingListContainer>(url, new Dictionary<string, string>(), cancellationToken).ConfigureAwait(false);
 
             if (result.Success && result.HasValue)
                 return result.Value;
@@ -83,7 +83,7 @@ namespace BadgerNotes.Services
 
             var url = $"api/HealthRecordingApi/GetHypertensiveRecording/{entityId}/{noteDateTimeUtcUrlSafe}";
 
-            var result = await _httpService.Post<HypertensiveBloodPressureRecording>(url, [], cancellationToken).ConfigureAwait(false);
+            var result = await _httpService.Post<HypertensiveBloodPressureRecording>(url, new Dictionary<string, string>(), cancellationToken).ConfigureAwait(false);
 
             if (result.Success && result.HasValue)
                 return result.Value;
@@ -115,7 +115,7 @@ namespace BadgerNotes.Services
 
             var url = $"api/HealthRecordingApi/GetPulseOximetryRecordingList/{entityId}";
 
-            var result = await _httpService.Post<PulseOximetryRecordingListContainer>(url, [], cancellationToken).ConfigureAwait(false);
+            var result = await _httpService.Post<PulseOximetryRecordingListContainer>(url, new Dictionary<string, string>(), cancellationToken).ConfigureAwait(false);
 
             if (result.Success && result.HasValue)
                 return result.Value;
@@ -130,7 +130,7 @@ namespace BadgerNotes.Services
 
             var url = $"api/HealthRecordingApi/GetPulseOximetryRecording/{entityId}/{noteDateTimeUtcUrlSafe}";
 
-            var result = await _httpService.Post<PulseOximetryRecording>(url, [], cancellationToken).ConfigureAwait(false);
+            var result = await _httpService.Post<PulseOximetryRecording>(url, new Dictionary<string, string>(), cancellationToken).ConfigureAwait(false);
 
             if (result.Success && result.HasValue)
                 return result.Value;

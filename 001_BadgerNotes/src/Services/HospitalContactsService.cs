@@ -38,7 +38,7 @@ public class HospitalContactsService : IHospitalContactsService
                 : $"api/HospitalContactsApi/GetMaternityContacts/{entityId}";
             
             // The endpoint takes a POST with an empty body; the entity id travels in the path.
-            Result<HospitalContacts> result = await _httpService.Post<HospitalContacts>(url, [], cancellationToken).ConfigureAwait(false);
+            Result<HospitalContacts> result = await _httpService.Post<HospitalContacts>(url, new Dictionary<string, string>(), cancellationToken).ConfigureAwait(false);
 
             // A successful call with a null value is treated as a failure and leaves the stored
             // copy untouched.

@@ -67,7 +67,7 @@ public class ImageService : IImageService
             }
             else
             {
-                var result = await _httpService.Post<ImageData>(url, [], cancellationToken);
+                var result = await _httpService.Post<ImageData>(url, new Dictionary<string, string>(), cancellationToken);
 
                 if (!result.Success)
                 {

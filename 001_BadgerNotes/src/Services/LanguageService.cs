@@ -117,7 +117,7 @@ public class LanguageService : ILanguageService
 
     public void LogLanguageOnCompletedRegistrationAndLogin(bool isRegistration)
     {
-        var activityType = isRegistration ?  ActivityType.RegistrationLanguageSelected : ActivityType.LoginLanguageSelected;
+        var activityType = isRegistration ?  ActivityType.LanguageOnCompletedRegistration : ActivityType.LanguageOnCompletedLogin;
         
         // Fire-and-forget: the log task is not awaited, so its failures are not observed here.
         _ = _logService.LogActivityAsync(activityType,
@@ -146,7 +146,7 @@ public class LanguageService : ILanguageService
         // OverrideSystemLanguageToPreferredLanguage reads back.
         _preferences.Set("PreferredLanguage", _localizationResourceManager.CurrentCulture.TwoLetterISOLanguageName);
         
-        var activityType = ActivityType.ProfileSettingsLanguageSelected;
+        var activityType = ActivityType.NewLanguageSelected;
         _ = _logService.LogActivityAsync(activityType,
             new Dictionary<string, string> { { activityType.ToString(), _localizationResourceManager.CurrentCulture.EnglishName } });
         _eventTrackerService.SendEvent(activityType.ToString(), new Dictionary<string, string> { { activityType.ToString(), _localizationResourceManager.CurrentCulture.EnglishName } });

@@ -56,7 +56,7 @@ public class LeafletService : ILeafletService
                 // Neonatal uses the V2 endpoint while maternity does not; the "{0}" placeholder
                 // takes the action name.
                 url = isMaternity ? string.Format(url, "GetMaternityKnibbletGroups") : string.Format(url, "GetNeonatalKnibbletGroupsV2");
-                var response = await _httpService.Post<List<KnibbletGroupModel>>(url, [], cancellationToken).ConfigureAwait(false);
+                var response = await _httpService.Post<List<KnibbletGroupModel>>(url, new Dictionary<string, string>(), cancellationToken).ConfigureAwait(false);
                 
                 // Not awaited with ConfigureAwait(false), unlike the other calls, so it resumes on
                 // the captured context.

@@ -2,7 +2,6 @@ using BadgerNotes.Data.Models.Interfaces;
 using BadgerNotes.Data.Repositories.Interfaces;
 using BadgerNotes.Helpers;
 using BadgerNotes.Models.Http;
-using BadgerNotes.Models.Http.Requests;
 using BadgerNotes.Models.MessageInbox;
 using BadgerNotes.Models.MessageTypes;
 using BadgerNotes.Services.Core.Interfaces;
@@ -18,7 +17,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using BadgerNotes.Data.Models.Dal;
-using BadgerNotes.Data.Datastore.Domain;
 using System.Linq;
 
 namespace BadgerNotes.Services
@@ -208,22 +206,22 @@ namespace BadgerNotes.Services
         /// </summary>
         private string MapTypeToIcon(MessageType type)
         {
-            if (type == MessageType.Standard)
+            if (type == MessageType.Notification)
             {
                 Application.Current.Resources.TryGetValue("CommentAltLines", out object icon);
                 return (string)icon;
             }
-            else if (type == MessageType.Alert)
+            else if (type == MessageType.AmberWarningReading)
             {
                 Application.Current.Resources.TryGetValue("ExclamationTriangle", out object icon);
                 return (string)icon;
             }
-            else if (type == MessageType.Error)
+            else if (type == MessageType.RedWarningReading)
             {
                 Application.Current.Resources.TryGetValue("ExclamationCircle", out object icon);
                 return (string)icon;
             }
-            else if (type == MessageType.Info)
+            else if (type == MessageType.InformationalReading)
             {
                 Application.Current.Resources.TryGetValue("InfoCircle", out object icon);
                 return (string)icon;

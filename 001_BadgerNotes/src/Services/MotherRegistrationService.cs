@@ -1,7 +1,6 @@
 using BadgerNotes.Data.Models.Interfaces;
 using BadgerNotes.Data.Repositories.Interfaces;
 using BadgerNotes.Helpers;
-using BadgerNotes.Models.Http.Requests;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
 using Priderel.PatientPortal.ServiceModels;

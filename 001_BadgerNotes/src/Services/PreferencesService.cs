@@ -1,6 +1,5 @@
 using BadgerNotes.Data.Repositories.Interfaces;
 using BadgerNotes.Data.Models.Interfaces;
-using BadgerNotes.Models.Http.Requests;
 using BadgerNotes.Services.Core.Interfaces;
 using Priderel.PatientPortal.ServiceModels.Preferences.MaternityNotes;
 using Microsoft.Maui.Networking;

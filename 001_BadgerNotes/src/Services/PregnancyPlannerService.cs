@@ -1,7 +1,5 @@
-using BadgerNotes.Data.Datastore.Domain;
 using BadgerNotes.Data.Models.Interfaces;
 using BadgerNotes.Data.Repositories.Interfaces;
-using BadgerNotes.Models.Http.Requests;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
 using Priderel.PatientPortal.ServiceModels.PregnancyPlanner;

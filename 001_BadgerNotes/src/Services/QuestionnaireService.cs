@@ -1,4 +1,3 @@
-using BadgerNotes.Models.Http.Requests;
 using BadgerNotes.Services.Core.Interfaces;
 using Priderel.PatientPortal.ServiceModels.Questionnaire;
 using System;

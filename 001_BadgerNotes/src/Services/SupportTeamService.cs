@@ -3,7 +3,6 @@ using BadgerNotes.Data.Repositories.Interfaces;
 using BadgerNotes.Models.Http;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
-using Priderel.PatientPortal.ServiceModels.Diagnostics;
 
 using Priderel.PatientPortal.ServiceModels.ClinicalUserInformation;
 using System;

@@ -107,13 +107,13 @@ namespace BadgerNotes.Services
             // An unlisted timeline type leaves path empty, and the request is still sent with it.
             switch (timelineType)
             {
-                case TimelineType.PregnancyTimeline:
+                case TimelineType.PregPlanner:
                     path = $"api/PregPlannerApi/v6/GetTimeline/{entityId}";
                     break;
-                case TimelineType.BabyTimeline:
+                case TimelineType.Baby:
                     path = $"api/BabyApi/GetTimeline/{entityId}/{linkedEntityId}";
                     break;
-                case TimelineType.BabyDairyTimeline:
+                case TimelineType.Neonatal:
                     path = $"api/BabyDiaryApi/GetTimeline/{entityId}";
                     break;
             }
@@ -135,7 +135,7 @@ namespace BadgerNotes.Services
                     // diary timelines under the linked entity. GetOfflineTimelineAsync must be
                     // given the matching id.
                     var trackingEntityId =
-                        timelineType == TimelineType.PregnancyTimeline
+                        timelineType == TimelineType.PregPlanner
                             ? entityId
                             : linkedEntityId;
 

@@ -27,6 +27,7 @@ namespace Priderel.PatientPortal.ServiceModels.Diary
         TimelineInitialUpload = 15,
         TimelineContentWeb = 16,
         VideoPlaceholder = 17,
-        WelcomeReportLogo = 18
+        WelcomeReportLogo = 18,
+        Watermarked = 19
     }
 }

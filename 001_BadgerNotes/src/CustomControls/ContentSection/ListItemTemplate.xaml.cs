@@ -1,4 +1,3 @@
-using Priderel.Shared.Mobile.Extensions;
 
 
 namespace BadgerNotes.CustomControls.ContentSection;

@@ -1,6 +1,8 @@
 using System;
 using System.Threading.Tasks;
+#if ANDROID
 using BadgerNotes.Platforms.Android;
+#endif
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Storage;
 
@@ -32,12 +34,14 @@ namespace BadgerNotes.Migrations.Helpers
             // An empty or missing stored value returns an empty string, not null.
             if (!string.IsNullOrEmpty(encryptedValue))
             {
+#if ANDROID
                 var encryptedBytes = Convert.FromBase64String(encryptedValue);
                 lock (locker)
                 {
                     var keyStore = new AndroidKeyStore(Platform.AppContext, Alias, false, this);
                     decryptedValue = keyStore.Decrypt(encryptedBytes);
                 }
+#endif
             }
 
             return Task.FromResult(decryptedValue);

@@ -24,7 +24,7 @@ namespace BadgerNotes.Models.CareRecord
             HeaderText = entityRole.EntityDescriptor;
             SubHeaderText = entityRole.EntityName;
             // Any role that is not a baby diary role counts as maternity notes.
-            RecordType = entityRole.IsBabyDiaryRole ? CareRecordType.BabyDiaries : CareRecordType.MaternityNotes;
+            RecordType = entityRole.IsBabyDiaryRole ? CareRecordType.BabyDiary : CareRecordType.MaternityNotes;
             IsOpen = entityRole.IsOpen;
             IsHidden = entityRole.IsHidden;
         }

@@ -23,6 +23,7 @@ namespace BadgerNotes.Models.CareRecord
         /// <summary>
         /// For Home Screen Care Records.
         /// </summary>
-        NoActiveCareRecords = 4
+        NoActiveCareRecords = 4,
+        Error = 5
     }
 }

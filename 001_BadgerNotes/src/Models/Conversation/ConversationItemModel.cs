@@ -20,7 +20,7 @@ namespace BadgerNotes.Models.Conversation
             // the year.
             NoteCreatedOnLocalReadable = conversation.NoteCreatedOnLocal != null ? conversation.NoteCreatedOnLocal.Value.ToString("dd MMM") : string.Empty;
             ReviewedOnLocalReadable = conversation.ReviewedOnLocal != null ? conversation.ReviewedOnLocal.Value.ToString("dd MMM yyyy") : string.Empty;
-            ConversationType = conversation.ConversationType;
+            ConversationType = (ConversationType)conversation.ConversationType;
             NoteCreatedOnLocalUrlSafe = conversation.NoteCreatedOnLocalUrlSafe;
             // A conversation that is not editable is opened in restricted mode, not as read-only.
             EditMode = conversation.IsEditable ? DigEditMode.EditDig : DigEditMode.RestrictedEditDig;

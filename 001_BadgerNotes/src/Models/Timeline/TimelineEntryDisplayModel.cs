@@ -192,7 +192,7 @@ namespace BadgerNotes.Models.Timeline
         /// An image saved without diary text still counts as diary content, so image-only weeks
         /// fall under the diary filter.
         /// </summary>
-        public bool HasDiary => Items.Any(item => item.Type == TimelineEntryItemType.Diary || item.Type == TimelineEntryItemType.ImageNoDiary);
+        public bool HasDiary => Items.Any(item => item.Type == TimelineEntryItemType.DiaryEntry || item.Type == TimelineEntryItemType.ImageNoDiary);
 
         public bool HasAppointment => Appointments.Any();
 
@@ -245,7 +245,7 @@ namespace BadgerNotes.Models.Timeline
         /// Catch-all: any item type not listed here counts as a likely event. A new enum value will
         /// appear here unless it is added to the exclusion list.
         /// </summary>
-        public IEnumerable<TimelineEntryItemDisplayModel> LikelyEvents => Items.Where(item => item.Type != TimelineEntryItemType.Appointment && item.Type != TimelineEntryItemType.BabyDiary && item.Type != TimelineEntryItemType.Diary && item.Type != TimelineEntryItemType.RecommendedReading && item.Type != TimelineEntryItemType.ImageNoDiary && item.Type != TimelineEntryItemType.BloodPressureMonitoring && item.Type != TimelineEntryItemType.PulseOximetryMonitoring);
+        public IEnumerable<TimelineEntryItemDisplayModel> LikelyEvents => Items.Where(item => item.Type != TimelineEntryItemType.Appointment && item.Type != TimelineEntryItemType.BabyDiary && item.Type != TimelineEntryItemType.DiaryEntry && item.Type != TimelineEntryItemType.RecommendedReading && item.Type != TimelineEntryItemType.ImageNoDiary && item.Type != TimelineEntryItemType.BloodPressureMonitoring && item.Type != TimelineEntryItemType.PulseOximetryMonitoring);
         
         /// <summary>
         /// Recordings and likely events have no filter of their own, so any applied filter hides

@@ -63,7 +63,8 @@ namespace BadgerNotes.Services.Core
                 {FallbackServerCode, "https://www.live-uk.example/"},
                 {"NZTEST", "https://nztest.example/test/app/"},
                 {"NZLIVE", "https://www.live-nz.example/"},
-                {"NZTRAINING", "https://nztrain.example/"}
+                {"NZTRAINING", "https://nztrain.example/"},
+                {"UKDEVLOCAL", "http://127.0.0.1:5080/"}
             };
 
             _logger = loggerService.GetLogger(nameof(AppInstanceService));
@@ -358,7 +359,7 @@ namespace BadgerNotes.Services.Core
             // A user id that is not a valid Guid is sent as Guid.Empty.
             Guid.TryParse(user.Id, out var userId);
 
-            var input = new AppInitInputModel(userId, _deviceInfo.Platform == DevicePlatform.Android ? MobileAppHelpers.Platform.Android : MobileAppHelpers.Platform.iOS, MobileAppHelpers.PatientPortalApplication.BadgerNotesMobile);
+            var input = new AppInitInputModel(userId, _deviceInfo.Platform == DevicePlatform.Android ? MobileAppHelpers.Platform.Android : MobileAppHelpers.Platform.iOS, MobileAppHelpers.PatientPortalApplication.BadgerNotes);
 
             //Don't get offline stored values in this call. All other handlers depend values from here. This is our interface to decide if user can use the app or not
             var appInitResult = await _httpService.Post<AppInitOutputModel>($"api/AppApi/AppInit/{user.SelectedEntityId}/{userId}", input,  CancellationToken.None, false).ConfigureAwait(false);
@@ -400,7 +401,7 @@ namespace BadgerNotes.Services.Core
 
             // Anything not starting with NZ, including a missing code, counts as UK; a null code
             // throws here.
-            return serverCode.StartsWith("NZ") ? EnvironmentCountry.NzServer : EnvironmentCountry.UkServer;
+            return serverCode.StartsWith("NZ") ? EnvironmentCountry.NZ : EnvironmentCountry.UK;
         }
     }
 }

@@ -440,7 +440,7 @@ public class HttpService : IHttpService
                 {"Password", password},
                 {"__RequestVerificationToken", refererToken.Attributes["value"].Value},
                 {"Platform", Platform},
-                {"Application", Priderel.PatientPortal.ServiceModels.Helpers.MobileAppHelpers.PatientPortalApplication.MaternityNotes.ToString()}
+                {"Application", Priderel.PatientPortal.ServiceModels.Helpers.MobileAppHelpers.PatientPortalApplication.MaternityNotesUK.ToString()}
             });
 
             var response = await client.PostAsync("Register/Login", formUrlEncodedContent, cancellationToken).ConfigureAwait(false);
@@ -500,7 +500,7 @@ public class HttpService : IHttpService
     /// </summary>
     public async Task<RefreshSessionResult> RefreshSessionAsync(CancellationToken cancellationToken)
     {
-        var identityProviderConfigValue = (await _configurationRepository.GetOrDefaultConfigurationAsync("IDENTITY_PROVIDER_TYPE", IdentityProviderType.PatientPortal.ToString())).Value;
+        var identityProviderConfigValue = (await _configurationRepository.GetOrDefaultConfigurationAsync("IDENTITY_PROVIDER_TYPE", IdentityProviderType.Standard.ToString())).Value;
 
         // On a parse failure identityProviderType is the enum's default value; the result is not
         // checked.
@@ -510,7 +510,7 @@ public class HttpService : IHttpService
 
         if (credentials is not null)
         {
-            if (identityProviderType is IdentityProviderType.PatientPortal)
+            if (identityProviderType is IdentityProviderType.Standard)
             {
                 try
                 {
@@ -528,7 +528,7 @@ public class HttpService : IHttpService
 
                 return new RefreshSessionResult(false);
             }
-            else if (identityProviderType is IdentityProviderType.ExternalIdentityProvider)
+            else if (identityProviderType is IdentityProviderType.NhsLogin)
             {
                 var refreshToken = await _configurationRepository.GetConfigurationAsync("REFRESH_TOKEN");
 
@@ -556,7 +556,7 @@ public class HttpService : IHttpService
                 {
                     throw new WebException(result.Message);
                 }
-                else if (result.Message == Priderel.PatientPortal.ServiceModels.Http.HttpStatusCode.CustomHttpStatusCode.IdentityProviderLogout.ToString())
+                else if (result.Message == Priderel.PatientPortal.ServiceModels.Http.HttpStatusCode.CustomHttpStatusCode.ForceMobileAppReauthenticate.ToString())
                 {
                     _eventAggregator.GetEvent<ForceMobileAppReauthenticateMsg>().Publish();
                 }
@@ -590,8 +590,8 @@ public class HttpService : IHttpService
         // the standard enum's name.
         switch ((Priderel.PatientPortal.ServiceModels.Http.HttpStatusCode.CustomHttpStatusCode)statusCode)
         {
-            case Priderel.PatientPortal.ServiceModels.Http.HttpStatusCode.CustomHttpStatusCode.IdentityProviderLogout:
-                return Priderel.PatientPortal.ServiceModels.Http.HttpStatusCode.CustomHttpStatusCode.IdentityProviderLogout.ToString();
+            case Priderel.PatientPortal.ServiceModels.Http.HttpStatusCode.CustomHttpStatusCode.ForceMobileAppReauthenticate:
+                return Priderel.PatientPortal.ServiceModels.Http.HttpStatusCode.CustomHttpStatusCode.ForceMobileAppReauthenticate.ToString();
             default:
                 return statusCode.ToString();
         }

@@ -72,8 +72,8 @@ namespace BadgerNotes.Services.Core
 
                 // Logged after LogOut and the configuration clear, so the record is written even
                 // though the session is already gone.
-                await _logService.LogActivityAsync(ActivityType.UserLogOut, success: true, selectedEntityId: selectedEntityId, userid: userId).ConfigureAwait(false);
-                _eventTrackerService.SendEvent(ActivityType.UserLogOut.ToString());
+                await _logService.LogActivityAsync(ActivityType.AppLogout, syncLogs: true, selectedEntityId: selectedEntityId, userIdOverride: userId).ConfigureAwait(false);
+                _eventTrackerService.SendEvent(ActivityType.AppLogout.ToString());
 
                 _appInstanceService.ClearLastRefreshDictionary();
                 _appInstanceService.EndInstance();

@@ -63,7 +63,7 @@ public class MembershipService : IMembershipService
         {
             var selectedEntityRole = userRoles.GetMostRecentVisibleEntityRole();
             // Marked as auto-selected because the user did not pick this record.
-            await _authService.ChangeSelectedEntity(selectedEntityRole.EntityId, isAutoSelected: true).ConfigureAwait(false);
+            await _authService.ChangeSelectedEntity(selectedEntityRole.EntityId).ConfigureAwait(false);
             return selectedEntityRole;
         }
 
@@ -120,7 +120,7 @@ public class MembershipService : IMembershipService
             { "MatNotesMotherConsentedToBeContacted", consentedToBeContacted.ToString() }
         };
 
-        var updateResult = await _httpService.Post<bool>("api/MembershipApi/UpdateCurrentUser", data).ConfigureAwait(false);
+        var updateResult = await _httpService.Post<bool>("api/MembershipApi/UpdateCurrentUser", data, CancellationToken.None).ConfigureAwait(false);
         return updateResult.Success;
     }
 
@@ -136,7 +136,7 @@ public class MembershipService : IMembershipService
             { "ConfirmPassword", newPassword }
         };
 
-        var updateResult = await _httpService.Post<bool>("api/MembershipApi/ChangeCurrentPassword", data).ConfigureAwait(false);
+        var updateResult = await _httpService.Post<bool>("api/MembershipApi/ChangeCurrentPassword", data, CancellationToken.None).ConfigureAwait(false);
         return updateResult.Success;
     }
 
@@ -147,13 +147,13 @@ public class MembershipService : IMembershipService
 
         if (userRole != null)
         {
-            return userRole.IsBabyDiary ? CareRecordType.BabyDiary : CareRecordType.MaternalRecord;
+            return userRole.IsBabyDiary ? CareRecordType.BabyDiary : CareRecordType.MaternityNotes;
         }
 
         // A missing role for this entity is an Error when other roles exist, and NoValidRole when
         // the store is empty.
         var storedRoles = await GetAllOfflineUserRolesAsync();
-        return storedRoles.Any() ? CareRecordType.Error : CareRecordType.NoValidRole;
+        return storedRoles.Any() ? CareRecordType.Error : CareRecordType.NoCareRecords;
     }
 
     /// <inheritdoc />
@@ -210,7 +210,7 @@ public class MembershipService : IMembershipService
         if (!allRoles.Any())
         {
             page = $"NoDataPage?noDataMessage={Uri.EscapeDataString(AppResources.NoDataCareRecords)}";
-            await _authService.ChangeSelectedEntity(Guid.Empty, isAutoSelected: true);
+            await _authService.ChangeSelectedEntity(Guid.Empty);
         }
         else if (allRoles.VisibleEntityRoles.Any())
         {
@@ -232,7 +232,7 @@ public class MembershipService : IMembershipService
         {
             // Roles exist but all are hidden, so the selection is cleared and the no-data page
             // opens without a message.
-            await _authService.ChangeSelectedEntity(Guid.Empty, isAutoSelected: true);
+            await _authService.ChangeSelectedEntity(Guid.Empty);
             page = "NoDataPage";
         }
 

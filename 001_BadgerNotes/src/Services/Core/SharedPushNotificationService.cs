@@ -1,4 +1,6 @@
+#if ANDROID
 using AndroidX.Core.Content;
+#endif
 using BadgerNotes.Data.Repositories.Interfaces;
 using BadgerNotes.Helpers;
 using BadgerNotes.Models.PushNotifications;
@@ -59,6 +61,7 @@ public class SharedPushNotificationService : ISharedPushNotificationService
             // The permission is read before building the update, so the server sees the current
             // grant state. RegisterDeviceAsync reads the field left by the previous call, which is
             // false on the first call.
+#if ANDROID
             if (ContextCompat.CheckSelfPermission(Platform.CurrentActivity, Android.Manifest.Permission.PostNotifications) == Android.Content.PM.Permission.Granted)
             {
                 this.bNotification = true;
@@ -67,10 +70,11 @@ public class SharedPushNotificationService : ISharedPushNotificationService
             {
                 this.bNotification = false;
             }
+#endif
 
             var deviceNotificationInfo = new DeviceNotificationInfo 
             {
-                NotificationPermission = bNotification ? AppPermission.Allowed : AppPermission.Denied
+                NotificationPermission = bNotification ? AppPermission.Granted : AppPermission.NotGranted
             };
 
             var deviceRegistration = new DeviceRegistration(pnsPlatform, token, registrationId, deviceNotificationInfo);
@@ -140,7 +144,7 @@ public class SharedPushNotificationService : ISharedPushNotificationService
             new DeviceRegistration(pnsPlatform, handle, null, 
             new DeviceNotificationInfo
                 {
-                    NotificationPermission = bNotification ? AppPermission.Allowed : AppPermission.Denied
+                    NotificationPermission = bNotification ? AppPermission.Granted : AppPermission.NotGranted
                 }), cancellationToken).ConfigureAwait(false);
 
         return result.Value;

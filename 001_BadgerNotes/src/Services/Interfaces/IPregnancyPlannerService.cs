@@ -1,5 +1,4 @@
 using Priderel.PatientPortal.ServiceModels.PregnancyPlanner;
-using Priderel.Shared.Mobile.Framework.Http;
 
 namespace BadgerNotes.Services.Interfaces;
 

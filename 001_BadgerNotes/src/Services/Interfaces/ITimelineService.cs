@@ -1,5 +1,4 @@
 using BadgerNotes.Data.Models.Interfaces;
-using Priderel.PatientPortal.ServiceModels.Catalogue;
 using Priderel.PatientPortal.ServiceModels.Timeline;
 
 namespace BadgerNotes.Services.Interfaces;

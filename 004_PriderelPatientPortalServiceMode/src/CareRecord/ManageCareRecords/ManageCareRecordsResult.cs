@@ -9,6 +9,7 @@ namespace Priderel.PatientPortal.ServiceModels.CareRecord.ManageCareRecords
         GeneralError = 2,
         EntityNotFoundFailure = 3,
         LastRemainingVisibleEntityFailure = 4,
-        EntityNotClosedFailure = 5
+        EntityNotClosedFailure = 5,
+        InvalidShowRequest = 6
     }
 }
