@@ -194,7 +194,7 @@ public static class PortalServerApp
             var b = c.Read<CreateExternalIdentityProviderAccountRequest>();
             var i = c.S.Invites.FirstOrDefault(x => x.Id == b.InviteId && !x.Used) ?? throw new Fail(404, "InviteNotFound");
             var (n, a) = c.S.ByRefreshToken(b.RefreshToken);
-            if (n.Surname != null && !State.Same(n.Surname, i.Surname)) throw new Fail(484, "DemographicsCheckFailure");
+            if (n.Surname != null && !State.Same(n.Surname, i.Surname)) throw new Fail(484, "InvalidDemographics");
             if (a == null)
             {
                 a = c.S.NewAccount(i, null, IdentityProviderType.NhsLogin);

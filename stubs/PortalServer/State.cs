@@ -248,12 +248,12 @@ public class State
         Console.WriteLine($"[PortalServer] invite {i.Id} accepted by {a.Profile.EmailAddress}");
     }
 
-    /// <summary>The NHS login identity holding a refresh token: 483 IdentityProviderLogout for a revoked one, 401 for an unknown one.</summary>
+    /// <summary>The NHS login identity holding a refresh token: 483 ForceMobileAppReauthenticate for a revoked one, 401 for an unknown one.</summary>
     public (NhsAccount Nhs, Account? Account) ByRefreshToken(string? token)
     {
         var n = NhsAccounts.FirstOrDefault(x => token != null && x.RefreshTokens.Contains(token));
         if (n == null)
-            throw NhsAccounts.Any(x => token != null && x.RevokedTokens.Contains(token)) ? new Fail(483, "IdentityProviderLogout") : new Fail(401, "Unauthorized");
+            throw NhsAccounts.Any(x => token != null && x.RevokedTokens.Contains(token)) ? new Fail(483, "ForceMobileAppReauthenticate") : new Fail(401, "Unauthorized");
         return (n, n.UserId is { } id ? Accounts.FirstOrDefault(a => a.Id == id) : null);
     }
 

@@ -87,7 +87,7 @@ namespace BadgerNotes.Data.Repositories
                 // This is not very clever but should be the most readable and reliable
                 // Comparing to an empty GUID can cause problems as the GUIDs are saved as strings which will be different case/type
                 var allLogs = await _databaseContextService.QueryAsync<OfflineActivityLog>("SELECT * FROM OfflineActivityLog").ConfigureAwait(false);
-                return allLogs?.Count(x => x.ActivityType.CanActivityTypeBeLoggedUnauthenticated()) ?? 0;
+                return allLogs?.Count(x => LogHelpers.CanActivityTypeBeLoggedUnauthenticated(x.ActivityType)) ?? 0;
             }
             else
             {

@@ -118,7 +118,7 @@ namespace BadgerNotes.Data.Repositories
 
             // The join yields one row per matching pair, so duplicates are removed here; this
             // relies on OfflineKnibblet equality.
-            var offlinekn = _databaseContextService.Query<OfflineKnibblet>(sqlQuery, args.ToArray()).Distinct();
+            var offlinekn = _databaseContextService.Query<OfflineKnibblet>(sqlQuery, args.ToArray()).DistinctBy(k => k.Id);
             List<Knibblet> offlineToReturn = new List<Knibblet>();
             foreach (var item in offlinekn)
             {
@@ -129,6 +129,15 @@ namespace BadgerNotes.Data.Repositories
 
             return offlineToReturn;
         }
+
+        /// <summary>
+        /// Cached libraries whose title contains QueryString, one page (From, Size) in title order.
+        /// Libraries are cached without tags, so Tags is not matched.
+        /// </summary>
+        public List<Library> Search(LibrarySearchParams searchParams)
+            => _databaseContextService.Query<OfflineLibrary>("SELECT * FROM OfflineLibrary WHERE Title LIKE ? ORDER BY Title LIMIT ? OFFSET ?",
+                    "%" + searchParams.QueryString + "%", searchParams.Size, searchParams.From)
+                .Select(l => ReferenceLibraryRepositoryHelpers.ConvertOfflineToOnline(l)).ToList();
 
         /// <summary>
         /// Replaces the cached knibblet: its tag pairs and row are deleted first so stale tags do

@@ -114,6 +114,9 @@ public class DatabaseContextService : IDatabaseContextService
 
             await _connectionAsync.CreateTableAsync<Models.Dal.OfflineKnibbletGroup>();
             dbLog = nameof(Models.Dal.OfflineKnibbletGroup);
+
+            await _connectionAsync.CreateTableAsync<Models.Dal.OfflineDiary>(); // read and written by BabyDiaryRepository
+            dbLog = nameof(Models.Dal.OfflineDiary);
         }
         catch (Exception e)
         {
@@ -167,7 +170,7 @@ public class DatabaseContextService : IDatabaseContextService
                     // it; if storing throws, the outer catch logs and rethrows and no database is
                     // created.
                     await SecureStorage.SetAsync(PasswordKey, password);
-                    _analyticsLogger.LogEvent("NewDatabasePasswordCreation");
+                    _analyticsLogger.LogEvent("NewDatabasePasswordCreation", new Dictionary<string, string>());
                 }
             }
 
@@ -350,7 +353,7 @@ public class DatabaseContextService : IDatabaseContextService
                 fileName = "badgernotes.db"; //Unique sqlite database file name   
             
             var logger = Prism.Ioc.ContainerLocator.Container.Resolve<IAnalyticsLogger>(); 
-            var xamarinFolder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            var xamarinFolder = FileSystem.AppDataDirectory; // the app's files folder, MyDocuments on Android
             var mauiFolder = Path.Combine(xamarinFolder, fileName);
             // The older file sits in the parent of MyDocuments, while the current one sits inside
             // MyDocuments.

@@ -10,10 +10,10 @@ using Priderel.Shared.Mobile.Framework.Popup.Models;
 using Priderel.Shared.Mobile.Framework.Popup.Views;
 using Priderel.Shared.Mobile.Framework.Resources.Strings;
 using Prism.Events;
-using Rg.Plugins.Popup.Contracts;
-using Rg.Plugins.Popup.Pages;
-using Xamarin.Forms;
-using Application = Xamarin.Forms.Application;
+using Mopups.Interfaces;
+using Mopups.Pages;
+using Microsoft.Maui.Controls;
+using Application = Microsoft.Maui.Controls.Application;
 
 namespace Priderel.Shared.Mobile.Framework.Popup
 {

@@ -1,6 +1,6 @@
 using Priderel.Shared.Mobile.Framework.CustomControls.EForms;
 using System;
-using Xamarin.Forms;
+using Microsoft.Maui.Controls;
 
 namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
 {
@@ -19,7 +19,7 @@ namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
         /// </summary>
         void TapGestureRecognizer_OnTapped(object sender, EventArgs e)
         {
-            foreach (Xamarin.Forms.Element c in this.LogicalChildren)
+            foreach (Microsoft.Maui.Controls.Element c in this.LogicalChildren)
             {
                 // Only an exact StackLayout matches. A subclass of StackLayout is skipped, and so
                 // are its children.

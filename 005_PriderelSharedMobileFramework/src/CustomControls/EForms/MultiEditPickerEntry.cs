@@ -7,8 +7,8 @@ using System.Runtime.CompilerServices;
 using Priderel.Shared.Mobile.Framework.CustomControls.EForms.Models;
 using Priderel.Shared.Mobile.Framework.Popup;
 using Prism;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
 
 namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
 {
@@ -35,7 +35,7 @@ namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
         // Extended Properties
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(propertyName: nameof(HorizontalTextAlignment), returnType: typeof(TextAlignment), declaringType: typeof(MultiEditPickerEntry), defaultValue: default(TextAlignment), propertyChanged: null, defaultBindingMode: BindingMode.OneWay);
 
-        public static readonly BindableProperty TextColorProperty = BindableProperty.Create(propertyName: nameof(TextColor), returnType: typeof(Color), declaringType: typeof(MultiEditPickerEntry), defaultValue: Color.Black, propertyChanged: null, defaultBindingMode: BindingMode.TwoWay);
+        public static readonly BindableProperty TextColorProperty = BindableProperty.Create(propertyName: nameof(TextColor), returnType: typeof(Color), declaringType: typeof(MultiEditPickerEntry), defaultValue: Colors.Black, propertyChanged: null, defaultBindingMode: BindingMode.TwoWay);
 
         public static readonly BindableProperty DiscardPromptTextProperty = BindableProperty.Create(propertyName: nameof(DiscardPromptText), returnType: typeof(string), declaringType: typeof(MultiEditPickerEntry), defaultValue: null, propertyChanged: null, defaultBindingMode: BindingMode.OneWay);
 
@@ -223,7 +223,7 @@ namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
             // IPopupService is resolved from the Prism container on every tap, so it must be
             // registered before the field is used. A null result leaves Value and IsValid
             // untouched.
-            var selectedValue = await PrismApplicationBase.Current.Container.Resolve<IPopupService>().ShowMultiEditPickerPopup(ListItems,Value, Title,PlaceholderText,deActivatedByDefault: true, DiscardPromptText, IsMultiSelect, MustConfirmChanges);
+            var selectedValue = await ContainerLocator.Container.Resolve<IPopupService>().ShowMultiEditPickerPopup(ListItems,Value, Title,PlaceholderText,deActivatedByDefault: true, DiscardPromptText, IsMultiSelect, MustConfirmChanges);
             if (selectedValue != null)
             {
                 Value = selectedValue;

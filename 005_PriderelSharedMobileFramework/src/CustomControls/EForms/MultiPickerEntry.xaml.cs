@@ -5,8 +5,8 @@ using Priderel.Shared.Mobile.Framework.Popup;
 using Priderel.Shared.Mobile.Framework.Popup.Enums;
 using Prism;
 using Prism.Ioc;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
 
 namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
 {
@@ -106,7 +106,7 @@ namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
         {
             // The popup service is resolved from the container on every tap. The current Value is
             // passed in so the popup can start with the existing selection.
-            var result = await PrismApplicationBase.Current.Container
+            var result = await ContainerLocator.Container
                 .Resolve<IPopupService>()
                 .ShowPickerPopup(ListItems, Value, Title, DisplayField, null, null, PickerMode.MultiSelect, GroupField, true);
 

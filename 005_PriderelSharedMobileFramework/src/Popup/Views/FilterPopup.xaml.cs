@@ -1,6 +1,6 @@
 namespace Priderel.Shared.Mobile.Framework.Popup.Views
 {
-    public partial class FilterPopup : Rg.Plugins.Popup.Pages.PopupPage
+    public partial class FilterPopup : Mopups.Pages.PopupPage
     {
         public FilterPopup()
         {
@@ -43,10 +43,10 @@ namespace Priderel.Shared.Mobile.Framework.Popup.Views
         }
         private void SelectionList_OnTapped(object sender, System.EventArgs e)
         {
-            _result = (Priderel.Shared.Mobile.Framework.Popup.Models.FilterItemModel)((Xamarin.Forms.BindableObject)(Xamarin.Forms.View)sender).BindingContext;
+            _result = (Priderel.Shared.Mobile.Framework.Popup.Models.FilterItemModel)((Microsoft.Maui.Controls.BindableObject)(Microsoft.Maui.Controls.View)sender).BindingContext;
             // Set after _result, so a waiter that sees the flag also sees the chosen item.
             _eventFired = true;
         }
-        public static readonly Xamarin.Forms.BindableProperty FilterItemsProperty = Xamarin.Forms.BindableProperty.Create("FilterItems", typeof(System.Collections.Generic.IEnumerable<Priderel.Shared.Mobile.Framework.Popup.Models.FilterItemModel>), typeof(Priderel.Shared.Mobile.Framework.Popup.Views.FilterPopup), default(System.Collections.Generic.IEnumerable<Priderel.Shared.Mobile.Framework.Popup.Models.FilterItemModel>), Xamarin.Forms.BindingMode.OneWay, default(Xamarin.Forms.BindableProperty.ValidateValueDelegate), default(Xamarin.Forms.BindableProperty.BindingPropertyChangedDelegate), default(Xamarin.Forms.BindableProperty.BindingPropertyChangingDelegate), default(Xamarin.Forms.BindableProperty.CoerceValueDelegate), default(Xamarin.Forms.BindableProperty.CreateDefaultValueDelegate));
+        public static readonly Microsoft.Maui.Controls.BindableProperty FilterItemsProperty = Microsoft.Maui.Controls.BindableProperty.Create("FilterItems", typeof(System.Collections.Generic.IEnumerable<Priderel.Shared.Mobile.Framework.Popup.Models.FilterItemModel>), typeof(Priderel.Shared.Mobile.Framework.Popup.Views.FilterPopup), default(System.Collections.Generic.IEnumerable<Priderel.Shared.Mobile.Framework.Popup.Models.FilterItemModel>), Microsoft.Maui.Controls.BindingMode.OneWay, default(Microsoft.Maui.Controls.BindableProperty.ValidateValueDelegate), default(Microsoft.Maui.Controls.BindableProperty.BindingPropertyChangedDelegate), default(Microsoft.Maui.Controls.BindableProperty.BindingPropertyChangingDelegate), default(Microsoft.Maui.Controls.BindableProperty.CoerceValueDelegate), default(Microsoft.Maui.Controls.BindableProperty.CreateDefaultValueDelegate));
     }
 }

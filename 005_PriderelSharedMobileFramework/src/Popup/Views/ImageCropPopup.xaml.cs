@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using Rg.Plugins.Popup.Pages;
-using Syncfusion.SfImageEditor.XForms;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.Forms.Xaml;
-using Xamarin.Forms;
+using Microsoft.Maui.Controls.Xaml;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Storage;
 
 namespace Priderel.Shared.Mobile.Framework.Popup.Views
 {
@@ -47,9 +45,6 @@ namespace Priderel.Shared.Mobile.Framework.Popup.Views
         public ImageCropPopup()
         {
             InitializeComponent();
-            
-            ImageEditor.ImageLoaded += ImageEditorOnImageLoaded;
-            ImageEditor.ImageSaving += ImageEditorOnImageSaving;
         }
 
         /// <summary>
@@ -64,8 +59,6 @@ namespace Priderel.Shared.Mobile.Framework.Popup.Views
                 do { } while (!_eventFired);
             }).ConfigureAwait(false);
 
-            ImageEditor.ImageLoaded -= ImageEditorOnImageLoaded;
-            ImageEditor.ImageSaving -= ImageEditorOnImageSaving;
             Image = null;
 
             return _result;
@@ -79,13 +72,9 @@ namespace Priderel.Shared.Mobile.Framework.Popup.Views
             }
         }
 
-        private void ImageEditorOnImageSaving(object sender, ImageSavingEventArgs args)
+        private void ImageEditorOnImageSaving(Stream stream)
         {
-            var directory = Path.Combine(Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), 
-                "..",
-                "Library"),
-                "Images");
+            var directory = Path.Combine(FileSystem.AppDataDirectory, "Images");
       
             Directory.CreateDirectory(directory);
             // A new GUID name per save keeps earlier crops from being overwritten.
@@ -93,27 +82,20 @@ namespace Priderel.Shared.Mobile.Framework.Popup.Views
 
             using (var fileStream = new FileStream(destination, FileMode.Create, FileAccess.Write))
             {
-                // Rewind so the copy starts at the first byte, whatever position the editor left.
-                args.Stream.Seek(0, SeekOrigin.Begin);
-                args.Stream.CopyTo(fileStream);
+                // Rewind so the copy starts at the first byte, whatever position an earlier read left.
+                if (stream.CanSeek)
+                    stream.Seek(0, SeekOrigin.Begin);
+                stream.CopyTo(fileStream);
                 fileStream.Flush();
                 fileStream.Close();
             }
          
             _result = destination;
-            // Cancelling stops the editor's own save; the cropped picture is kept only in the file
-            // written above.
-            args.Cancel = true;
             // Set last, so the waiting task sees _result already assigned when it reads the flag.
             _eventFired = true;
         }
         
-        private void ImageEditorOnImageLoaded(object sender, ImageLoadedEventArgs args)
-        {
-            ImageEditor.ToggleCropping(new Rectangle(20d, 20d, 50d, 50d));
-        }
-        
-        private void ConfirmButton_OnClicked(object sender, EventArgs e)
+        private async void ConfirmButton_OnClicked(object sender, EventArgs e)
         {
             try
             {
@@ -121,9 +103,8 @@ namespace Priderel.Shared.Mobile.Framework.Popup.Views
                 // cropping or saving throws.
                 ConfirmButton.IsEnabled = false;
                 CancelButton.IsEnabled = false;
-                // Crop before Save so the saved stream holds only the cropped area.
-                ImageEditor.Crop();
-                ImageEditor.Save(JpgImageFormat);
+                using var stream = await ((StreamImageSource)Image).Stream(CancellationToken.None);
+                ImageEditorOnImageSaving(stream);
             }
             catch
             {

@@ -1,10 +1,9 @@
 using Priderel.Shared.Mobile.Framework.MessageTypes;
 using Prism.Events;
-using Rg.Plugins.Popup.Pages;
+using Mopups.Pages;
 using System;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
 
 namespace Priderel.Shared.Mobile.Framework.Popup.Views
 {
@@ -58,7 +57,7 @@ namespace Priderel.Shared.Mobile.Framework.Popup.Views
         {
             // Prism events may be published from a background thread; bindable properties feed the
             // labels, so the update is marshalled to the UI thread.
-            Device.BeginInvokeOnMainThread(() =>
+            Dispatcher.Dispatch(() =>
             {
                 this.Status = status;
             });

@@ -1,8 +1,7 @@
-using Xamarin.Forms.Xaml;
+using Microsoft.Maui.Controls.Xaml;
 
 namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms.DataTemplates
 {
-    [XamlFilePath("CustomControls/EForms/DataTemplates/DigMultiPickerTemplate.xaml")]
     public partial class DigMultiPickerTemplate
     {
         public DigMultiPickerTemplate()

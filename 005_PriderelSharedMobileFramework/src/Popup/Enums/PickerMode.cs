@@ -1,0 +1,8 @@
+namespace Priderel.Shared.Mobile.Framework.Popup.Enums
+{
+    public enum PickerMode
+    {
+        MultiSelect,
+        SingleSelect
+    }
+}
