@@ -3,6 +3,7 @@ namespace Priderel.PatientPortal.ServiceModels.MotherRegistrationDetailsDataItem
 	/// <summary>
 	/// Base of every form element; each subclass fixes ElementType.
 	/// </summary>
+	[Newtonsoft.Json.JsonConverter(typeof(MaternityDIGElementConverter))]
 	public abstract class MaternityDIGElementBase
     {
         public abstract MaternityDIGElementType ElementType { get; }
