@@ -305,27 +305,19 @@ public class State
     }
 }
 
-/// <summary>The client's Newtonsoft settings (HttpService): camelCase; $type is read from requests and written for abstract DIG and content elements.</summary>
+/// <summary>The client's Newtonsoft settings (HttpService), camelCase. Abstract DIG and content elements are read by
+/// 004's converters from their elementType/contentType, so no type names are read or written.</summary>
 public static class Json
 {
     public static readonly JsonSerializerSettings In = new()
     {
-        ContractResolver = new CamelCasePropertyNamesContractResolver(), TypeNameHandling = TypeNameHandling.Auto,
-        SerializationBinder = new ShortNameBinder(), ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor
+        ContractResolver = new CamelCasePropertyNamesContractResolver(), ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor
     };
     public static readonly JsonSerializerSettings Out = new()
     {
-        ContractResolver = new CamelCasePropertyNamesContractResolver(), TypeNameHandling = TypeNameHandling.Auto, NullValueHandling = NullValueHandling.Ignore
+        ContractResolver = new CamelCasePropertyNamesContractResolver(), NullValueHandling = NullValueHandling.Ignore
     };
     public static T Clone<T>(T x) => JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(x, Out), In)!;
-
-    /// <summary>Lets seed.json name DIG and content element types by class name alone ("$type": "MaternityDIGLine").</summary>
-    sealed class ShortNameBinder : DefaultSerializationBinder
-    {
-        public override Type BindToType(string? assemblyName, string typeName) =>
-            assemblyName == null && typeof(User).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName && !t.IsAbstract
-                && (typeof(MaternityDIGElementBase).IsAssignableFrom(t) || typeof(BaseContent).IsAssignableFrom(t))) is { } t ? t : base.BindToType(assemblyName, typeName);
-    }
 }
 
 public sealed class Call(HttpContext http, State state, Account? user, string? token, string body)

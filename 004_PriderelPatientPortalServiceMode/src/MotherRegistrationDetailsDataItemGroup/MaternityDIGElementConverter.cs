@@ -23,7 +23,8 @@ namespace Priderel.PatientPortal.ServiceModels.MotherRegistrationDetailsDataItem
 
 			var json = JObject.Load(reader);
 			var elementType = json.GetValue(nameof(MaternityDIGElementBase.ElementType), StringComparison.OrdinalIgnoreCase)?.ToObject<MaternityDIGElementType>();
-			MaternityDIGElementBase element = elementType switch
+			// A concrete element type asked for by name needs no type field.
+			MaternityDIGElementBase element = elementType == null && !objectType.IsAbstract ? (MaternityDIGElementBase)Activator.CreateInstance(objectType) : elementType switch
 			{
 				MaternityDIGElementType.Group => new MaternityDIGGroup(),
 				MaternityDIGElementType.Line => new MaternityDIGLine(),
