@@ -37,7 +37,7 @@ using BadgerNotes.Views.Auth;
 using BadgerNotes.Views.FriendsAndFamily;
 using BadgerNotes.Views.Popups;
 using BadgerNotes.Views.Settings;
-using Priderel.PatientPortal.XamarinForms.Core.Enums;
+using BadgerNotes.Models;
 using Priderel.Shared.Mobile.Framework;
 using Priderel.Shared.Mobile.Framework.CustomControls.FlyoutView;
 using Priderel.Shared.Mobile.Framework.EventTracker;
@@ -202,8 +202,8 @@ public static class MauiProgram
             // These flags are persisted, so values left over from a previous run that was killed
             // are cleared before the first page loads. Otherwise a stale IsInBackground would
             // suppress the idle lock.
-            preferences.Set(PreferenceKey.OutofProcessActivity.ToString(), false);
-            preferences.Set(PreferenceKey.IsInBackground.ToString(), false);
+            preferences.Set(SettingsKeys.OutofProcessActivity, false);
+            preferences.Set(SettingsKeys.IsInBackground, false);
 
             // The leading slash makes LaunchPage the root of a new navigation stack.
             await navigation.NavigateAsync("/LaunchPage");
@@ -224,7 +224,7 @@ public static class MauiProgram
         var preferences = ContainerLocator.Container.Resolve<IPreferences>();
         // IsInBackground is set true by OnSleep and reset only at app start here. The lock screen
         // is skipped while backgrounded.
-        if (preferences.Get(PreferenceKey.IsInBackground.ToString(), false))
+        if (preferences.Get(SettingsKeys.IsInBackground, false))
         {
             return;
         }
@@ -248,7 +248,7 @@ public static class MauiProgram
 
             // Don't let a user get into the app when they are logged out EVER
             var preferences = ContainerLocator.Container.Resolve<IPreferences>();
-            var isPinSetup = preferences.Get(PreferenceKey.IsPinSetup.ToString(), false);
+            var isPinSetup = preferences.Get(SettingsKeys.IsPinSetup, false);
             // Logout is forced only when a PIN has been set up. Otherwise the message is ignored
             // but still clears the flag.
             if (isPinSetup)
@@ -286,11 +286,11 @@ public static class MauiProgram
             // The RequiresReauthentication preference works as a second guard that lasts beyond
             // this call. Once it is set, later messages do nothing until it is cleared somewhere
             // else.
-            if (!preferences.Get(PreferenceKey.RequiresReauthentication.ToString(), false))
+            if (!preferences.Get(SettingsKeys.RequiresReauthentication, false))
             {
                 // Set the value here on the thread that calls OnResume, otherwise there can be a race condition when
                 // multiple of these messages are sent together.
-                preferences.Set(PreferenceKey.RequiresReauthentication.ToString(), true);
+                preferences.Set(SettingsKeys.RequiresReauthentication, true);
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
                     // Move to the re-authenticate page and display a message
@@ -316,8 +316,8 @@ public static class MauiProgram
         var preferences = ContainerLocator.Container.Resolve<IPreferences>();
         // DateTime.Now is local time. Anything comparing against LastSleep must also use local
         // time, or it will be off by the UTC offset.
-        preferences.Set(PreferenceKey.LastSleep.ToString(), DateTime.Now);
-        preferences.Set(PreferenceKey.IsInBackground.ToString(), true);
+        preferences.Set(SettingsKeys.AppLastSleep, DateTime.Now);
+        preferences.Set(SettingsKeys.IsInBackground, true);
     }
 
     /// <summary>
@@ -527,8 +527,8 @@ public static class MauiProgram
     public static async Task ShowPinEntryLockScreenAsync()
     {
         var preferences = ContainerLocator.Container.Resolve<IPreferences>();
-        var isPinSetup = preferences.Get(PreferenceKey.IsPinSetup.ToString(), false);
-        var isOnPinPage = preferences.Get(PreferenceKey.IsOnPinPage.ToString(), false);
+        var isPinSetup = preferences.Get(SettingsKeys.IsPinSetup, false);
+        var isOnPinPage = preferences.Get(SettingsKeys.IsOnPinPage, false);
         // IsOnPinPage stops a second PIN popup from being stacked on top of one that is already
         // open.
         if (isPinSetup && !isOnPinPage)

@@ -1,5 +1,6 @@
 using Prism.Common;
 using Prism.Navigation;
+using BadgerNotes.Models.Navigation;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -88,17 +89,17 @@ namespace BadgerNotes.ViewModels
 
         public override async Task OnNavigatedToNewAsync(INavigationParameters parameters)
         {
-            if (parameters.ContainsKey(Constants.NavigationParameterKeys.SelectedBabyDiaryEntityId) && 
-                parameters.ContainsKey(Constants.NavigationParameterKeys.SelectedBabyDiaryVideoId) &&
-                parameters.ContainsKey(Constants.NavigationParameterKeys.SelectedBabyDiaryVideoTimestamp))
+            if (parameters.ContainsKey(NavigationParams.SelectedBabyDiaryEntityId) && 
+                parameters.ContainsKey(NavigationParams.SelectedBabyDiaryVideoId) &&
+                parameters.ContainsKey(NavigationParams.SelectedBabyDiaryVideoTimestamp))
             {
-                _entityId = (Guid)parameters[Constants.NavigationParameterKeys.SelectedBabyDiaryEntityId];
-                _videoId = (Guid)parameters[Constants.NavigationParameterKeys.SelectedBabyDiaryVideoId];
-                _dateTime = (DateTime)parameters[Constants.NavigationParameterKeys.SelectedBabyDiaryVideoTimestamp];
+                _entityId = (Guid)parameters[NavigationParams.SelectedBabyDiaryEntityId];
+                _videoId = (Guid)parameters[NavigationParams.SelectedBabyDiaryVideoId];
+                _dateTime = (DateTime)parameters[NavigationParams.SelectedBabyDiaryVideoTimestamp];
 
                 // When the caller asks to share, the download and share runs before the stream is
                 // loaded, so the player data waits until the share flow finishes.
-                if (parameters.ContainsKey(Constants.NavigationParameterKeys.ShareVideo))
+                if (parameters.ContainsKey(NavigationParams.ShareVideo))
                 {
                     await InvokeAsync(async () => await DownloadAndShareVideo().ConfigureAwait(false));
                 }

@@ -4,7 +4,8 @@ using Microsoft.Maui.Networking;
 using Prism.Commands;
 using Prism.Navigation;
 using BadgerNotes.Helpers;
-using BadgerNotes.Constants;
+using BadgerNotes.Models;
+using BadgerNotes.Models.Navigation;
 using BadgerNotes.Models.Auth;
 using Priderel.Shared.Mobile.Framework.Mvvm;
 using BadgerNotes.Services.Core.Interfaces;
@@ -116,14 +117,14 @@ namespace BadgerNotes.ViewModels.Auth
             }
             
             // This flag marks the PIN page as showing; OnNavigatedFrom clears it.
-            PreferencesService.Set(Constants.IsOnPinPage, true);
+            PreferencesService.Set(SettingsKeys.IsOnPinPage, true);
 
             await base.OnNavigatedToNewAsync(parameters);
         }
 
         public override async Task OnNavigatedToAsync(INavigationParameters parameters)
         {
-            PreferencesService.Set(Constants.IsOnPinPage, true);
+            PreferencesService.Set(SettingsKeys.IsOnPinPage, true);
 
             // This runs when the page is returned to from the privacy notice after acceptance, and
             // goes on to the user's role route.
@@ -141,17 +142,17 @@ namespace BadgerNotes.ViewModels.Auth
                 // dereference of it.
                 if (!Equals(user, null))
                 {
-                    navParams.Add(Constants.NavigationPagesParams.SelectedEntityId, 
+                    navParams.Add(NavigationParams.SelectedEntityId, 
                         user.SelectedEntityId);
 
-                    navParams.Add(Constants.NavigationPagesParams.CareRecordType, 
+                    navParams.Add(NavigationParams.CareRecordType, 
                         careRecordType);
 
                     if (careRecordType == CareRecordType.BabyDiary)
                     {
                         bool hasBabyCareRecordReportsAccess = await _membershipService.HasBabyCareRecordReportsAccessAsync(user.SelectedEntityId).ConfigureAwait(false);
 
-                        navParams.Add(Constants.NavigationPagesParams.HasBabyCareRecordReportsAccess,
+                        navParams.Add(NavigationParams.HasBabyCareRecordReportsAccess,
                             hasBabyCareRecordReportsAccess);
                     }
                 }
@@ -169,7 +170,7 @@ namespace BadgerNotes.ViewModels.Auth
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
-            BaseServiceContainer.SettingsService.Set(Constants.IsOnPinPage, false);
+            BaseServiceContainer.SettingsService.Set(SettingsKeys.IsOnPinPage, false);
 
             base.OnNavigatedFrom(parameters);
         }
@@ -199,7 +200,7 @@ namespace BadgerNotes.ViewModels.Auth
                 // session refresh and all routing are skipped.
                 if (_isPopup && ConnectivityService.NetworkAccess != NetworkAccess.Internet)
                 {
-                    if (PreferencesService.Get(Constants.IsPinSetup, false))
+                    if (PreferencesService.Get(SettingsKeys.IsPinSetup, false))
                     {
                         await _idleActivityService.StartTrackSessionAsync().ConfigureAwait(false);
                     }
@@ -232,8 +233,8 @@ namespace BadgerNotes.ViewModels.Auth
 
                     navParams = new NavigationParameters
                     {
-                        {Constants.NavigationPagesParams.SelectedEntityId, user.SelectedEntityId},
-                        {Constants.NavigationPagesParams.CareRecordType, careRecordType}
+                        {NavigationParams.SelectedEntityId, user.SelectedEntityId},
+                        {NavigationParams.CareRecordType, careRecordType}
                     };
 
                     // Preferences are only fetched when a record is selected, because Guid.Empty
@@ -266,7 +267,7 @@ namespace BadgerNotes.ViewModels.Auth
                                         // does not receive the entity id or the record type.
                                         navParams = new NavigationParameters
                                         {
-                                            {Constants.NavigationPagesParams.AllowPrivacyAccept, true}
+                                            {NavigationParams.AllowPrivacyAccept, true}
                                         };
 
                                         useModalNavigation = true;
@@ -298,7 +299,7 @@ namespace BadgerNotes.ViewModels.Auth
 
                         route = "/DemographicDriftCheckPage";
                     }
-                    else if (PreferencesService.Get(Constants.IsPinSetup, false))
+                    else if (PreferencesService.Get(SettingsKeys.IsPinSetup, false))
                     {
                         await _idleActivityService.StartTrackSessionAsync().ConfigureAwait(false);
                     }
@@ -333,7 +334,7 @@ namespace BadgerNotes.ViewModels.Auth
         /// </summary>
         internal bool HasRemainingTime()
         {
-            var lockoutTime = PreferencesService.Get(Constants.LockoutTime, Constants.FiveMinuteLockOut);
+            var lockoutTime = PreferencesService.Get(SettingsKeys.Lockout, SettingsKeys.FiveMinLockout);
 
             var timePassed = TimeElapsedSinceSleep();
 
@@ -342,7 +343,7 @@ namespace BadgerNotes.ViewModels.Auth
             if (timePassed.TotalMinutes > lockoutTime)
             {
                 _isLocked = false;
-                PreferencesService.Set(Constants.IsLockedOut, false);
+                PreferencesService.Set(SettingsKeys.IsLockedOut, false);
             }
             else
             {
@@ -365,7 +366,7 @@ namespace BadgerNotes.ViewModels.Auth
         /// </summary>
         internal async Task<bool> IsMatchAsync()
         {
-            _isLocked = PreferencesService.Get(Constants.IsLockedOut, false);
+            _isLocked = PreferencesService.Get(SettingsKeys.IsLockedOut, false);
 
             if (_isLocked)
             {
@@ -408,25 +409,25 @@ namespace BadgerNotes.ViewModels.Auth
                 case 3:
                     StartTimerFor(TimeSpan.FromMinutes(5));
 
-                    PreferencesService.Set(Constants.LockoutTime, Constants.FiveMinuteLockOut);
+                    PreferencesService.Set(SettingsKeys.Lockout, SettingsKeys.FiveMinLockout);
                     
-                    ErrorText = string.Format(Resources.Strings.AppResources.IncorrectPinLockOut, Constants.FiveMinuteLockOut);
+                    ErrorText = string.Format(Resources.Strings.AppResources.IncorrectPinLockOut, SettingsKeys.FiveMinLockout);
                     break;
 
                 case 6:
                     StartTimerFor(TimeSpan.FromMinutes(15));
 
-                    PreferencesService.Set(Constants.LockoutTime, Constants.FifteenMinuteLockOut);
+                    PreferencesService.Set(SettingsKeys.Lockout, SettingsKeys.FifteenMinLockout);
 
-                    ErrorText = string.Format(Resources.Strings.AppResources.IncorrectPinLockOut, Constants.FifteenMinuteLockOut);
+                    ErrorText = string.Format(Resources.Strings.AppResources.IncorrectPinLockOut, SettingsKeys.FifteenMinLockout);
                     break;
 
                 case 9:
                     StartTimerFor(TimeSpan.FromMinutes(60));
                     
-                    PreferencesService.Set(Constants.LockoutTime, Constants.SixtyMinuteLockOut);
+                    PreferencesService.Set(SettingsKeys.Lockout, SettingsKeys.SixtyMinLockout);
 
-                    ErrorText = string.Format(Resources.Strings.AppResources.IncorrectPinLockOut, Constants.SixtyMinuteLockOut);
+                    ErrorText = string.Format(Resources.Strings.AppResources.IncorrectPinLockOut, SettingsKeys.SixtyMinLockout);
 
                     // Resetting here makes the 12th wrong PIN in a row count as a 3rd again, so
                     // the sequence repeats with a 5-minute lockout rather than growing past 60.
@@ -449,7 +450,7 @@ namespace BadgerNotes.ViewModels.Auth
         internal void StartTimerFor(TimeSpan interval)
         {
             _isLocked = true;
-            PreferencesService.Set(Constants.IsLockedOut, true);
+            PreferencesService.Set(SettingsKeys.IsLockedOut, true);
 
             _timer = new System.Timers.Timer();
             _timer.Elapsed += TimerElapsed;
@@ -466,7 +467,7 @@ namespace BadgerNotes.ViewModels.Auth
 
             var navParams = new NavigationParameters
             {
-                { Constants.NavigationPagesParams.UseModalNavigation, true }
+                { KnownNavigationParameters.UseModalNavigation, true }
             };
 
             await Navigation.NavigateAsync("ForgotPinPopup", navParams);
@@ -518,8 +519,8 @@ namespace BadgerNotes.ViewModels.Auth
         private void TimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             _isLocked = false;
-            PreferencesService.Set(Constants.IsLockedOut, false);
-            PreferencesService.Set(Constants.LockoutTime, 0);
+            PreferencesService.Set(SettingsKeys.IsLockedOut, false);
+            PreferencesService.Set(SettingsKeys.Lockout, 0);
             _timer.Stop();
         }
 
@@ -540,7 +541,7 @@ namespace BadgerNotes.ViewModels.Auth
 
             var navParams = new NavigationParameters
             {
-                { Constants.NavigationPagesParams.PageRedirect, "/NavigationPage/WelcomePage" }
+                { NavigationParams.PageRedirect, "/NavigationPage/WelcomePage" }
             };
 
             await Navigation.NavigateAsync("/NavigationPage/LoginPage", navParams);
