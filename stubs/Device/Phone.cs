@@ -25,6 +25,8 @@ public static class Phone
     public static PhoneLauncher Launcher { get; private set; } = null!;
     public static PhoneShare Share { get; private set; } = null!;
     public static PhonePermissions Permissions { get; private set; } = null!;
+    public static PhoneKeyboard Keyboard { get; private set; } = null!;
+    public static PhoneStatusBar StatusBar { get; private set; } = null!;
     public static InlineDispatcherProvider DispatcherProvider { get; } = new();
 
     /// <summary>The picture the camera takes and the gallery picks (Plugin.Media); null = the user cancels.</summary>
@@ -46,6 +48,8 @@ public static class Phone
         Launcher = new PhoneLauncher();
         Share = new PhoneShare();
         Permissions = new PhonePermissions();
+        Keyboard = new PhoneKeyboard();
+        StatusBar = new PhoneStatusBar();
         PictureFile = null;
 
         Set(typeof(Microsoft.Maui.Storage.Preferences), Preferences);
