@@ -35,7 +35,11 @@ internal static class FrameworkTestKit
     public sealed class TestPopups : IPopupNavigation
     {
         private readonly List<PopupPage> _pages = new();
-        private readonly Window _window = new() { Parent = new ContentView() };
+        // MAUI holds a window's parent weakly, so the parent is kept here for the test's life.
+        private readonly ContentView _screen = new();
+        private readonly Window _window;
+
+        public TestPopups() => _window = new() { Parent = _screen };
 
         public IReadOnlyList<PopupPage> PopupStack => _pages.ToArray();
 
