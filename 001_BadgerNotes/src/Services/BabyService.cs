@@ -42,7 +42,5 @@ public class BabyService(IHttpService httpService, IBabyRepository babyRepositor
     }
 
     public async Task<BabiesContentModel?> GetOverviewModelOfflineAsync(Guid pregnancyEntityId, Guid linkedEntityId, int entryNumberKey)
-        => await babyRepository.HasOverviewModelAsync(pregnancyEntityId, linkedEntityId, entryNumberKey).ConfigureAwait(false)
-            ? await babyRepository.GetOverviewModelOfflineAsync(pregnancyEntityId, linkedEntityId, entryNumberKey).ConfigureAwait(false)
-            : null;
+        => await babyRepository.GetOverviewModelOfflineAsync(pregnancyEntityId, linkedEntityId, entryNumberKey).ConfigureAwait(false);
 }
