@@ -32,9 +32,10 @@ namespace BadgerNotes.Helpers
         public static string GetOnPlatformNamedResourceString(string resourceName)
         {
             Application.Current.Resources.TryGetValue(resourceName, out object value);
-            // The explicit conversion gives the value for the running platform. A missing key or a
-            // resource that is not an OnPlatform<string> fails here rather than returning null.
-            string v = (string)(OnPlatform<string>)value;
+            // The app's dictionaries hold the font names as plain strings, which the pages also cast
+            // to string; an OnPlatform<string> gives the value for the running platform. A missing
+            // key or another type fails here rather than returning null.
+            string v = value as string ?? (string)(OnPlatform<string>)value;
 
             return v;
         }
