@@ -364,9 +364,15 @@ namespace BadgerNotes.Resources.Strings
         public static string SystemTourWelcomeTitle => ResourceManager.GetString("SystemTourWelcomeTitle", Culture);
         public static string SystolicPBRange => ResourceManager.GetString("SystolicPBRange", Culture);
         public static string Tamil => ResourceManager.GetString("Tamil", Culture);
+        public static string ThemeBlue => ResourceManager.GetString("ThemeBlue", Culture);
+        public static string ThemeDark => ResourceManager.GetString("ThemeDark", Culture);
+        public static string ThemeGreen => ResourceManager.GetString("ThemeGreen", Culture);
+        public static string ThemeLight => ResourceManager.GetString("ThemeLight", Culture);
         public static string ThemeNotSet => ResourceManager.GetString("ThemeNotSet", Culture);
+        public static string ThemePink => ResourceManager.GetString("ThemePink", Culture);
         public static string ThemeRedirectWarning => ResourceManager.GetString("ThemeRedirectWarning", Culture);
         public static string ThemeSetMessage => ResourceManager.GetString("ThemeSetMessage", Culture);
+        public static string ThemeYellow => ResourceManager.GetString("ThemeYellow", Culture);
         public static string Tigrinya => ResourceManager.GetString("Tigrinya", Culture);
         public static string TimelineErrorRetrievingData => ResourceManager.GetString("TimelineErrorRetrievingData", Culture);
         public static string TimelineLikelyEventLabel => ResourceManager.GetString("TimelineLikelyEventLabel", Culture);
