@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using BadgerNotes.Views.Conversations;
 
 namespace BadgerNotes.CustomControls;
 

@@ -1,6 +1,3 @@
-using BadgerNotes.Models.Tabs;
-using Microsoft.Maui.Controls.Handlers.Compatibility;
-
 namespace BadgerNotes.Handlers
 {
     /// <summary>

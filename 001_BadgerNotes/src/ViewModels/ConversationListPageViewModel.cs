@@ -1,12 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using BadgerNotes.Common;
 using BadgerNotes.Data.Models.Interfaces;
 using BadgerNotes.Enums;
 using BadgerNotes.Models;
 using BadgerNotes.Models.Conversation;
 using BadgerNotes.ViewModels.BaseViewModels;
-using BadgerNotes.Views.PopupViews;
 using Priderel.Shared.Mobile.Framework.Extensions;
 using Priderel.Shared.Mobile.Framework.Logging;
 using Microsoft.Maui.Networking;

@@ -9,7 +9,6 @@ using BadgerNotes.Resources.Strings;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
 using BadgerNotes.ViewModels.BaseViewModels;
-using Priderel.PatientPortal.ServiceModels.Enums;
 using Priderel.PatientPortal.ServiceModels.HealthRecording;
 using Priderel.PatientPortal.ServiceModels.Timeline;
 using Priderel.Shared.Mobile.Framework.Logging;

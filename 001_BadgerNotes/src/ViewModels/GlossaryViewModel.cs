@@ -11,7 +11,6 @@ using BadgerNotes.Resources.Strings;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
 using BadgerNotes.ViewModels.BaseViewModels;
-using Priderel.Shared.Mobile.Framework.Bindings;
 using Priderel.Shared.Mobile.Framework.Logging;
 using Priderel.Shared.Mobile.Framework.Mvvm;
 using Prism;

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using BadgerNotes.Data.Models.Common;
 using BadgerNotes.Data.Models.Dal;
 using BadgerNotes.Helpers;
 using BadgerNotes.Resources.Strings;

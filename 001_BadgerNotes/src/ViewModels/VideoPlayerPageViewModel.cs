@@ -14,7 +14,6 @@ using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
 using BadgerNotes.Resources.Strings;
 using Priderel.PatientPortal.ServiceModels.Video;
-using Priderel.Shared.Mobile.Framework.Models.Dialog;
 using Priderel.PatientPortal.ServiceModels.Log;
 using Priderel.Shared.Mobile.Framework.Logging;
 using Microsoft.Maui.ApplicationModel.DataTransfer;

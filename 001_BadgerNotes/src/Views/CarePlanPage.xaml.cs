@@ -1,8 +1,6 @@
 using Priderel.Shared.Mobile.Framework.CustomControls;
-using Priderel.Shared.XPlatform.CustomControls;
 using Microsoft.Maui.Graphics.Platform;
 using BadgerNotes.Models.CareRecord;
-using BadgerNotes.Models.DataEntryValueObject;
 using BadgerNotes.Resources.Strings;
 using BadgerNotes.ViewModels;
 using Syncfusion.Maui.Buttons;

@@ -1,14 +1,9 @@
 using BadgerNotes.ViewModels;
-using BadgerNotes.ResourceModels;
 using Microsoft.Maui.Controls;
 using Prism.Ioc;
-using BadgerNotes.Data.DependencyServices;
 using BadgerNotes.Resources.Strings;
-using Priderel.Shared.Mobile.Framework.Entities;
-using Priderel.PatientPortal.ServiceModels.Enums;
 using Prism.Navigation;
 using System.Web;
-using BadgerNotes.Controls;
 using Syncfusion.Maui.Buttons;
 using Priderel.PatientPortal.ServiceModels.HospitalContacts;
 using Microsoft.Maui.Controls.Shapes;

@@ -1,5 +1,4 @@
 using BadgerNotes.ViewModels;
-using System.Reactive.Linq;
 using LocalizationResourceManager.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;

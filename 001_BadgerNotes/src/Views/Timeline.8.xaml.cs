@@ -1,6 +1,5 @@
 // Views/Timeline.xaml.cs
 using BadgerNotes.Enums;
-using BadgerNotes.Settings;
 using BadgerNotes.ViewModels;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Controls;

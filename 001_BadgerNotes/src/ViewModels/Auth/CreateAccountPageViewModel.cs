@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using BadgerNotes.Helpers;
-using BadgerNotes.Models.Http.Enums;
 using BadgerNotes.Resources.Strings;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;

@@ -1,6 +1,3 @@
-using Priderel.Shared.Mobile.Framework.Auth.ServicesAzureB2C.Platforms.Android;
-using Priderel.Shared.Mobile.Framework.Awesome.Icon.Fonts;
-using Priderel.Shared.Mobile.Framework.Controls.BaseComponents;
 using Priderel.Shared.Mobile.Framework.Helpers;
 using BadgerNotes.Helpers;
 using BadgerNotes.ViewModels.Auth;

@@ -1,6 +1,3 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
 namespace BadgerNotes.Views.Settings
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
