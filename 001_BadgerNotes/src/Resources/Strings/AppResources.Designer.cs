@@ -107,6 +107,7 @@ namespace BadgerNotes.Resources.Strings
         public static string DiaryEntry => ResourceManager.GetString("DiaryEntry", Culture);
         public static string DiaryLoadingError => ResourceManager.GetString("DiaryLoadingError", Culture);
         public static string DiastolicBPRange => ResourceManager.GetString("DiastolicBPRange", Culture);
+        public static string DigFieldInvalidWarning => ResourceManager.GetString("DigFieldInvalidWarning", Culture);
         public static string Dutch => ResourceManager.GetString("Dutch", Culture);
         public static string Email => ResourceManager.GetString("Email", Culture);
         public static string English => ResourceManager.GetString("English", Culture);
