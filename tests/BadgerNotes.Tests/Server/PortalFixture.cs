@@ -43,7 +43,7 @@ public class PortalCollection : ICollectionFixture<PortalFixture>
 /// registers them (Prism's container, 003's SQLite store on a temp phone, 005's loggers), pointed
 /// at the server through AppInstanceService's UKDEVLOCAL entry.
 /// </summary>
-public sealed class PortalFixture : IAsyncLifetime
+public class PortalFixture : IAsyncLifetime
 {
     public const string Jane = "jane.doe@example.test", JanePassword = "BadgerNotes1!";
     public static readonly Guid JaneId = new("11111111-1111-1111-1111-111111111111"), Pregnancy = new("22222222-2222-2222-2222-222222222221"),
@@ -59,9 +59,12 @@ public sealed class PortalFixture : IAsyncLifetime
     public string BaseUrl { get; private set; } = "";
     public int Logouts, Reauthentications;
 
+    /// <summary>The builder UsePrism configured; a fixture that shows screens takes the app's window from it.</summary>
+    protected MauiAppBuilder Builder { get; private set; } = null!;
+
     public T Get<T>() => Container.Resolve<T>();
 
-    public async Task InitializeAsync()
+    public virtual async Task InitializeAsync()
     {
         _server = PortalServerApp.Build(["--urls", "http://127.0.0.1:0"]);
         await _server.StartAsync();
@@ -71,7 +74,7 @@ public sealed class PortalFixture : IAsyncLifetime
         Phone.Install(_folder);
         // The app's resources (MessageInboxService reads its icons from them) live on the running Application.
         if (Application.Current == null) Application.Current = _app = new Application();
-        MauiApp.CreateBuilder().UsePrism(prism => prism.RegisterTypes(Register));
+        Builder = MauiApp.CreateBuilder().UsePrism(prism => Configure(prism.RegisterTypes(Register)));
         Container = ContainerLocator.Container;
         var db = Get<IDatabaseContextService>();
         Assert.True(await db.OpenConnection());
@@ -84,6 +87,11 @@ public sealed class PortalFixture : IAsyncLifetime
         var events = Get<IEventAggregator>();
         events.GetEvent<ForceMobileAppLogoutMsg>().Subscribe(() => Interlocked.Increment(ref Logouts));
         events.GetEvent<ForceMobileAppReauthenticateMsg>().Subscribe(() => Interlocked.Increment(ref Reauthentications));
+    }
+
+    /// <summary>The rest of MauiProgram's start that a derived fixture needs.</summary>
+    protected virtual void Configure(PrismAppBuilder prism)
+    {
     }
 
     /// <summary>MauiProgram.RegisterTypes' lines for the services under test; the phone's parts come from stubs/Device.</summary>
