@@ -2,6 +2,7 @@ using BadgerNotes.Data.Repositories.Interfaces;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.ViewModels.BaseViewModels;
 using Priderel.PatientPortal.ServiceModels.MotherRegistrationDetailsDataItemGroup;
+using Priderel.Shared.Mobile.Framework.CustomControls.EForms.Extensions;
 using Priderel.Shared.Mobile.Framework.CustomControls.EForms.Models;
 using Priderel.Shared.Mobile.Framework.Logging;
 using Priderel.Shared.Mobile.Framework.Mvvm;
@@ -95,9 +96,12 @@ public class DigEditorTests(ScreensFixture screens)
 
         // The edits come back on the next visit to the same form, until a save clears the changes.
         var snapshots = screens.Get<ISnapshotRepository>();
-        async Task<int> DraftValues() =>
-            await snapshots.GetSnapShotAsync(nameof(Editor), draftId) is { } draft ? (await snapshots.GetSnapShotValuesAsync(draft.SnapshotId)).Count : 0;
-        await Until(async () => await DraftValues() == 2);
+        async Task<List<EFormFieldModel>> Draft() => await snapshots.GetSnapShotAsync(nameof(Editor), draftId) is { } draft
+            ? (await snapshots.GetSnapShotValuesAsync(draft.SnapshotId)).Select(value => EFormsExtensions.ConvertByteArrayToEFormModelValue(value.FieldValue)).ToList() : [];
+        async Task<int> DraftValues() => (await Draft()).Count;
+        // Each edit rewrites the draft in the background: wait for the one holding both edits.
+        await Until(async () => (await Draft()).Any(field => field.Value is IEnumerable<EditablePickerItemModel> choices && choices.Single(choice => choice.IsSelected).ItemId == "Y")
+            && await DraftValues() == 2);
         var again = screens.Get<Editor>();
         again.DraftId = draftId;
         await again.ShowAsync(Reading());

@@ -10,6 +10,7 @@ using BadgerNotes.Services;
 using BadgerNotes.Services.Core;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
+using BadgerNotes.Tests.App;
 using BadgerNotes.Tests.Server;
 using LocalizationResourceManager.Maui;
 using Mopups.Services;
@@ -50,8 +51,8 @@ public sealed class ScreensFixture : PortalFixture
         typeof(Label).Assembly.GetType("Microsoft.Maui.Controls.Hosting.CompatibilityCheck")!.GetMethod("UseCompatibility", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, null);
         Builder.UseLocalizationResourceManager(settings => settings.AddResource(AppResources.ResourceManager).RestoreLatestCulture(true));
         Register(r => r.RegisterInstance<ILocalizationResourceManager>(LocalizationManager.Current));
-        // issue 11: the app's dictionaries on Application.Current, before any page opens (the lead joins them here).
-        // AppLook.Install();
+        // The app's dictionaries and stored theme on Application.Current, before any page opens.
+        AppLook.Install();
         var activation = new ActivationState(new MauiContext(Builder.Services.BuildServiceProvider()));
         Window = (Window)((IApplication)Application.Current!).CreateWindow(activation);
     }
