@@ -25,7 +25,7 @@ internal static class FrameworkTestKit
     {
         lock (Gate)
             if (Phone.Preferences == null)
-                Phone.Install(Path.Combine(Path.GetTempPath(), "badgernotes-framework-tests"));
+                Phone.Install(Path.Combine(Path.GetTempPath(), $"badgernotes-framework-tests-{Environment.ProcessId}"));
     }
 
     /// <summary>

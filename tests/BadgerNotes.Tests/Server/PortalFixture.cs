@@ -51,8 +51,9 @@ public class PortalFixture : IAsyncLifetime
     public static readonly CancellationToken Ct = CancellationToken.None;
 
     private WebApplication _server = null!;
-    // The phone stays installed after these tests (later ones may use it), so its folder is reused, not deleted.
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "badgernotes-server-tests");
+    // The phone stays installed after these tests (later ones may use it), so its folder is not deleted; it is
+    // one per test run, as runs of other checkouts may share the machine.
+    private readonly string _folder = Path.Combine(Path.GetTempPath(), $"badgernotes-server-tests-{Environment.ProcessId}");
     private Application? _app;
     public IContainerProvider Container { get; private set; } = null!;
     public State State => _server.Services.GetRequiredService<State>();
