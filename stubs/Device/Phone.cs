@@ -1,5 +1,6 @@
 // Stand-in for the phone itself: holds one instance of each Essentials stand-in and installs them
-// as Essentials' defaults. The only place that reaches Essentials' internal SetDefault/SetCurrent.
+// as Essentials' defaults, and the phone's web view. The only place that reaches Essentials'
+// internal SetDefault/SetCurrent.
 using System.Reflection;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
@@ -27,6 +28,7 @@ public static class Phone
     public static PhonePermissions Permissions { get; private set; } = null!;
     public static PhoneKeyboard Keyboard { get; private set; } = null!;
     public static PhoneStatusBar StatusBar { get; private set; } = null!;
+    public static PhoneWebView WebView { get; private set; } = null!;
     public static InlineDispatcherProvider DispatcherProvider { get; } = new();
 
     /// <summary>The picture the camera takes and the gallery picks (Plugin.Media); null = the user cancels.</summary>
@@ -50,6 +52,8 @@ public static class Phone
         Permissions = new PhonePermissions();
         Keyboard = new PhoneKeyboard();
         StatusBar = new PhoneStatusBar();
+        WebView = new PhoneWebView();
+        WebView.Install();
         PictureFile = null;
 
         Set(typeof(Microsoft.Maui.Storage.Preferences), Preferences);
