@@ -187,8 +187,9 @@ public class PageNavigationService : INavigationService
             _shown.Add((navigationPage.CurrentPage, parameters));
     }
 
-    // Pushes into the NavigationPage when not modal and there is one, else modally on the window;
-    // a PopupPage goes onto the popup stack.
+    // Pushes into the NavigationPage when not modal and there is one, else modally on the window
+    // (through the NavigationPage, which MAUI holds it for until the window shows it, as in
+    // "/NavigationPage/A/B" with useModalNavigation); a PopupPage goes onto the popup stack.
     async Task PushAsync(NavigationPage navigationPage, string segmentName, Queue<string> segments, INavigationParameters parameters, bool? useModalNavigation, bool animated)
     {
         var (page, pageParameters) = await CreatePageAsync(segmentName, parameters);
@@ -198,7 +199,7 @@ public class PageNavigationService : INavigationService
         else if (useModalNavigation != true && !IsContainer(page) && navigationPage != null)
             await navigationPage.PushAsync(page, animated);
         else
-            await (Window ?? throw new InvalidOperationException("There is no window to navigate in.")).Navigation.PushModalAsync(page, animated);
+            await (navigationPage?.Navigation ?? Window?.Navigation ?? throw new InvalidOperationException("There is no window to navigate in.")).PushModalAsync(page, animated);
         await ShowAndContinueAsync(page, pageParameters, segments, parameters, useModalNavigation, animated);
     }
 
