@@ -96,12 +96,17 @@ public static class PortalServerApp
 
         // NHS login: Login signs in as an identity that has an account (the seeded patient unless nhsNumber says
         // otherwise), Register makes a new identity for account creation; both redirect to Success with a refresh token.
-        app.MapGet("/NhsLogin/Login", (string? nhsNumber) =>
+        // A failure redirects to Failed, whose address the app matches by its end: the error goes with it in a cookie.
+        app.MapGet("/NhsLogin/Login", (HttpContext ctx, string? nhsNumber) =>
         {
             lock (s)
             {
                 var n = s.NhsAccounts.FirstOrDefault(x => x.UserId != null && (nhsNumber == null || x.NhsNumber == nhsNumber));
-                if (n == null) return Results.Redirect("/NhsLogin/Failed?error=LoginUserNotFoundError");
+                if (n == null)
+                {
+                    ctx.Response.Cookies.Append("nhsLoginError", "LoginUserNotFoundError", new CookieOptions { Path = "/NhsLogin" });
+                    return Results.Redirect("/NhsLogin/Failed");
+                }
                 var t = State.NewToken();
                 n.RefreshTokens.Add(t);
                 return Results.Redirect($"/NhsLogin/Success?refreshToken={t}&userId={n.UserId}");
@@ -118,7 +123,12 @@ public static class PortalServerApp
         });
         app.MapGet("/NhsLogin/Success", (string refreshToken, Guid? userId) => Results.Content(Page("NHS login complete",
             $"<pre id=\"loginDetails\">{WebUtility.HtmlEncode($"{{\"refreshToken\":\"{refreshToken}\",\"userId\":\"{userId}\"}}")}</pre>"), "text/html"));
-        app.MapGet("/NhsLogin/Failed", (string? error) => Results.Content(Page("NHS login failed", $"<pre id=\"error\">{WebUtility.HtmlEncode(error)}</pre>"), "text/html"));
+        app.MapGet("/NhsLogin/Failed", (HttpContext ctx) =>
+        {
+            var error = ctx.Request.Cookies["nhsLoginError"];
+            ctx.Response.Cookies.Delete("nhsLoginError", new CookieOptions { Path = "/NhsLogin" });
+            return Results.Content(Page("NHS login failed", $"<pre id=\"error\">{WebUtility.HtmlEncode(error)}</pre>"), "text/html");
+        });
     }
 
     // A3-A11 registration and external sign-in, B app, C membership and friends & family, D push.
