@@ -84,7 +84,7 @@ public static class MvvmHelpers
         return true;
     }
 
-    internal static async Task InitializeAsync(Page page, INavigationParameters parameters)
+    public static async Task InitializeAsync(Page page, INavigationParameters parameters)
     {
         foreach (var target in Targets(page))
         {
@@ -95,7 +95,7 @@ public static class MvvmHelpers
     }
 
     // A page that leaves for good: its children first, then the page and its view model.
-    internal static void Destroy(Page page)
+    public static void Destroy(Page page)
     {
         IEnumerable<Page> children = page switch
         {

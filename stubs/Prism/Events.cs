@@ -32,6 +32,12 @@ public abstract class EventBase
             _subscribers.Add(subscriber);
     }
 
+    private protected void Remove(Delegate subscriber)
+    {
+        lock (_subscribers)
+            _subscribers.Remove(subscriber);
+    }
+
     private protected IEnumerable<T> Subscribers<T>() where T : Delegate
     {
         lock (_subscribers)
@@ -53,6 +59,8 @@ public class PubSubEvent : EventBase
 public class PubSubEvent<TPayload> : EventBase
 {
     public void Subscribe(Action<TPayload> action) => Add(action);
+
+    public void Unsubscribe(Action<TPayload> action) => Remove(action);
 
     public void Publish(TPayload payload)
     {

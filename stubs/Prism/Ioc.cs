@@ -8,6 +8,9 @@ namespace Prism.Ioc
     public interface IContainerProvider
     {
         T Resolve<T>();
+
+        // By name: the page registered for navigation under it, made and bound as navigation makes it.
+        object Resolve(Type type, string name);
     }
 
     public interface IContainerRegistry
@@ -34,6 +37,7 @@ namespace Prism.Ioc
 
 namespace Prism.DryIoc
 {
+    using Prism.Common;
     using Prism.Ioc;
 
     internal sealed class PrismContainer : IContainerExtension
@@ -64,7 +68,11 @@ namespace Prism.DryIoc
 
         public void RegisterDialog<TView>() where TView : Page => Dialogs[typeof(TView).Name] = typeof(TView);
 
-        public T Resolve<T>() => (T)Resolve(typeof(T), null);
+        public T Resolve<T>() => (T)Resolve(typeof(T), (IDictionary<Type, object>)null);
+
+        public object Resolve(Type type, string name) => Pages.TryGetValue(name, out var page)
+            ? MvvmHelpers.CreateView(this, page.View, page.ViewModel)
+            : throw new KeyNotFoundException($"No page is registered for navigation as '{name}'.");
 
         // The overrides (a page's own IPageAccessor and INavigationService) reach every transient
         // built for that page; singletons are built without them.
