@@ -254,12 +254,10 @@ public static class PortalServerApp
         {
             var hide = c.Read<bool>();
             var id = c.Id("entityId");
-            var grants = c.U.Grants.Where(g => g.EntityId == id).ToList();
-            if (grants.Count == 0 || !c.S.Records.TryGetValue(id, out var rec)) return ManageCareRecordsResult.EntityNotFoundFailure;
-            if (hide && rec.IsOpen) return ManageCareRecordsResult.EntityNotClosedFailure;
-            if (hide && !c.U.Grants.Any(g => g.EntityId != id && !g.IsHidden)) return ManageCareRecordsResult.LastRemainingVisibleEntityFailure;
-            grants.ForEach(g => g.IsHidden = hide);
-            return ManageCareRecordsResult.Success;
+            // 004's rules: hiding is refused for the last visible record, then for an open one.
+            var result = ManageCareRecordsUtilities.ValidateEntityForManageCareRecordUpdate(c.S.RolesOf(c.U), id, hide);
+            if (result == ManageCareRecordsResult.Success) c.U.Grants.Where(g => g.EntityId == id).ToList().ForEach(g => g.IsHidden = hide);
+            return result;
         });
 
         // Friends & family: the baby diaries the signed-in user is Parent of.
