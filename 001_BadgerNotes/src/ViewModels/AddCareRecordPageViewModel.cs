@@ -156,13 +156,13 @@ namespace BadgerNotes.ViewModels
 
             // Internal accounts are created with the invite id and the code from the verification
             // page. The stored password is passed for both password arguments.
-            if (identityProvider == IdentityProviderType.Internal)
+            if (identityProvider == IdentityProviderType.Standard)
             {
                 var result = await _signUpService.CreateAccountAsync(_inviteId, _verificationCode,
                     _currentUser.Password, _currentUser.Password, GetCurrentCancellationToken(), _currentUser.Passcode).ConfigureAwait(false);
                 success = result.Success && result.HasValue;
             }
-            else if (identityProvider == IdentityProviderType.MicrosoftB2C)
+            else if (identityProvider == IdentityProviderType.NhsLogin)
             {
                 // The invite id is kept in secure storage before the account call for the
                 // MicrosoftB2C path.
@@ -177,7 +177,7 @@ namespace BadgerNotes.ViewModels
                 {
                     // The failure reason arrives as a message string, so it is matched against the
                     // name of the custom status code.
-                    if (result.Message == Priderel.PatientPortal.ServiceModels.Http.HttpStatusCode.CustomHttpStatusCode.DemographicsCheckFailure.ToString())
+                    if (result.Message == Priderel.PatientPortal.ServiceModels.Http.HttpStatusCode.CustomHttpStatusCode.InvalidDemographics.ToString())
                         isDemopgraphicsCheckFailure = true;
                 }
             }
@@ -286,7 +286,7 @@ namespace BadgerNotes.ViewModels
 
                     var identityProvider = await _appInstanceService.GetIdentityProviderTypeAsync();
 
-                    if (identityProvider == IdentityProviderType.Internal)
+                    if (identityProvider == IdentityProviderType.Standard)
                     {
                         var verificationCode = await _signUpService.SendVerificationCode(_currentUser.Username,
                             ActivationPhrase, GetCurrentCancellationToken());
@@ -314,7 +314,7 @@ namespace BadgerNotes.ViewModels
                                     : "Send verification code failed - response.Sent was false."));
                         }
                     }
-                    else if (identityProvider == IdentityProviderType.MicrosoftB2C)
+                    else if (identityProvider == IdentityProviderType.NhsLogin)
                     {
                         // MicrosoftB2C skips the code step. The invite id is kept so account
                         // creation can proceed at once.

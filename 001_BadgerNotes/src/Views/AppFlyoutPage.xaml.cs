@@ -15,6 +15,7 @@ public partial class AppFlyoutPage : FlyoutPage
     public AppFlyoutPage()
     {
         InitializeComponent();
+        BindableLayout.SetItemTemplate(CareRecordsLayout, new DataTemplate(CreateCareRecordItem));
     }
 
     /// <summary>

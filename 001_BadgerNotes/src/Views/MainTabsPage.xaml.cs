@@ -64,7 +64,7 @@ public partial class MainTabsPage : CustomTabbedPage, INavigatedAware
         {
             await rootPage.AddTabAsync(nameof(CarePlanPage), GetCarePlanPageTitle(newCareRecordType), navParams, GetFontImage("HomeAlt"));
 
-            if (newCareRecordType == CareRecordType.MaternityRecord)
+            if (newCareRecordType == CareRecordType.MaternityNotes)
             {
                 await rootPage.AddTabAsync(nameof(ReportsPage), AppResources.MaternityRecordTabTitle, navParams, GetFontImage("FileAlt"));
                 await rootPage.AddTabAsync(nameof(ConversationListPage), AppResources.ConversationsTabTitle, navParams, GetFontImage("Comment"));
@@ -119,7 +119,7 @@ public partial class MainTabsPage : CustomTabbedPage, INavigatedAware
 
     string GetCarePlanPageTitle(CareRecordType careRecordType)
     {
-        return careRecordType == CareRecordType.MaternityRecord ?
+        return careRecordType == CareRecordType.MaternityNotes ?
             AppResources.CarePlanTabTitle : AppResources.TimelineTabTitle;
     }
 

@@ -59,6 +59,7 @@ namespace BadgerNotes.Resources.Strings
         public static string CareRecordAddActivationFailure => ResourceManager.GetString("CareRecordAddActivationFailure", Culture);
         public static string CareRecordAddCannotContinue => ResourceManager.GetString("CareRecordAddCannotContinue", Culture);
         public static string CareRecordAddOfflineWarning => ResourceManager.GetString("CareRecordAddOfflineWarning", Culture);
+        public static string CareRecordSelectHeader => ResourceManager.GetString("CareRecordSelectHeader", Culture);
         public static string CareTeamSubtitle => ResourceManager.GetString("CareTeamSubtitle", Culture);
         public static string ChangeBackgroundColorPageTitle => ResourceManager.GetString("ChangeBackgroundColorPageTitle", Culture);
         public static string Chinese => ResourceManager.GetString("Chinese", Culture);
@@ -139,6 +140,10 @@ namespace BadgerNotes.Resources.Strings
         public static string FlyoutCareRecordTypeMaternity => ResourceManager.GetString("FlyoutCareRecordTypeMaternity", Culture);
         public static string FlyoutLoadingAllCareInformation => ResourceManager.GetString("FlyoutLoadingAllCareInformation", Culture);
         public static string FlyoutNoCareRecords => ResourceManager.GetString("FlyoutNoCareRecords", Culture);
+        public static string FlyoutPrivacyNotice => ResourceManager.GetString("FlyoutPrivacyNotice", Culture);
+        public static string FlyoutProfile => ResourceManager.GetString("FlyoutProfile", Culture);
+        public static string FlyoutSystemTour => ResourceManager.GetString("FlyoutSystemTour", Culture);
+        public static string FlyoutVersion => ResourceManager.GetString("FlyoutVersion", Culture);
         public static string ForceLogoutMessage => ResourceManager.GetString("ForceLogoutMessage", Culture);
         public static string ForceLogoutMessagePinLogin => ResourceManager.GetString("ForceLogoutMessagePinLogin", Culture);
         public static string ForgotPassword => ResourceManager.GetString("ForgotPassword", Culture);
@@ -233,6 +238,10 @@ namespace BadgerNotes.Resources.Strings
         public static string Logout => ResourceManager.GetString("Logout", Culture);
         public static string LogoutConfirm => ResourceManager.GetString("LogoutConfirm", Culture);
         public static string ManageCareRecord => ResourceManager.GetString("ManageCareRecord", Culture);
+        public static string ManageCareRecordsInfo => ResourceManager.GetString("ManageCareRecordsInfo", Culture);
+        public static string ManageCareRecordsLastVisibleRecord => ResourceManager.GetString("ManageCareRecordsLastVisibleRecord", Culture);
+        public static string ManageCareRecordsOpenRecord => ResourceManager.GetString("ManageCareRecordsOpenRecord", Culture);
+        public static string ManageCareRecordsUpdateFailed => ResourceManager.GetString("ManageCareRecordsUpdateFailed", Culture);
         public static string ManagedExceptionMessage => ResourceManager.GetString("ManagedExceptionMessage", Culture);
         public static string Mandarin => ResourceManager.GetString("Mandarin", Culture);
         public static string Maori => ResourceManager.GetString("Maori", Culture);
