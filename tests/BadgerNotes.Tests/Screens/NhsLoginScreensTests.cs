@@ -73,7 +73,7 @@ public class NhsLoginScreensTests(ScreensFixture screens) : IAsyncLifetime
     /// <summary>Waits for the web view and the view models' work to bring the page on top.</summary>
     private async Task<T> ShownAsync<T>(Func<T, bool>? which = null) where T : Page
     {
-        for (var i = 0; i < 400 && !(screens.TopPage is T page && (which?.Invoke(page) ?? true)); i++)
+        for (var i = 0; i < 400 && !(screens.TopPage is T { BindingContext: not Arrival { Parameters: null } } page && (which?.Invoke(page) ?? true)); i++)
             await Task.Delay(25);
         return Assert.IsType<T>(screens.TopPage);
     }
