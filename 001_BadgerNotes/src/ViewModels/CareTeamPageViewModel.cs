@@ -282,7 +282,7 @@ namespace BadgerNotes.ViewModels
             var hasConnectivity = ConnectivityService.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.Internet;
             // The photo URL includes _entityId, so LoadData must set that id before any section is
             // built.
-            var displayphoto = clinicalUser.DisplayPictureId.HasValue ? await _imageService.GetImagePathAsync(clinicalUser.DisplayPictureId.Value, Priderel.PatientPortal.ServiceModels.Diary.NoteImageType.SupportTeamDisplayPicture, "SupportTeamDisplayPicture", $"api/SupportTeamApi/GetImage/{_entityId}/{clinicalUser.DisplayPictureId.Value}", GetCurrentCancellationToken(), hasConnectivity).ConfigureAwait(false) : null;
+            var displayphoto = clinicalUser.DisplayPictureId.HasValue ? await _imageService.GetImagePathAsync(clinicalUser.DisplayPictureId.Value, Priderel.PatientPortal.ServiceModels.Diary.NoteImageType.MobileLargeProfile, "SupportTeamDisplayPicture", $"api/SupportTeamApi/GetImage/{_entityId}/{clinicalUser.DisplayPictureId.Value}", GetCurrentCancellationToken(), hasConnectivity).ConfigureAwait(false) : null;
 
             return new GenericListViewItem
             {

@@ -124,7 +124,7 @@ namespace BadgerNotes.ViewModels
                 {
                     var profileId = HospitalContacts.ProfilePictureId.Value;
                     string path = await _imageService.GetImagePathAsync(
-                        profileId, NoteImageType.Hospital, "HospitalContacts", $"HospitalContacts/GetProfileImage/{user.SelectedEntityId}/{profileId}/{NoteImageType.Hospital}", GetCurrentCancellationToken()).ConfigureAwait(false);
+                        profileId, NoteImageType.MobileLargeProfile, "HospitalContacts", $"HospitalContacts/GetProfileImage/{user.SelectedEntityId}/{profileId}/{NoteImageType.MobileLargeProfile}", GetCurrentCancellationToken(), ConnectivityService.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.Internet).ConfigureAwait(false);
                     // A blank path leaves ImagePath unchanged, so HasProfilePicture stays false
                     // when nothing was set.
                     if (!string.IsNullOrWhiteSpace(path))

@@ -9,6 +9,8 @@ namespace BadgerNotes.Views;
 
 public partial class HospitalContactsPage : ContentPage
 {
+    private HospitalContactsPage RootPage;
+
     public HospitalContactsPage()
     {
         InitializeComponent();
@@ -323,6 +325,11 @@ public partial class HospitalContactsPage : ContentPage
 
         Content = rootGrid;
     }
+
+    /// <summary>
+    /// One care location's name and numbers, as CreateCareLocationTemplate lays it out.
+    /// </summary>
+    private object LoadContactNumberTemplate() => CreateCareLocationTemplate().CreateContent();
 
     private object FindStaticResource(string key)
     {

@@ -12,11 +12,6 @@ namespace BadgerNotes.Views;
 
 public partial class HospitalContactsPage : ContentPage
 {
-		public HospitalContactsPage()
-		{
-				InitializeComponent();
-		}
-
 		private DataTemplate CreateCareLocationTemplate()
 		{
 				return new DataTemplate(() =>

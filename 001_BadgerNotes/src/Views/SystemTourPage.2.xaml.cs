@@ -8,12 +8,11 @@ namespace BadgerNotes.Views;
 
 public partial class SystemTourPage : ContentPage
 {
-    public SystemTourPage()
-    {
-        InitializeComponent();
-        this.SetOnAppTheme<Color>(BackgroundColorProperty, Colors.White, Color.FromArgb("#121212"));
-        this.SetOnAppThemeDynamicResource(BackgroundColorProperty, Styles.SecondaryHighlightColorStyleKey, Styles.SecondaryBackgroundColorDarkStyleKey);
-    }
+    private CarouselView Carousel;
+    private SfButton SkipButton;
+    private Button BackButton;
+    private IndicatorView Indicator;
+    private Button NextButton;
 
     private void InitializeComponent()
     {
@@ -122,51 +121,28 @@ public partial class SystemTourPage : ContentPage
         Content = rootGrid;
     }
 
-    private void Back_OnClicked(object? sender, EventArgs e)
-    {
-        // Stepping back always restores the right chevron on the next button.
-        Carousel.Position--;
-        NextButton.Text = "Next";
-        NextButton.SetDynamicResource(Button.TextProperty, "ChevronRight");
-    }
-
-    private void Next_OnClicked(object? sender, EventArgs e)
-    {
-        switch (Carousel.Position)
-        {
-            case 2:
-                NextButton.Text = "Back";
-                NextButton.SetDynamicResource(Button.TextProperty, "ChevronLeft");
-                break;
-        }
-        // Position 5 is treated as the final slide, where Next does nothing. Any other position
-        // advances one slide.
-        switch (Carousel.Position)
-        {
-            case 5:
-                return;
-            default:
-                Carousel.Position++;
-                break;
-        }
-    }
-
     /// <summary>
-    /// Shows the back button once any slide after the first is visible and hides it again on the
-    /// first. Opacity is only written when it must flip, so repeated scroll events leave it
-    /// untouched.
+    /// Makes the carousel's slides: SystemTourPage.xaml holds one slide, bound to its SystemTourItem.
     /// </summary>
-    private void CarouselView_OnScrolled(object? sender, ItemsViewScrolledEventArgs e)
+    private sealed class ItemTemplateLoader
     {
-        if(BackButton.Opacity == 0 && e.FirstVisibleItemIndex > 0)
+        private static string _slideXaml;
+
+        internal SystemTourPage root;
+
+        internal object LoadDataTemplate()
         {
-            BackButton.Opacity = 1;
-        }
-        else if(BackButton.Opacity == 1 && e.FirstVisibleItemIndex <= 0)
-        {
-            BackButton.Opacity = 0;
+            if (_slideXaml == null)
+            {
+                using var reader = new StreamReader(typeof(SystemTourPage).Assembly.GetManifestResourceStream("BadgerNotes.Views.SystemTourPage.xaml")!);
+                _slideXaml = reader.ReadToEnd();
+            }
+
+            // The slide's page only carries the layout: its content is the slide.
+            var slide = new ContentPage().LoadFromXaml(_slideXaml);
+            var content = slide.Content;
+            slide.Content = null;
+            return content;
         }
     }
-
-
 }

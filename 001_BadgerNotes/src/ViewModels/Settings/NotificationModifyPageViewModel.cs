@@ -72,7 +72,7 @@ namespace BadgerNotes.ViewModels.Settings
             // page shows the error state instead.
             if (_cachedUser != null)
             {
-                await LogService.LogActivityAsync(ActivityType.ViewedPage, new ViewLoadedEvent(EventContext.Notifications)).ConfigureAwait(false);
+                await LogService.LogActivityAsync(ActivityType.ViewLoad, new ViewLoadedEvent(EventContext.NotificationSettingViewed)).ConfigureAwait(false);
                 
                 SetupEForm();
             }

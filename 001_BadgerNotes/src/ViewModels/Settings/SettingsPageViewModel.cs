@@ -182,7 +182,7 @@ namespace BadgerNotes.ViewModels.Settings
             if (navItem.Title == AppResources.SettingsGroupSecChangePassword)
             {
                 var providerType = await _appInstanceService.GetIdentityProviderTypeAsync();
-                if (providerType != IdentityProviderType.Direct)
+                if (providerType != IdentityProviderType.Standard)
                 {
                     //if not a direct identity provider (e.g. NHS Login) then redirect to change password for same IP with websites
                     navItem.Url = "NavigationPage/NhsLoginChangeDetailsPage";

@@ -67,12 +67,9 @@ namespace BadgerNotes.ViewModels.Settings
             // navigation below is posted to the main thread.
             var user = await AuthService.GetCurrentUserCredentials().ConfigureAwait(false);
             var careRecordType = await _membershipService.GetRoleEntityTypeAsync(user.SelectedEntityId).ConfigureAwait(false);
-            // An absolute route rebuilds the stack, so this page cannot be returned to.
-            var route = "/AppFlyoutPage/NavigationPage/MainTabsPage";
-            
-            // Don't go to Maternity or Fertility records from this page; go to no data page
-            if (careRecordType is CareRecordType.MaternityRecord or CareRecordType.FertilityNotes)
-                route = "/AppFlyoutPage/NavigationPage/NoDataPage";
+            // An absolute route rebuilds the stack, so this page cannot be returned to; it is the
+            // selected record's own route (main tabs, or the no-selection or no-data page).
+            var route = await _membershipService.GetRoleNavigationRouteAsync(user.SelectedEntityId).ConfigureAwait(false);
 
             DeviceService.BeginInvokeOnMainThread(async () =>
             {

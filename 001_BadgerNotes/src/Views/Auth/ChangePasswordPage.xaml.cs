@@ -19,7 +19,7 @@ public partial class ChangePasswordPage : IDestructible
     
     private async void OldPasswordEntry_OnLoaded(object sender, EventArgs e)
     {
-        await OldPasswordEntry.SetFocusOnViewAppearing();
+        await EntryHelpers.SetFocusOnViewAppearing(OldPasswordEntry);
     }
 
     private void OldPasswordEntry_OnCompleted(object sender, EventArgs e)
