@@ -80,6 +80,29 @@ namespace BadgerNotes.ViewModels
 
         public ObservableCollection<GenericListViewGroup> UserSupportTeamGroups { get; set; }
 
+        private bool _leafletsDownloaded;
+        /// <summary>
+        /// The page shows the team's sections once a load has finished.
+        /// </summary>
+        public bool LeafletsDownloaded
+        {
+            get => _leafletsDownloaded;
+            set => SetProperty(ref _leafletsDownloaded, value);
+        }
+
+        private string _errorText;
+        public string ErrorText
+        {
+            get => _errorText;
+            set
+            {
+                if (SetProperty(ref _errorText, value))
+                    RaisePropertyChanged(nameof(HasErrorText));
+            }
+        }
+
+        public bool HasErrorText => !string.IsNullOrWhiteSpace(ErrorText);
+
         #endregion
 
         #region Constructor
@@ -163,6 +186,8 @@ namespace BadgerNotes.ViewModels
         internal async Task LoadData()
         {
             Busy = true;
+            LeafletsDownloaded = false;
+            ErrorText = null;
             try
             {
                 _isOnline = ConnectivityService.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.Internet;
@@ -230,6 +255,7 @@ namespace BadgerNotes.ViewModels
             }
             catch (Exception ex)
             {
+                ErrorText = AppResources.CareTeamLoadingError;
                 await LogService.LogExceptionAsync(CompilerHelpers.GetCurrentMethod(), ex);
             }
 
@@ -254,6 +280,7 @@ namespace BadgerNotes.ViewModels
                 }
             }
 
+            LeafletsDownloaded = true;
             Busy = false;
         }
 

@@ -59,6 +59,7 @@ namespace BadgerNotes.Resources.Strings
         public static string CareRecordAddActivationFailure => ResourceManager.GetString("CareRecordAddActivationFailure", Culture);
         public static string CareRecordAddCannotContinue => ResourceManager.GetString("CareRecordAddCannotContinue", Culture);
         public static string CareRecordAddOfflineWarning => ResourceManager.GetString("CareRecordAddOfflineWarning", Culture);
+        public static string CareTeamLoadingError => ResourceManager.GetString("CareTeamLoadingError", Culture);
         public static string CareTeamSubtitle => ResourceManager.GetString("CareTeamSubtitle", Culture);
         public static string ChangeBackgroundColorPageTitle => ResourceManager.GetString("ChangeBackgroundColorPageTitle", Culture);
         public static string Chinese => ResourceManager.GetString("Chinese", Culture);
@@ -141,6 +142,7 @@ namespace BadgerNotes.Resources.Strings
         public static string FlyoutNoCareRecords => ResourceManager.GetString("FlyoutNoCareRecords", Culture);
         public static string ForceLogoutMessage => ResourceManager.GetString("ForceLogoutMessage", Culture);
         public static string ForceLogoutMessagePinLogin => ResourceManager.GetString("ForceLogoutMessagePinLogin", Culture);
+        public static string Forename => ResourceManager.GetString("Forename", Culture);
         public static string ForgotPassword => ResourceManager.GetString("ForgotPassword", Culture);
         public static string ForgotPin => ResourceManager.GetString("ForgotPin", Culture);
         public static string ForgotPinHeader => ResourceManager.GetString("ForgotPinHeader", Culture);
@@ -148,18 +150,22 @@ namespace BadgerNotes.Resources.Strings
         public static string ForgotPinLogoutButtonText => ResourceManager.GetString("ForgotPinLogoutButtonText", Culture);
         public static string French => ResourceManager.GetString("French", Culture);
         public static string FriendsCancelInvite => ResourceManager.GetString("FriendsCancelInvite", Culture);
+        public static string FriendsDiaryAccess => ResourceManager.GetString("FriendsDiaryAccess", Culture);
         public static string FriendsFlyoutOfflineWarning => ResourceManager.GetString("FriendsFlyoutOfflineWarning", Culture);
         public static string FriendsGeneralError => ResourceManager.GetString("FriendsGeneralError", Culture);
         public static string FriendsIntroduction => ResourceManager.GetString("FriendsIntroduction", Culture);
+        public static string FriendsInviteActivationPhrase => ResourceManager.GetString("FriendsInviteActivationPhrase", Culture);
         public static string FriendsInviteEnableAccessToFormatString => ResourceManager.GetString("FriendsInviteEnableAccessToFormatString", Culture);
         public static string FriendsInviteError => ResourceManager.GetString("FriendsInviteError", Culture);
         public static string FriendsInviteNewUser => ResourceManager.GetString("FriendsInviteNewUser", Culture);
+        public static string FriendsInviteNoAccessWarning => ResourceManager.GetString("FriendsInviteNoAccessWarning", Culture);
         public static string FriendsInvitesTitle => ResourceManager.GetString("FriendsInvitesTitle", Culture);
         public static string FriendsInviteSubmitOfflineWarning => ResourceManager.GetString("FriendsInviteSubmitOfflineWarning", Culture);
         public static string FriendsInviteTitle => ResourceManager.GetString("FriendsInviteTitle", Culture);
         public static string FriendsNoInvitedUsers => ResourceManager.GetString("FriendsNoInvitedUsers", Culture);
         public static string FriendsNoUsersWithAccess => ResourceManager.GetString("FriendsNoUsersWithAccess", Culture);
         public static string FriendsPageTitle => ResourceManager.GetString("FriendsPageTitle", Culture);
+        public static string FriendsReportsAccess => ResourceManager.GetString("FriendsReportsAccess", Culture);
         public static string FriendsResendInvite => ResourceManager.GetString("FriendsResendInvite", Culture);
         public static string FriendsRoleChangeFailure => ResourceManager.GetString("FriendsRoleChangeFailure", Culture);
         public static string FriendsUserCareRecord => ResourceManager.GetString("FriendsUserCareRecord", Culture);
@@ -242,6 +248,7 @@ namespace BadgerNotes.Resources.Strings
         public static string MaternityUserTutorial => ResourceManager.GetString("MaternityUserTutorial", Culture);
         public static string MessageInboxFailure => ResourceManager.GetString("MessageInboxFailure", Culture);
         public static string MessageTitle => ResourceManager.GetString("MessageTitle", Culture);
+        public static string MobileNumber => ResourceManager.GetString("MobileNumber", Culture);
         public static string ModifyNotificationSaveError => ResourceManager.GetString("ModifyNotificationSaveError", Culture);
         public static string MyCareTeam => ResourceManager.GetString("MyCareTeam", Culture);
         public static string MyCareTeamPageTitle => ResourceManager.GetString("MyCareTeamPageTitle", Culture);
@@ -306,6 +313,8 @@ namespace BadgerNotes.Resources.Strings
         public static string PreBookingQuestionnaireTitle => ResourceManager.GetString("PreBookingQuestionnaireTitle", Culture);
         public static string PreviousBloodPressureRecordings => ResourceManager.GetString("PreviousBloodPressureRecordings", Culture);
         public static string PreviousPulseOximetryRecordings => ResourceManager.GetString("PreviousPulseOximetryRecordings", Culture);
+        public static string ProfileLoadingError => ResourceManager.GetString("ProfileLoadingError", Culture);
+        public static string ProfilePageTitle => ResourceManager.GetString("ProfilePageTitle", Culture);
         public static string ProfileSaveOfflineWarning => ResourceManager.GetString("ProfileSaveOfflineWarning", Culture);
         public static string PulseRange => ResourceManager.GetString("PulseRange", Culture);
         public static string Punjabi => ResourceManager.GetString("Punjabi", Culture);
@@ -338,6 +347,7 @@ namespace BadgerNotes.Resources.Strings
         public static string StandardRegisterLabel => ResourceManager.GetString("StandardRegisterLabel", Culture);
         public static string SubmitRecordingError => ResourceManager.GetString("SubmitRecordingError", Culture);
         public static string SubmitRecordingErrorBeforeAppointment => ResourceManager.GetString("SubmitRecordingErrorBeforeAppointment", Culture);
+        public static string Surname => ResourceManager.GetString("Surname", Culture);
         public static string SystemTourBabyDiaryHelpDescription => ResourceManager.GetString("SystemTourBabyDiaryHelpDescription", Culture);
         public static string SystemTourBabyDiaryHelpTitle => ResourceManager.GetString("SystemTourBabyDiaryHelpTitle", Culture);
         public static string SystemTourBabyDiaryLibraryDescription => ResourceManager.GetString("SystemTourBabyDiaryLibraryDescription", Culture);
@@ -393,7 +403,9 @@ namespace BadgerNotes.Resources.Strings
         public static string UnabletoViewRecordings => ResourceManager.GetString("UnabletoViewRecordings", Culture);
         public static string UpdateBadgerNotes => ResourceManager.GetString("UpdateBadgerNotes", Culture);
         public static string UpdateBadgerNotesAccountFailed => ResourceManager.GetString("UpdateBadgerNotesAccountFailed", Culture);
+        public static string UpdatePasswordFailed => ResourceManager.GetString("UpdatePasswordFailed", Culture);
         public static string UpdatePasswordHelp => ResourceManager.GetString("UpdatePasswordHelp", Culture);
+        public static string UpdatePasswordNotMatch => ResourceManager.GetString("UpdatePasswordNotMatch", Culture);
         public static string UpdatePasswordTitle => ResourceManager.GetString("UpdatePasswordTitle", Culture);
         public static string UpdatePinCodeHelp => ResourceManager.GetString("UpdatePinCodeHelp", Culture);
         public static string UpdatePinCodeTitle => ResourceManager.GetString("UpdatePinCodeTitle", Culture);
