@@ -12,6 +12,7 @@ using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
 using BadgerNotes.Tests.App;
 using BadgerNotes.Tests.Server;
+using BadgerNotes.Themes;
 using LocalizationResourceManager.Maui;
 using Mopups.Services;
 using Priderel.Shared.Mobile.Framework;
@@ -82,6 +83,7 @@ public sealed class ScreensFixture : PortalFixture
         r.Register<ILogOutService, LogOutService>();
         r.Register<IVideoService, VideoService>();
         r.Register<IManageCareRecordsService, ManageCareRecordsService>();
+        r.RegisterSingleton<IThemeManager, ThemeManager>();
         r.RegisterSingleton<IMigrateSecureStorageService, MigrateSecureStorageService>();
         r.RegisterSingleton<ILegacySecureStorage, LegacySecureStorage>();
     }
