@@ -1,6 +1,6 @@
 // Stand-in for the phone itself: holds one instance of each Essentials stand-in and installs them
-// as Essentials' defaults, and the phone's web view. The only place that reaches Essentials'
-// internal SetDefault/SetCurrent.
+// as Essentials' defaults, and the phone's web view and push messaging. The only place that reaches
+// Essentials' internal SetDefault/SetCurrent.
 using System.Reflection;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
@@ -29,6 +29,7 @@ public static class Phone
     public static PhoneKeyboard Keyboard { get; private set; } = null!;
     public static PhoneStatusBar StatusBar { get; private set; } = null!;
     public static PhoneWebView WebView { get; private set; } = null!;
+    public static PhoneMessaging Messaging { get; private set; } = null!;
     public static InlineDispatcherProvider DispatcherProvider { get; } = new();
 
     /// <summary>The picture the camera takes and the gallery picks (Plugin.Media); null = the user cancels.</summary>
@@ -54,6 +55,7 @@ public static class Phone
         StatusBar = new PhoneStatusBar();
         WebView = new PhoneWebView();
         WebView.Install();
+        Messaging = new PhoneMessaging(AppDataFolder);
         PictureFile = null;
 
         Set(typeof(Microsoft.Maui.Storage.Preferences), Preferences);

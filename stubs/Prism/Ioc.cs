@@ -1,6 +1,7 @@
 // Stands in for Prism's container abstractions (Prism.Ioc) and the DryIoc container behind them
 // (Prism.DryIoc): constructor injection, the last registration of a type wins, registrations may be
-// added at any time, unregistered concrete classes are built on request.
+// added at any time, what is not registered comes from the MauiApp's services, unregistered concrete
+// classes are built on request.
 using System.Reflection;
 
 namespace Prism.Ioc
@@ -53,6 +54,10 @@ namespace Prism.DryIoc
         internal readonly Dictionary<string, (Type View, Type ViewModel)> Pages = new();
         internal readonly Dictionary<string, Type> Dialogs = new();
 
+        // The MauiApp's services (what the builder's Use... calls add), once it is built: Prism's
+        // container is the app's service provider too.
+        internal IServiceProvider Services;
+
         public void Register<TFrom, TTo>() where TTo : TFrom =>
             _registrations[typeof(TFrom)] = new Registration { Implementation = typeof(TTo) };
 
@@ -87,6 +92,8 @@ namespace Prism.DryIoc
                 lock (registration)
                     return registration.Instance ??= Create(registration.Implementation, null);
             }
+            if (Services?.GetService(type) is { } service)
+                return service;
             if (type.IsClass && !type.IsAbstract && type != typeof(string))
                 return Create(type, overrides);
             throw new InvalidOperationException($"Nothing is registered for {type.FullName}.");

@@ -50,9 +50,9 @@ namespace Prism.Navigation.Builder
         }
     }
 
-    // Runs the OnInitialized callbacks when the MauiApp is built.
-    internal sealed class PrismInitializer(Action initialize) : IMauiInitializeService
+    // Runs the OnInitialized callbacks when the MauiApp is built, with the app's services.
+    internal sealed class PrismInitializer(Action<IServiceProvider> initialize) : IMauiInitializeService
     {
-        public void Initialize(IServiceProvider services) => initialize();
+        public void Initialize(IServiceProvider services) => initialize(services);
     }
 }

@@ -42,7 +42,11 @@ public sealed class PrismAppBuilder
         _container.Register<INavigationService, PageNavigationService>();
         _container.Register<IDialogService, DialogService>();
         _container.RegisterForNavigation<NavigationPage>();
-        builder.Services.AddSingleton<IMauiInitializeService>(new PrismInitializer(() => _initialized.ForEach(a => a(_container))));
+        builder.Services.AddSingleton<IMauiInitializeService>(new PrismInitializer(services =>
+        {
+            _container.Services = services;
+            _initialized.ForEach(a => a(_container));
+        }));
     }
 
     public PrismAppBuilder RegisterTypes(Action<IContainerRegistry> registerTypes)

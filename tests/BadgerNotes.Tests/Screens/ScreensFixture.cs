@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Runtime.ExceptionServices;
 using BadgerNotes.Data.Repositories;
 using BadgerNotes.Data.Repositories.Interfaces;
@@ -47,9 +46,9 @@ public sealed class ScreensFixture : PortalFixture
     public override async Task InitializeAsync()
     {
         await base.InitializeAsync();
-        // MauiProgram's builder calls that pages need here. UseMauiCompatibility (for the pages'
-        // compatibility RelativeLayout) is in no assembly yet: its one effect is MAUI's own switch.
-        typeof(Label).Assembly.GetType("Microsoft.Maui.Controls.Hosting.CompatibilityCheck")!.GetMethod("UseCompatibility", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, null);
+        // MauiProgram's builder calls that pages need here (UseMauiCompatibility for the pages'
+        // compatibility RelativeLayout).
+        Builder.UseMauiCompatibility();
         Builder.UseLocalizationResourceManager(settings => settings.AddResource(AppResources.ResourceManager).RestoreLatestCulture(true));
         Register(r => r.RegisterInstance<ILocalizationResourceManager>(LocalizationManager.Current));
         // The app's dictionaries and stored theme on Application.Current, before any page opens.
