@@ -32,6 +32,12 @@ public abstract class EventBase
             _subscribers.Add(subscriber);
     }
 
+    private protected void Remove(Delegate subscriber)
+    {
+        lock (_subscribers)
+            _subscribers.Remove(subscriber);
+    }
+
     private protected IEnumerable<T> Subscribers<T>() where T : Delegate
     {
         lock (_subscribers)
@@ -42,6 +48,8 @@ public abstract class EventBase
 public class PubSubEvent : EventBase
 {
     public void Subscribe(Action action) => Add(action);
+
+    public void Unsubscribe(Action action) => Remove(action);
 
     public void Publish()
     {

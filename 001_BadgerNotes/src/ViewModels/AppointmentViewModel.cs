@@ -64,7 +64,7 @@ namespace BadgerNotes.ViewModels
 
 			// The view is logged before navigating, so it is recorded even if navigation then
 			// fails.
-			await LogService.LogActivityAsync(ActivityType.MotherTimelineEntryView, new MotherTimelineEntryViewEvent(TimelineEntryItemType.Appointment.ToString(), appointment.EntryNumberKey, appointment.TimelineDate.StartDateUtc, appointment.TimelineDate.EndDateUtc), true);
+			await LogService.LogActivityAsync(ActivityType.ViewLoad, new MotherTimelineEntryViewEvent(TimelineEntryItemType.Appointment.ToString(), appointment.EntryNumberKey, appointment.TimelineDate.StartDateUtc, appointment.TimelineDate.EndDateUtc), true);
 			await Navigation.NavigateAsync("AppointmentDetailPage", navParams);
 
 			Busy = false;

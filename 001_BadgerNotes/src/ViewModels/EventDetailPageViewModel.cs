@@ -377,13 +377,13 @@ public class EventDetailPageViewModel : BaseExternalLinkViewModel
         // AppResources entries. Any other label does nothing.
         if (RecordingLabel == AppResources.AddBloodPressureRecording)
         {
-            // An empty id with isDue: true is what this page sends for a recording not yet made.
-            HypertensiveBloodPressureRecording recordingNote = new HypertensiveBloodPressureRecording(Guid.Empty, null, null, isDue: true);
+            // An empty id with no note date is what this page sends for a recording not yet made.
+            HypertensiveBloodPressureRecording recordingNote = new HypertensiveBloodPressureRecording(Guid.Empty, null, null, isEditable: true, noteDateTimeUtc: null, default, default);
             await ViewBloodPressureRecording(recordingNote);
         }
         else if (RecordingLabel == AppResources.AddPulseOximetryRecording)
         {
-            PulseOximetryRecording recordingNote2 = new PulseOximetryRecording(Guid.Empty, "Submit a recording", null, isDue: true);
+            PulseOximetryRecording recordingNote2 = new PulseOximetryRecording(Guid.Empty, "Submit a recording", null, isEditable: true, noteDateTimeUtc: null);
             await ViewPulseOximetryRecording(recordingNote2);
         }
     }

@@ -52,8 +52,8 @@ public class EventViewModel : AppBaseViewModel, ITimelineEntryViewModel
 
         // The view is logged before navigating, so it is recorded as soon as the entry is opened,
         // whether or not the page ever appears.
-        await LogService.LogActivityAsync(ActivityType.MotherTimelineEntryView, new MotherTimelineEntryViewEvent(likelyEvent.Type.ToString(), likelyEvent.EntryNumberKey, likelyEvent.TimelineDate.StartDateUtc, likelyEvent.TimelineDate.StartDateUtc));
-        await Navigation.NavigateAsync(nameof(Pages.EventDetailPage), navParams);
+        await LogService.LogActivityAsync(ActivityType.ViewLoad, new MotherTimelineEntryViewEvent(likelyEvent.Type.ToString(), likelyEvent.EntryNumberKey, likelyEvent.TimelineDate.StartDateUtc, likelyEvent.TimelineDate.StartDateUtc));
+        await Navigation.NavigateAsync(nameof(Views.EventDetailPage), navParams);
 
         Busy = false;
     }

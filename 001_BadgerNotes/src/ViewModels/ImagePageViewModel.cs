@@ -148,7 +148,7 @@ namespace BadgerNotes.ViewModels
         {
             Busy = true;
 
-            var imagePath = await _babyDiaryService.GetBabyDiaryImage(_entityId, _selectedImageId, NoteImageType.Diary, GetCurrentCancellationToken()).ConfigureAwait(false);
+            var imagePath = await _babyDiaryService.GetBabyDiaryImage(_entityId, _selectedImageId, NoteImageType.FullSize, GetCurrentCancellationToken()).ConfigureAwait(false);
 
             // A null result counts as an error only when the load wasn't cancelled. After
             // cancellation, ImagePath is set to null and no error is shown.

@@ -6,7 +6,6 @@ using Syncfusion.Maui.ListView;
 namespace BadgerNotes.Views;
 
 
-[XamlFilePath("Views/AddUrinalysisAndBPRecordingPage.xaml")]
 public partial class AddUrinalysisAndBPRecordingPage : ContentPage
 {
 	public AddUrinalysisAndBPRecordingPage()

@@ -1,11 +1,7 @@
 using Microsoft.Extensions.Logging;
-using BadgerNotes.Data.Config;
 using BadgerNotes.ViewModels;
 using BadgerNotes.Models.Timeline;
-using Priderel.Shared.Mobile.Framework.Utils;
 using BadgerNotes.Services;
-using BadgerNotes.Factories;
-using BadgerNotes.Extensions;
 using BadgerNotes.Models.CareRecord;
 using Syncfusion.Maui.TabView;
 using BadgerNotes.Resources.Strings;
@@ -16,49 +12,6 @@ namespace BadgerNotes.Views;
 
 public partial class CarePlanPage : ContentPage, IDestructible
 {
-	CarePlanPageViewModel? viewModel;
-    private readonly IServiceFactory serviceFactory;
-    private readonly ClinicConfig clinicConfig;
-    private readonly ISessionManager sessionManager;
-    private readonly IPermissionsService permissionsService;
-    
-
-    public CarePlanPage(CarePlanPageViewModel viewModel, IServiceFactory serviceFactory, ClinicConfig clinicConfig, ISessionManager sessionManager, IPermissionsService permissionsService)
-    {
-        this.serviceFactory = serviceFactory;
-        this.clinicConfig = clinicConfig;
-        this.sessionManager = sessionManager;
-        this.permissionsService = permissionsService;
-
-        InitializeComponent();
-
-        BindingContext = this.viewModel = viewModel;
-    }
-
-    protected override void OnAppearing()
-    {
-        if(viewModel != null)
-        {
-            // Removing before adding keeps a single subscription when the page appears more than
-            // once, so the handler never runs twice per change.
-            viewModel.PropertyChanged -= ViewModel_PropertyChanged;
-            viewModel.PropertyChanged += ViewModel_PropertyChanged;
-        }
-    }
-
-    /// <summary>
-    /// This only detaches itself once loading has finished; it reacts to no other property.
-    /// </summary>
-    private async void ViewModel_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
-    {
-        // The check runs only when LoadingViewModel is the property raised and IsLoadingData is
-        // false; a null LoadingViewModel gives null, not false, so the handler stays attached.
-        if(e.PropertyName == nameof(viewModel.LoadingViewModel) && viewModel?.LoadingViewModel?.IsLoadingData == false)
-        {
-            viewModel.PropertyChanged -= ViewModel_PropertyChanged;
-        }
-    }
-
     /// <summary>
     /// Builds the row template in code. Each row's BindingContext is an AppointmentDisplayModel,
     /// and page-level commands are reached through RootPage.

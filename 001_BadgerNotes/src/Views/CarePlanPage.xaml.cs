@@ -317,7 +317,7 @@ public partial class CarePlanPage : ContentPage, IDestructible
         appointmentsLayout.Children.Add(appointmentsDivider);
         var appointmentsList = new VerticalStackLayout();
         appointmentsList.SetBinding(BindableLayout.ItemsSourceProperty, nameof(CarePlanPageViewModel.Appointments));
-        BindableLayout.SetItemTemplate(appointmentsList, new DataTemplate(LoadAppointmentTemplate));
+        BindableLayout.SetItemTemplate(appointmentsList, LoadDataTemplate());
         appointmentsLayout.Children.Add(appointmentsList);
         appointmentsCard.Content = appointmentsLayout;
         preBookingContent.Children.Add(appointmentsCard);
@@ -357,7 +357,7 @@ public partial class CarePlanPage : ContentPage, IDestructible
         spinner.SetBinding(ActivityIndicator.IsRunningProperty, nameof(CarePlanPageViewModel.Busy));
         spinner.SetBinding(IsVisibleProperty, nameof(CarePlanPageViewModel.Busy));
         busyStack.Children.Add(spinner);
-        busyLayout.Children.Add(busyStack);
+        ((ICollection<View>)busyLayout.Children).Add(busyStack);
         rootGrid.Children.Add(busyLayout);
 
         Content = rootGrid;
@@ -415,5 +415,40 @@ public partial class CarePlanPage : ContentPage, IDestructible
     {
         // This is async void, so an exception here goes unobserved by the caller.
         await ViewModel!.UpdateBabyTimelines();
+        ShowTimelines();
     }
+
+    /// <summary>
+    /// The record's own timeline in the plan tab, then a tab for each baby's timeline; the tab bar
+    /// shows only when there is more than one tab.
+    /// </summary>
+    private void ShowTimelines()
+    {
+        static Timeline CreateTimeline(TimelineViewModel viewModel) => new()
+        {
+            TimelineType = viewModel.TimelineType,
+            PregnancyEntityId = viewModel.PregnancyEntityId,
+            BabyEntityId = viewModel.BabyEntityId,
+            // Set last: the view hands its ids to the view model when its binding context arrives.
+            BindingContext = viewModel
+        };
+
+        while (TabView.Items.Count > 1)
+            TabView.Items.RemoveAt(1);
+        TabView.Items[0].Content = CreateTimeline(ViewModel!.PregnancyTimeline);
+        foreach (var babyTimeline in ViewModel.BabyTimelines)
+        {
+            var babyTab = new SfTabItem { Header = babyTimeline.Title, FontSize = 17, Content = CreateTimeline(babyTimeline) };
+            babyTab.SetDynamicResource(SfTabItem.TextColorProperty, "HeaderGrey");
+            TabView.Items.Add(babyTab);
+        }
+        TabView.TabBarHeight = ViewModel.BabyTimelines.Count > 0 ? 48 : 0;
+    }
+
+    /// <summary>
+    /// The badge widens with the number of digits of the unread count, so the count fits it.
+    /// </summary>
+    private ViewState GetViewState(double width, double height) => new(20 + 8 * (ViewModel!.UnreadMessagesCount.Length - 1));
+
+    private sealed record ViewState(double BadgeWidthRequest);
 }

@@ -9,6 +9,11 @@ namespace BadgerNotes.Views
 	{
 		private sealed partial class dg
 		{
+			internal NutshellPage root;
+
+			// The template's resources are looked up from the page first, as its StaticResources would be.
+			private object[] parentValues => [root];
+
 			internal object LoadDataTemplate()
 			{
 				var frame = new FrameWithShadow();

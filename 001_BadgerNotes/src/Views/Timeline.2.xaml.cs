@@ -23,11 +23,6 @@ public partial class Timeline : ContentView, IDestructible
     private Timeline RootView;
     private SfListView TimelineListView;
 
-    public Timeline()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// Builds the whole view in code, replacing XAML markup.
     /// </summary>
@@ -62,7 +57,7 @@ public partial class Timeline : ContentView, IDestructible
         {
             HeightRequest = 30,
             Margin = new Thickness(5, 8, 5, 8),
-            ItemTemplate = new DataTemplate(LoadFilterItemTemplate),
+            ItemTemplate = CreateFilterTemplate(),
             ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal) { ItemSpacing = 5 }
         };
         Grid.SetRow(filtersView, 0);
@@ -193,7 +188,7 @@ public partial class Timeline : ContentView, IDestructible
         spinner.SetBinding(VisualElement.IsVisibleProperty, "Busy");
 
         busyStack.Add(spinner);
-        busyLayout.Children.Add(busyStack);
+        ((ICollection<View>)busyLayout.Children).Add(busyStack);
         rootGrid.Add(busyLayout);
 
         Content = rootGrid;

@@ -6,11 +6,6 @@ namespace BadgerNotes.Views;
 
 public partial class Timeline : ContentView, IDestructible
 {
-    public Timeline()
-    {
-        InitializeComponent();
-    }
-
     private DataTemplate CreateFilterTemplate()
     {
         return new DataTemplate(() =>
@@ -26,7 +21,7 @@ public partial class Timeline : ContentView, IDestructible
             // Border colour and label text colour come from the same converter bound to
             // IsSelected, so the frame outline and the name change together when a filter is
             // toggled.
-            filterFrame.SetBinding(Frame.BorderColorProperty,
+            filterFrame.SetBinding(Microsoft.Maui.Controls.Frame.BorderColorProperty,
                 new Binding("IsSelected", converter: (IValueConverter)FindResource("TimelineFilterIsSelectedToColorConverter")));
 
             var tapGesture = new TapGestureRecognizer();

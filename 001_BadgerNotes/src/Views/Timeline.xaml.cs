@@ -20,7 +20,7 @@ namespace BadgerNotes.Views
                     nameof(TimelineType),
                     typeof(ServiceModels.Timeline.TimelineType),
                     typeof(Timeline),
-                    ServiceModels.Timeline.TimelineType.Pregnancy);
+                    ServiceModels.Timeline.TimelineType.PregPlanner);
 
         public ServiceModels.Timeline.TimelineType TimelineType
         {

@@ -61,7 +61,7 @@ public sealed class ScreensFixture : PortalFixture
     protected override void Configure(PrismAppBuilder prism) =>
         prism.RegisterTypes(RegisterForScreens).CreateWindow((_, _) => Task.CompletedTask);
 
-    /// <summary>MauiProgram.RegisterTypes' lines the fixture lacks that build now, and the phone's helpers.</summary>
+    /// <summary>MauiProgram.RegisterTypes' lines the fixture lacks that build now, and the phone's helpers and camera.</summary>
     private static void RegisterForScreens(IContainerRegistry r)
     {
         r.RegisterInstance<IBrowser>(Phone.Browser);
@@ -84,6 +84,8 @@ public sealed class ScreensFixture : PortalFixture
         r.Register<IManageCareRecordsService, ManageCareRecordsService>();
         r.RegisterSingleton<IMigrateSecureStorageService, MigrateSecureStorageService>();
         r.RegisterSingleton<ILegacySecureStorage, LegacySecureStorage>();
+        // The phone's stand-ins come after the app's registrations, as in the host.
+        r.Register<ICameraService, PhoneCamera>();
     }
 
     /// <summary>Registers pages (RegisterForNavigation&lt;TPage, TViewModel&gt;) or services in the app's container.</summary>

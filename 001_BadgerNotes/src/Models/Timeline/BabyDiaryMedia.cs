@@ -10,6 +10,7 @@ namespace BadgerNotes.Models.Timeline;
 public class BabyDiaryMedia : BindableBase
 {
     private ImageSource _source;
+    private bool _isLoading;
 
     public BabyDiaryMedia(BabyDiaryMediaType type, Guid imageId, string altText)
     {
@@ -38,5 +39,14 @@ public class BabyDiaryMedia : BindableBase
     {
         get => _source;
         set => SetProperty(ref _source, value);
+    }
+
+    /// <summary>
+    /// True while the picture is being fetched.
+    /// </summary>
+    public bool IsLoading
+    {
+        get => _isLoading;
+        set => SetProperty(ref _isLoading, value);
     }
 }

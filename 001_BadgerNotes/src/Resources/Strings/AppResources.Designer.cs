@@ -62,6 +62,7 @@ namespace BadgerNotes.Resources.Strings
         public static string CareTeamSubtitle => ResourceManager.GetString("CareTeamSubtitle", Culture);
         public static string ChangeBackgroundColorPageTitle => ResourceManager.GetString("ChangeBackgroundColorPageTitle", Culture);
         public static string Chinese => ResourceManager.GetString("Chinese", Culture);
+        public static string ChoosePhoto => ResourceManager.GetString("ChoosePhoto", Culture);
         public static string Close => ResourceManager.GetString("Close", Culture);
         public static string CodeSentText => ResourceManager.GetString("CodeSentText", Culture);
         public static string ComingSoon => ResourceManager.GetString("ComingSoon", Culture);
@@ -103,9 +104,11 @@ namespace BadgerNotes.Resources.Strings
         public static string Dari => ResourceManager.GetString("Dari", Culture);
         public static string DeleteAccountPageTitle => ResourceManager.GetString("DeleteAccountPageTitle", Culture);
         public static string DeleteAccountText => ResourceManager.GetString("DeleteAccountText", Culture);
+        public static string DeletePhoto => ResourceManager.GetString("DeletePhoto", Culture);
         public static string DemopgraphicsChecksFailed => ResourceManager.GetString("DemopgraphicsChecksFailed", Culture);
         public static string DiaryEntry => ResourceManager.GetString("DiaryEntry", Culture);
         public static string DiaryLoadingError => ResourceManager.GetString("DiaryLoadingError", Culture);
+        public static string DiarySaveError => ResourceManager.GetString("DiarySaveError", Culture);
         public static string DiastolicBPRange => ResourceManager.GetString("DiastolicBPRange", Culture);
         public static string DigFieldInvalidWarning => ResourceManager.GetString("DigFieldInvalidWarning", Culture);
         public static string Dutch => ResourceManager.GetString("Dutch", Culture);
@@ -185,6 +188,9 @@ namespace BadgerNotes.Resources.Strings
         public static string GlossaryTabTitle => ResourceManager.GetString("GlossaryTabTitle", Culture);
         public static string Greek => ResourceManager.GetString("Greek", Culture);
         public static string Gujarati => ResourceManager.GetString("Gujarati", Culture);
+        public static string HealthRecordingSavedTitle => ResourceManager.GetString("HealthRecordingSavedTitle", Culture);
+        public static string HealthRecordingSevereTitle => ResourceManager.GetString("HealthRecordingSevereTitle", Culture);
+        public static string HealthRecordingWarningTitle => ResourceManager.GetString("HealthRecordingWarningTitle", Culture);
         public static string Hindi => ResourceManager.GetString("Hindi", Culture);
         public static string HospitalContactsPageTitle => ResourceManager.GetString("HospitalContactsPageTitle", Culture);
         public static string Hungarian => ResourceManager.GetString("Hungarian", Culture);
@@ -291,6 +297,8 @@ namespace BadgerNotes.Resources.Strings
         public static string Pashto => ResourceManager.GetString("Pashto", Culture);
         public static string Password => ResourceManager.GetString("Password", Culture);
         public static string PasswordHelp => ResourceManager.GetString("PasswordHelp", Culture);
+        public static string PhotoChangeError => ResourceManager.GetString("PhotoChangeError", Culture);
+        public static string PhotoPermissionMissing => ResourceManager.GetString("PhotoPermissionMissing", Culture);
         public static string PicklistDefaultAnswer => ResourceManager.GetString("PicklistDefaultAnswer", Culture);
         public static string PickProviderEnglandLabel => ResourceManager.GetString("PickProviderEnglandLabel", Culture);
         public static string PickProviderHeading => ResourceManager.GetString("PickProviderHeading", Culture);
@@ -299,11 +307,13 @@ namespace BadgerNotes.Resources.Strings
         public static string PinNotValid => ResourceManager.GetString("PinNotValid", Culture);
         public static string Polish => ResourceManager.GetString("Polish", Culture);
         public static string Portuguese => ResourceManager.GetString("Portuguese", Culture);
+        public static string PreBookingLoadingError => ResourceManager.GetString("PreBookingLoadingError", Culture);
         public static string PreBookingQuestionnaireDisabledIntroText => ResourceManager.GetString("PreBookingQuestionnaireDisabledIntroText", Culture);
         public static string PreBookingQuestionnaireDisabledTitle => ResourceManager.GetString("PreBookingQuestionnaireDisabledTitle", Culture);
         public static string PreBookingQuestionnaireIntroText => ResourceManager.GetString("PreBookingQuestionnaireIntroText", Culture);
         public static string PrebookingQuestionnaireLinkText => ResourceManager.GetString("PrebookingQuestionnaireLinkText", Culture);
         public static string PreBookingQuestionnaireTitle => ResourceManager.GetString("PreBookingQuestionnaireTitle", Culture);
+        public static string PreBookingSaveError => ResourceManager.GetString("PreBookingSaveError", Culture);
         public static string PreviousBloodPressureRecordings => ResourceManager.GetString("PreviousBloodPressureRecordings", Culture);
         public static string PreviousPulseOximetryRecordings => ResourceManager.GetString("PreviousPulseOximetryRecordings", Culture);
         public static string ProfileSaveOfflineWarning => ResourceManager.GetString("ProfileSaveOfflineWarning", Culture);
@@ -364,6 +374,7 @@ namespace BadgerNotes.Resources.Strings
         public static string SystemTourSetupNotifications => ResourceManager.GetString("SystemTourSetupNotifications", Culture);
         public static string SystemTourWelcomeTitle => ResourceManager.GetString("SystemTourWelcomeTitle", Culture);
         public static string SystolicPBRange => ResourceManager.GetString("SystolicPBRange", Culture);
+        public static string TakePhoto => ResourceManager.GetString("TakePhoto", Culture);
         public static string Tamil => ResourceManager.GetString("Tamil", Culture);
         public static string ThemeBlue => ResourceManager.GetString("ThemeBlue", Culture);
         public static string ThemeDark => ResourceManager.GetString("ThemeDark", Culture);

@@ -1,0 +1,61 @@
+using System.Threading.Tasks;
+using BadgerNotes.CustomControls;
+using BadgerNotes.Enums;
+using BadgerNotes.Resources.Strings;
+using BadgerNotes.Services.Core.Interfaces;
+using BadgerNotes.ViewModels.BaseViewModels;
+using Priderel.PatientPortal.ServiceModels.Log;
+using Priderel.PatientPortal.ServiceModels.Log.Events;
+using Priderel.Shared.Mobile.Framework.Logging;
+using Priderel.Shared.Mobile.Framework.Mvvm;
+using Prism.Commands;
+using Prism.Navigation;
+
+namespace BadgerNotes.ViewModels
+{
+	/// <summary>
+	/// Timeline entry for a week's recommended reading; opens the reading page for the entry the
+	/// owning view shows.
+	/// </summary>
+	public class ReadingViewModel : AppBaseViewModel, ITimelineEntryViewModel
+	{
+		public DelegateCommand ViewRecommendedReadingCommand { get; }
+
+		/// <summary>
+		/// Must be set by the owning view before the command runs, since the navigation parameters
+		/// dereference it.
+		/// </summary>
+		public ITimelineEntryView ViewParams { get; set; } = default!;
+
+		public ReadingViewModel(
+			IBaseServiceContainer baseServiceContainer,
+			ILogService logService,
+			IAuthService authService,
+			IAnalyticsLogger analyticsLogger)
+			: base(baseServiceContainer, logService, authService, analyticsLogger)
+		{
+			ViewRecommendedReadingCommand = new DelegateCommand(async () => { await InvokeAsync(ViewRecommendedReadingAsync); }).ObservesCanExecute(() => CanExecute);
+		}
+
+		internal async Task ViewRecommendedReadingAsync()
+		{
+			Busy = true;
+
+			var entry = ViewParams.EntryModel;
+			var navParams = new NavigationParameters
+			{
+				{ "selectedEntityId", ViewParams.PregnancyEntityId },
+				{ "timelineType", ViewParams.TimelineType },
+				{ "carePlanEntryNumber", entry.EntryNumberKey },
+				{ "viewTitle", $"{entry.EntryDescriptor} {entry.EntryNumberDisplay}" },
+				{ "viewSubTitle", AppResources.Reading },
+				{ "useModalNavigation", true }
+			};
+
+			await LogService.LogActivityAsync(ActivityType.ViewLoad, new MotherTimelineEntryViewEvent(TimelineEntryItemType.RecommendedReading.ToString(), entry.EntryNumberKey, entry.TimelineDate.StartDateUtc, entry.TimelineDate.EndDateUtc), true);
+			await Navigation.NavigateAsync("RecommendedReadingPage", navParams);
+
+			Busy = false;
+		}
+	}
+}
