@@ -146,6 +146,9 @@ public class CarePlanPageViewModel : AppBaseViewModel
 
     public bool ShowAppointments => Appointments.Any();
 
+    /// <summary>
+    /// Set when the upcoming appointments the pre-booking card lists could not be read.
+    /// </summary>
     public bool HasError
     {
         get => _hasError;
@@ -218,18 +221,20 @@ public class CarePlanPageViewModel : AppBaseViewModel
     }
 
     /// <summary>
-    /// Called by the page when the babies change: makes a timeline for each baby and loads every
-    /// timeline the page shows.
+    /// Called by the page when the babies change: makes a timeline for each baby and starts loading
+    /// every timeline the page shows; each shows its own progress while the page shows them.
     /// </summary>
-    public async Task UpdateBabyTimelines()
+    public Task UpdateBabyTimelines()
     {
         BabyTimelines = (Babies ?? new()).Select(baby => CreateTimeline(TimelineType.Baby, baby.BabyEntityId, baby.BabyFirstname)).ToList();
 
-        if (!ShowTimeline)
-            return;
+        if (ShowTimeline)
+        {
+            foreach (var timeline in BabyTimelines.Prepend(PregnancyTimeline))
+                _ = timeline.LoadTimelineAsync();
+        }
 
-        foreach (var timeline in BabyTimelines.Prepend(PregnancyTimeline))
-            await timeline.LoadTimelineAsync();
+        return Task.CompletedTask;
     }
 
     /// <summary>
@@ -265,8 +270,11 @@ public class CarePlanPageViewModel : AppBaseViewModel
                 ? await _motherRegistrationService.GetMotherRegistrationDetailsAsync(PregnancyEntityId, token)
                 : null;
             var questionnaireSent = registration?.Container?.DigIsReadOnly == true;
-            var upcoming = (await _appointmentService.GetUpcomingAppointmentsAsync(PregnancyEntityId, token))?.Container?.Appointments ?? new();
+            // Appointments are not kept on the phone: offline, or when the server fails, they cannot be shown.
+            var response = await _appointmentService.GetUpcomingAppointmentsAsync(PregnancyEntityId, token);
+            var upcoming = response?.Container?.Appointments ?? new();
 
+            HasError = response == null;
             ShowQuestionnaireLink = !questionnaireSent;
             ShowPreBookingDisabledMessage = questionnaireSent;
             Appointments = upcoming.Select((appointment, index) => new AppointmentDisplayModel(appointment, $"{AppResources.Appointment} {appointment.DateReadable}", index == upcoming.Count - 1)).ToList();

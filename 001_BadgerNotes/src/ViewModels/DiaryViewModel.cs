@@ -48,7 +48,7 @@ namespace BadgerNotes.ViewModels
 				{ "selectedBabyEntityId", ViewParams.BabyEntityId },
 				{ "timelineType", ViewParams.TimelineType },
 				{ "carePlanEntryNumber", entry.EntryNumberKey },
-				{ "viewTitle", $"{entry.EntryDescriptor} {entry.EntryNumberDisplay}" },
+				{ "viewTitle", $"{entry.EntryDescriptor} {entry.EntryNumberDisplay}".Trim() },
 				{ "viewSubTitle", AppResources.DiaryEntry },
 				{ "useModalNavigation", true }
 			};

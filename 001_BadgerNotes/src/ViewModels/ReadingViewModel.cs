@@ -47,7 +47,7 @@ namespace BadgerNotes.ViewModels
 				{ "selectedEntityId", ViewParams.PregnancyEntityId },
 				{ "timelineType", ViewParams.TimelineType },
 				{ "carePlanEntryNumber", entry.EntryNumberKey },
-				{ "viewTitle", $"{entry.EntryDescriptor} {entry.EntryNumberDisplay}" },
+				{ "viewTitle", $"{entry.EntryDescriptor} {entry.EntryNumberDisplay}".Trim() },
 				{ "viewSubTitle", AppResources.Reading },
 				{ "useModalNavigation", true }
 			};
