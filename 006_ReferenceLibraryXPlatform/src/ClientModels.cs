@@ -65,7 +65,9 @@ namespace ReferenceLibraryXPlatform
         IncludeMarkdown = 0x20,
         IncludeThumbnail = 0x40,
         IncludeDescription = 0x80,
-        IncludeRptBlkInfo = 0x100
+        IncludeRptBlkInfo = 0x100,
+        GlossaryTerms = 0x200,
+        GlossaryMaternity = 0x400
     }
 
     internal delegate string GenerateErrorMessage<TRequest>(TRequest missing);

@@ -65,6 +65,8 @@ public class DelegateCommand<T> : DelegateCommandBase
 
     public DelegateCommand(Action<T> execute) => _execute = execute;
 
+    public DelegateCommand(Action<T> execute, Func<T, bool> canExecute) : this(execute) => _canExecute = canExecute;
+
     public override bool CanExecute(object parameter) => _canExecute(parameter is T value ? value : default);
 
     public override void Execute(object parameter) => _execute(parameter is T value ? value : default);

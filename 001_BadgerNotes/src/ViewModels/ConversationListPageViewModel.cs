@@ -489,8 +489,8 @@ public class ConversationListPageViewModel : AppBaseViewModel, IActiveAware
                 });
             }
 
-            await LogService.LogActivityAsync(ActivityType.View,
-                new ViewLoadedEvent(EventContext.ConversationStart))
+            await LogService.LogActivityAsync(ActivityType.ViewLoad,
+                new ViewLoadedEvent(EventContext.ConversationsTabViewed))
                 .ConfigureAwait(false);
         }
     }
@@ -503,25 +503,25 @@ public class ConversationListPageViewModel : AppBaseViewModel, IActiveAware
     {
         if (model.ConversationType == ConversationType.Antenatal)
         {
-            await LogService.LogActivityAsync(ActivityType.View,
-                new ViewLoadedEvent(EventContext.ConversationModify, model.NoteCreatedOnLocalUrlSafe))
+            await LogService.LogActivityAsync(ActivityType.ViewLoad,
+                new ViewLoadedEvent(EventContext.AntenatalConversationViewed, model.NoteCreatedOnLocalUrlSafe))
                 .ConfigureAwait(false);
         }
         else if (model.ConversationType == ConversationType.Birth)
         {
-            await LogService.LogActivityAsync(ActivityType.View,
-                new ViewLoadedEvent(EventContext.ConversationBirthModify, model.NoteCreatedOnLocalUrlSafe))
+            await LogService.LogActivityAsync(ActivityType.ViewLoad,
+                new ViewLoadedEvent(EventContext.BirthPlanConversationViewed, model.NoteCreatedOnLocalUrlSafe))
                 .ConfigureAwait(false);
         }
         else if (model.ConversationType == ConversationType.Postnatal)
         {
-            await LogService.LogActivityAsync(ActivityType.View,
-                new ViewLoadedEvent(EventContext.ConversationPostnatalModify, model.NoteCreatedOnLocalUrlSafe))
+            await LogService.LogActivityAsync(ActivityType.ViewLoad,
+                new ViewLoadedEvent(EventContext.PostnatalConversationViewed, model.NoteCreatedOnLocalUrlSafe))
                 .ConfigureAwait(false);
         }
         else
         {
-            await LogService.LogActivityAsync(ActivityType.View,
+            await LogService.LogActivityAsync(ActivityType.ViewLoad,
                 new ViewLoadedEvent(EventContext.Unknown, model.NoteCreatedOnLocalUrlSafe))
                 .ConfigureAwait(false);
         }
@@ -536,7 +536,7 @@ public class ConversationListPageViewModel : AppBaseViewModel, IActiveAware
         // Model Conversation
         var conversation = new ConversationModel()
         {
-            ConversationType = conversationContainer.ConversationType
+            ConversationType = (ConversationType)conversationContainer.ConversationType
         };
 
         // View Model Current Conversation
@@ -548,7 +548,7 @@ public class ConversationListPageViewModel : AppBaseViewModel, IActiveAware
         {
             // dateCreated holds the conversation type, not a date. It is passed both as the type
             // of the new item and to GetPageTitle, so the type must be one GetPageTitle accepts.
-            var dateCreated = conversationContainer.ConversationType;
+            var dateCreated = (ConversationType)conversationContainer.ConversationType;
             conversation.CurrentConversation = new ConversationItemModel(_entityId, dateCreated, DigEditMode.NewDig, GetPageTitle(dateCreated));
         }
 

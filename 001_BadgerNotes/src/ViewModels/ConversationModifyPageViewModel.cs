@@ -145,12 +145,12 @@ namespace BadgerNotes.ViewModels
             if (_selectedConversation.EditMode == DigEditMode.EditDig || _selectedConversation.EditMode == DigEditMode.ViewDig)
             {
                 _model = await _conversationService.GetSupportConversationAsync(_selectedConversation.Id,
-                _selectedConversation.ConversationType, _selectedConversation.NoteCreatedOnLocalUrlSafe, cancellationToken).ConfigureAwait(false);
+                (SupportConversationType)_selectedConversation.ConversationType, _selectedConversation.NoteCreatedOnLocalUrlSafe, cancellationToken).ConfigureAwait(false);
             }
             else
             {
                 _model = await _conversationService.GetSupportConversationAsync(_selectedConversation.Id,
-                _selectedConversation.ConversationType, null, cancellationToken).ConfigureAwait(false);
+                (SupportConversationType)_selectedConversation.ConversationType, null, cancellationToken).ConfigureAwait(false);
             }
 
 

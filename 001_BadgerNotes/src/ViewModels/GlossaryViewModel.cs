@@ -289,7 +289,7 @@ public class GlossaryViewModel : AppBaseViewModel, IActiveAware
         if(ConnectivityService.NetworkAccess == NetworkAccess.Internet)
         {
             Result<List<Knibblet>> glossaryResult = await _httpService.Get<List<Knibblet>>(
-                $"api/GlossaryApi/GetTermsForLanguage/{_cachedEntityId}/{_isMaternity}/{selectedLanguage.ISO_639_3_Code}"
+                $"api/GlossaryApi/GetTermsForLanguage/{_cachedEntityId}/{_isMaternity}/{selectedLanguage.ISO_639_3_Code}", GetCurrentCancellationToken()
             );
 
             if(glossaryResult.HasValue)
@@ -315,7 +315,7 @@ public class GlossaryViewModel : AppBaseViewModel, IActiveAware
         }
 
         Result<List<GlossaryLanguage>> supportedLanguagesResult = await _httpService.Get<List<GlossaryLanguage>>(
-            $"api/GlossaryApi/GetSupportedGlossaryLanguages/{_cachedEntityId}"
+            $"api/GlossaryApi/GetSupportedGlossaryLanguages/{_cachedEntityId}", GetCurrentCancellationToken()
         );
         if(supportedLanguagesResult.HasValue)
         {
@@ -443,7 +443,7 @@ public class GlossaryViewModel : AppBaseViewModel, IActiveAware
         if(ConnectivityService.NetworkAccess == NetworkAccess.Internet)
         {
             // Any failed request hides the language selector, the same as being offline.
-            var isSupported = await _httpService.Get<bool>($"api/GlossaryApi/GetPortalIsSupported/{_cachedEntityId}/{_isMaternity}");
+            var isSupported = await _httpService.Get<bool>($"api/GlossaryApi/GetPortalIsSupported/{_cachedEntityId}/{_isMaternity}", GetCurrentCancellationToken());
             ShouldShowLanguageSelector = isSupported.HasValue ? isSupported.Value : false;
         }
         else

@@ -110,7 +110,7 @@ namespace BadgerNotes.ViewModels
                 await PopupService.ShowInformationPopup(AppResources.MessageInboxFailure);
 
                 // The last argument set is false, so logging failure does not raise here.
-                _ = await _logService.LogExceptionAsync(CompilerHelpers.GetCurrentMethod(), ex, false, null, false).ConfigureAwait(false);
+                await _logService.LogExceptionAsync(CompilerHelpers.GetCurrentMethod(), ex, false, null, false).ConfigureAwait(false);
             }
         }
 

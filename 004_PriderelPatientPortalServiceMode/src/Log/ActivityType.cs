@@ -58,6 +58,7 @@ namespace Priderel.PatientPortal.ServiceModels.Log
         /// </summary>
         DemographicDriftDetected = 200,
         DemographicDriftResolved = 201,
-        DemographicDriftRedirectToProvider = 202
+        DemographicDriftRedirectToProvider = 202,
+        ReportView
     }
 }

@@ -2,7 +2,7 @@
 // ItemsSource through ItemTemplate (kept in step with a changing collection). Tapping an item (the
 // TapGestureRecognizer added to each item view) selects it unless SelectionMode is None and raises
 // ItemTapped; Loaded (ListViewLoadedEventArgs) is raised when the view is loaded; ScrollTo moves the
-// scroll position.
+// scroll position. The DataSource extensions' ForEach runs an action on each item of a sequence.
 using System.Collections;
 
 namespace Syncfusion.Maui.ListView
@@ -99,6 +99,12 @@ namespace Syncfusion.Maui.ListView.Helpers
 
 namespace Syncfusion.Maui.DataSource.Extensions
 {
-    // The app imports this namespace without using anything from it.
-    internal static class NamespaceAnchor { }
+    public static class FunctionalExtensions
+    {
+        /// <summary>Runs the action on each item of the sequence.</summary>
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source) action(item);
+        }
+    }
 }
