@@ -45,7 +45,7 @@ public class AppLookTests
     [
         "FontAwesomeProLight", "FontAwesomeProRegular", "FontAwesomeProSolid", "PopupFontAwesomeProLight", "PopupFontAwesomeProSolid",
         "Bars", "Bell", "BookOpen", "CalendarAlt", "CalendarCheck", "Camera", "CheckCircle", "ChevronDown", "ChevronLeft",
-        "ChevronRight", "Comment", "CommentAltLines", "CommentLines", "CommentSmile", "EFormChevronRight", "EllipsisAlt",
+        "ChevronRight", "Comment", "CommentAltLines", "CommentCheck", "CommentLines", "CommentSmile", "EFormChevronRight", "EllipsisAlt",
         "ExclamationCircle", "ExclamationTriangle", "ExternalLink", "Eye", "EyeSlash", "FileAlt", "FileSignature", "Globe",
         "HomeAlt", "InfoCircle", "Language", "Map", "PhoneAlt", "PopupFontSelectedIcon", "ShareAlt", "SolidCircle", "Times"
     ];

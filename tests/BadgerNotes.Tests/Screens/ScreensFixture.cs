@@ -84,6 +84,7 @@ public sealed class ScreensFixture : PortalFixture
         r.Register<IManageCareRecordsService, ManageCareRecordsService>();
         r.RegisterSingleton<IMigrateSecureStorageService, MigrateSecureStorageService>();
         r.RegisterSingleton<ILegacySecureStorage, LegacySecureStorage>();
+        r.RegisterSingleton<Microsoft.Extensions.Logging.ILogger, LoggerWrapper>();
     }
 
     /// <summary>Registers pages (RegisterForNavigation&lt;TPage, TViewModel&gt;) or services in the app's container.</summary>

@@ -123,6 +123,9 @@ namespace BadgerNotes.Resources.Strings
         public static string FeedbackListPageTitle => ResourceManager.GetString("FeedbackListPageTitle", Culture);
         public static string FeedbackPageHeaderLabel => ResourceManager.GetString("FeedbackPageHeaderLabel", Culture);
         public static string FeedbackPageSubHeaderLabel => ResourceManager.GetString("FeedbackPageSubHeaderLabel", Culture);
+        public static string FeedbackSaveErrorMessage => ResourceManager.GetString("FeedbackSaveErrorMessage", Culture);
+        public static string FeedbackSaveOfflineWarning => ResourceManager.GetString("FeedbackSaveOfflineWarning", Culture);
+        public static string FindAGlossaryTerm => ResourceManager.GetString("FindAGlossaryTerm", Culture);
         public static string FindALeaflet => ResourceManager.GetString("FindALeaflet", Culture);
         public static string FinishCreatingAccountSubText => ResourceManager.GetString("FinishCreatingAccountSubText", Culture);
         public static string FinishCreatingAccountSubText1 => ResourceManager.GetString("FinishCreatingAccountSubText1", Culture);
@@ -202,6 +205,7 @@ namespace BadgerNotes.Resources.Strings
         public static string Latvian => ResourceManager.GetString("Latvian", Culture);
         public static string LaunchTutorial => ResourceManager.GetString("LaunchTutorial", Culture);
         public static string LeafletLanaguageFilterUnavailable => ResourceManager.GetString("LeafletLanaguageFilterUnavailable", Culture);
+        public static string LeafletLanguageInfoMessage => ResourceManager.GetString("LeafletLanguageInfoMessage", Culture);
         public static string LeafletOpenInBrowserLinkText => ResourceManager.GetString("LeafletOpenInBrowserLinkText", Culture);
         public static string LeafletsListHeader => ResourceManager.GetString("LeafletsListHeader", Culture);
         public static string LeafletsLoadingError => ResourceManager.GetString("LeafletsLoadingError", Culture);
@@ -240,7 +244,9 @@ namespace BadgerNotes.Resources.Strings
         public static string MaternityRecordTabTitle => ResourceManager.GetString("MaternityRecordTabTitle", Culture);
         public static string MaternityTelephoneNumbers => ResourceManager.GetString("MaternityTelephoneNumbers", Culture);
         public static string MaternityUserTutorial => ResourceManager.GetString("MaternityUserTutorial", Culture);
+        public static string MessageInboxEmpty => ResourceManager.GetString("MessageInboxEmpty", Culture);
         public static string MessageInboxFailure => ResourceManager.GetString("MessageInboxFailure", Culture);
+        public static string MessageInboxTitle => ResourceManager.GetString("MessageInboxTitle", Culture);
         public static string MessageTitle => ResourceManager.GetString("MessageTitle", Culture);
         public static string ModifyNotificationSaveError => ResourceManager.GetString("ModifyNotificationSaveError", Culture);
         public static string MyCareTeam => ResourceManager.GetString("MyCareTeam", Culture);
@@ -264,6 +270,7 @@ namespace BadgerNotes.Resources.Strings
         public static string NoActiveCareRecordsHeader => ResourceManager.GetString("NoActiveCareRecordsHeader", Culture);
         public static string NoBabyDiaryEntries => ResourceManager.GetString("NoBabyDiaryEntries", Culture);
         public static string NoDataCareRecords => ResourceManager.GetString("NoDataCareRecords", Culture);
+        public static string NoGlossaryTermsFound => ResourceManager.GetString("NoGlossaryTermsFound", Culture);
         public static string NoHospitalContactsFound => ResourceManager.GetString("NoHospitalContactsFound", Culture);
         public static string NoInternetConnection => ResourceManager.GetString("NoInternetConnection", Culture);
         public static string NoLeafletLibraries => ResourceManager.GetString("NoLeafletLibraries", Culture);
@@ -291,6 +298,7 @@ namespace BadgerNotes.Resources.Strings
         public static string Pashto => ResourceManager.GetString("Pashto", Culture);
         public static string Password => ResourceManager.GetString("Password", Culture);
         public static string PasswordHelp => ResourceManager.GetString("PasswordHelp", Culture);
+        public static string PdfLoadingError => ResourceManager.GetString("PdfLoadingError", Culture);
         public static string PicklistDefaultAnswer => ResourceManager.GetString("PicklistDefaultAnswer", Culture);
         public static string PickProviderEnglandLabel => ResourceManager.GetString("PickProviderEnglandLabel", Culture);
         public static string PickProviderHeading => ResourceManager.GetString("PickProviderHeading", Culture);
