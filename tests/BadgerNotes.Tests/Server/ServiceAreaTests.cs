@@ -154,11 +154,11 @@ public class ServiceAreaTests(PortalFixture f)
         var leaflets = f.Get<ILeafletService>();
         var group = Assert.Single(await leaflets.GetKnibbletGroupsAsync(Pregnancy, NetworkAccess.Internet, Ct, CareRecordType.MaternityNotes));
         Assert.Equal(PregnancyLeaflets, group.PrimaryLibraryId);
-        var polish = Flatten(await leaflets.GetLeafletItemsAsync(PregnancyLeaflets, Pregnancy, "pl", "", Ct)).Select(i => i.Title).ToList();
+        var polish = Flatten(await leaflets.GetLeafletItemsAsync(PregnancyLeaflets, Pregnancy, "pol", "", Ct)).Select(i => i.Title).ToList();
         Assert.Contains("Zdrowe odżywianie w ciąży", polish);
         Assert.Contains("Folic acid and vitamin D", polish);
-        Assert.Equal(["en", "pl"], (await leaflets.GetLeafletLibraryLanguagesAsync(PregnancyLeaflets, Pregnancy, Ct)).Order());
-        Assert.Equal(["Folic acid and vitamin D"], Flatten(await leaflets.GetLeafletItemsAsync(PregnancyLeaflets, Pregnancy, "en", "folic", Ct)).Where(i => i.Detail != null).Select(i => i.Title));
+        Assert.Equal(["eng", "pol"], (await leaflets.GetLeafletLibraryLanguagesAsync(PregnancyLeaflets, Pregnancy, Ct)).Order());
+        Assert.Equal(["Folic acid and vitamin D"], Flatten(await leaflets.GetLeafletItemsAsync(PregnancyLeaflets, Pregnancy, "eng", "folic", Ct)).Where(i => i.Detail != null).Select(i => i.Title));
 
         var library = f.Get<IReferenceLibraryControllerService>();
         Assert.Equal("Pregnancy leaflets", (await library.GetLibraryAsync(PregnancyLeaflets)).Title);

@@ -51,7 +51,7 @@ public class SessionTests(PortalFixture f)
         Assert.Equal(Jane, (await _membership.GetCurrentUserAsync(Ct))!.EmailAddress);
         Assert.Equal(unauthorised + 1, Analytics.Events.Count(e => e.Name == "MobileAppUnAuthorised"));
         lock (f.State) f.State.Sessions.Clear();
-        Assert.Contains("en", await f.Get<ILeafletService>().GetLeafletLibraryLanguagesAsync(new Guid("aaaaaaaa-aaaa-aaaa-aaaa-aaaaaaaaaaa1"), Pregnancy, Ct));
+        Assert.Contains("eng", await f.Get<ILeafletService>().GetLeafletLibraryLanguagesAsync(new Guid("aaaaaaaa-aaaa-aaaa-aaaa-aaaaaaaaaaa1"), Pregnancy, Ct));
         lock (f.State) Assert.Equal(JaneId, Assert.Single(f.State.Sessions).Value.UserId);
     }
 
