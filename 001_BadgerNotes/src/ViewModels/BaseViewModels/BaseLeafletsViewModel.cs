@@ -145,9 +145,9 @@ public abstract class BaseLeafletsViewModel : BaseExternalLinkViewModel
             await InvokeAsync(LoadLeafletsAsync);
         }).ObservesCanExecute(() => CanExecute);
 
+        // The search box raises this once it has been emptied.
         ClearFilterCommand = new DelegateCommand(async () =>
         {
-            SearchText = string.Empty;
             await InvokeAsync(LoadLeafletsAsync);
         }).ObservesCanExecute(() => CanExecute);
     }
