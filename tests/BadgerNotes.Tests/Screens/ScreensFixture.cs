@@ -86,6 +86,7 @@ public sealed class ScreensFixture : PortalFixture
         r.RegisterSingleton<IThemeManager, ThemeManager>();
         r.RegisterSingleton<IMigrateSecureStorageService, MigrateSecureStorageService>();
         r.RegisterSingleton<ILegacySecureStorage, LegacySecureStorage>();
+        r.RegisterSingleton<Microsoft.Extensions.Logging.ILogger, LoggerWrapper>();
         // The phone's stand-ins come after the app's registrations, as in the host.
         r.Register<ICameraService, PhoneCamera>();
     }
