@@ -58,6 +58,11 @@ namespace Priderel.PatientPortal.ServiceModels.Log
         /// </summary>
         DemographicDriftDetected = 200,
         DemographicDriftResolved = 201,
-        DemographicDriftRedirectToProvider = 202
+        DemographicDriftRedirectToProvider = 202,
+
+        /// <summary>
+        /// The user chose to update their details through NHS login after a demographic drift.
+        /// </summary>
+        NhsDrift = 203
     }
 }

@@ -192,8 +192,8 @@ public class CreateAccountPageViewModel : AppBaseViewModel
 
                     var inviteId = signUp.InviteId;
                     // A null provider list is treated like an empty one and falls through to
-                    // standard registration. Only AzureB2C routes to provider selection.
-                    if (signUp.EnabledExternalIdentityProviderTypes != null && signUp.EnabledExternalIdentityProviderTypes.Contains(IdentityProviderType.AzureB2C))
+                    // standard registration. Only NhsLogin routes to provider selection.
+                    if (signUp.EnabledExternalIdentityProviderTypes != null && signUp.EnabledExternalIdentityProviderTypes.Contains(IdentityProviderType.NhsLogin))
                     {
                         DeviceService.BeginInvokeOnMainThread(async () =>
                         {

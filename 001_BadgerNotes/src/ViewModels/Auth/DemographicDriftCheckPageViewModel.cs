@@ -104,8 +104,7 @@ public class DemographicDriftCheckPageViewModel : AppBaseViewModel
 
         // The drift activity is logged before the browser opens, so it is recorded even if opening
         // fails.
-        await _logService.LogActivityAsync(ActivityType.NhsDrift,
-            allowMultipleLogs: true);
+        await _logService.LogActivityAsync(ActivityType.NhsDrift);
 
         try
         {
@@ -140,7 +139,7 @@ public class DemographicDriftCheckPageViewModel : AppBaseViewModel
         // repository.
         _ = Enum.TryParse((await _configurationRepository.GetOrDefaultConfigurationAsync(
 	        "IDENTITY_PROVIDER_TYPE",
-	        IdentityProviderType.NobleClientService.ToString())).Value,
+	        IdentityProviderType.Standard.ToString())).Value,
 	        out IdentityProviderType identityProviderType);
 
         var refreshToken = await _configurationRepository.GetConfigurationAsync("REFRESH_TOKEN");

@@ -481,13 +481,13 @@ namespace BadgerNotes.ViewModels.Auth
             {
                 // Any record type other than Maternity, BabyDiary included, loads the neonatal
                 // preferences.
-                if (recordType == CareRecordType.Maternity)
+                if (recordType == CareRecordType.MaternityNotes)
                 {
-                    await _preferencesService.GetMaternityPreferencesAsync(entityId, GetCurrentCancellationToken(), forceGetFromApi: true).ConfigureAwait(false);
+                    await _preferencesService.GetMaternityPreferencesAsync(entityId, GetCurrentCancellationToken(), forceRefresh: true).ConfigureAwait(false);
                 }
                 else
                 {
-                    await _preferencesService.GetNeonatalPreferencesAsync(entityId, GetCurrentCancellationToken(), forceGetFromApi: true).ConfigureAwait(false);
+                    await _preferencesService.GetNeonatalPreferencesAsync(entityId, GetCurrentCancellationToken(), forceRefresh: true).ConfigureAwait(false);
                 }
             }
             catch (Exception ex) 
