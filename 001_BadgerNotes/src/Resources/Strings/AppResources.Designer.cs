@@ -199,6 +199,8 @@ namespace BadgerNotes.Resources.Strings
         public static string Japanese => ResourceManager.GetString("Japanese", Culture);
         public static string Kurdish => ResourceManager.GetString("Kurdish", Culture);
         public static string LanguageChangeMessage => ResourceManager.GetString("LanguageChangeMessage", Culture);
+        public static string LanguagePickerHeader => ResourceManager.GetString("LanguagePickerHeader", Culture);
+        public static string LanguagePickerTranslationComingSoon => ResourceManager.GetString("LanguagePickerTranslationComingSoon", Culture);
         public static string Latvian => ResourceManager.GetString("Latvian", Culture);
         public static string LaunchTutorial => ResourceManager.GetString("LaunchTutorial", Culture);
         public static string LeafletLanaguageFilterUnavailable => ResourceManager.GetString("LeafletLanaguageFilterUnavailable", Culture);
@@ -210,6 +212,8 @@ namespace BadgerNotes.Resources.Strings
         public static string LibraryTabTitle => ResourceManager.GetString("LibraryTabTitle", Culture);
         public static string Lithuanian => ResourceManager.GetString("Lithuanian", Culture);
         public static string Login => ResourceManager.GetString("Login", Culture);
+        public static string LoginAccountDisabled => ResourceManager.GetString("LoginAccountDisabled", Culture);
+        public static string LoginFailed => ResourceManager.GetString("LoginFailed", Culture);
         public static string LoginHelp => ResourceManager.GetString("LoginHelp", Culture);
         public static string LoginHelpAccountSectionHeader => ResourceManager.GetString("LoginHelpAccountSectionHeader", Culture);
         public static string LoginHelpAccountSectionPara1Span1 => ResourceManager.GetString("LoginHelpAccountSectionPara1Span1", Culture);
@@ -228,6 +232,7 @@ namespace BadgerNotes.Resources.Strings
         public static string LoginHelpStillStuckFaqLinkText => ResourceManager.GetString("LoginHelpStillStuckFaqLinkText", Culture);
         public static string LoginHelpStillStuckSectionHeader => ResourceManager.GetString("LoginHelpStillStuckSectionHeader", Culture);
         public static string LoginHelpStillStuckSectionPara1 => ResourceManager.GetString("LoginHelpStillStuckSectionPara1", Culture);
+        public static string LoginPasswordResetRequired => ResourceManager.GetString("LoginPasswordResetRequired", Culture);
         public static string LoginServerError => ResourceManager.GetString("LoginServerError", Culture);
         public static string LoginUnknownError => ResourceManager.GetString("LoginUnknownError", Culture);
         public static string Logout => ResourceManager.GetString("Logout", Culture);
@@ -291,6 +296,7 @@ namespace BadgerNotes.Resources.Strings
         public static string Pashto => ResourceManager.GetString("Pashto", Culture);
         public static string Password => ResourceManager.GetString("Password", Culture);
         public static string PasswordHelp => ResourceManager.GetString("PasswordHelp", Culture);
+        public static string PasswordNotMatch => ResourceManager.GetString("PasswordNotMatch", Culture);
         public static string PicklistDefaultAnswer => ResourceManager.GetString("PicklistDefaultAnswer", Culture);
         public static string PickProviderEnglandLabel => ResourceManager.GetString("PickProviderEnglandLabel", Culture);
         public static string PickProviderHeading => ResourceManager.GetString("PickProviderHeading", Culture);
@@ -306,6 +312,9 @@ namespace BadgerNotes.Resources.Strings
         public static string PreBookingQuestionnaireTitle => ResourceManager.GetString("PreBookingQuestionnaireTitle", Culture);
         public static string PreviousBloodPressureRecordings => ResourceManager.GetString("PreviousBloodPressureRecordings", Culture);
         public static string PreviousPulseOximetryRecordings => ResourceManager.GetString("PreviousPulseOximetryRecordings", Culture);
+        public static string PrivacyNoticeAccept => ResourceManager.GetString("PrivacyNoticeAccept", Culture);
+        public static string PrivacyNoticeLoadError => ResourceManager.GetString("PrivacyNoticeLoadError", Culture);
+        public static string PrivacyNoticePageTitle => ResourceManager.GetString("PrivacyNoticePageTitle", Culture);
         public static string ProfileSaveOfflineWarning => ResourceManager.GetString("ProfileSaveOfflineWarning", Culture);
         public static string PulseRange => ResourceManager.GetString("PulseRange", Culture);
         public static string Punjabi => ResourceManager.GetString("Punjabi", Culture);
@@ -401,8 +410,12 @@ namespace BadgerNotes.Resources.Strings
         public static string UpdatePinNewRetypePinPlaceHolder => ResourceManager.GetString("UpdatePinNewRetypePinPlaceHolder", Culture);
         public static string UpdatePinOldPinPlaceHolder => ResourceManager.GetString("UpdatePinOldPinPlaceHolder", Culture);
         public static string UpdateViaNhsLogin => ResourceManager.GetString("UpdateViaNhsLogin", Culture);
+        public static string UpgradeAppButtonText => ResourceManager.GetString("UpgradeAppButtonText", Culture);
+        public static string UpgradeAppMessage => ResourceManager.GetString("UpgradeAppMessage", Culture);
+        public static string UpgradeAppPageTitle => ResourceManager.GetString("UpgradeAppPageTitle", Culture);
         public static string Urdu => ResourceManager.GetString("Urdu", Culture);
         public static string VerificationCode => ResourceManager.GetString("VerificationCode", Culture);
+        public static string VerificationCodeIncorrect => ResourceManager.GetString("VerificationCodeIncorrect", Culture);
         public static string VerifyMobile => ResourceManager.GetString("VerifyMobile", Culture);
         public static string VerifyMobileSubHeader => ResourceManager.GetString("VerifyMobileSubHeader", Culture);
         public static string VideoDownloadingMessage => ResourceManager.GetString("VideoDownloadingMessage", Culture);

@@ -1,0 +1,9 @@
+namespace BadgerNotes.Views;
+
+public partial class PrivacyNoticePage : ContentPage
+{
+    public PrivacyNoticePage()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace BadgerNotes.Views;
+
+public partial class UpgradeAppPage : ContentPage
+{
+    public UpgradeAppPage()
+    {
+        InitializeComponent();
+    }
+}
