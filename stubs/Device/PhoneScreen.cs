@@ -1,6 +1,6 @@
 // Stand-ins for the phone's keyboard and status bar behind 005's platform helpers (IKeyboardHelper,
 // IStatusBarHelper; AndroidKeyboardHelper and AndroidStatusBarHelper on the phone): they keep what the
-// app asked of them.
+// app asked of them. And the screen behind the app's window (its handler), which draws nothing.
 using Priderel.Shared.Mobile.Framework.Helpers;
 
 namespace BadgerNotes.Device;
@@ -22,4 +22,21 @@ public sealed class PhoneStatusBar : IStatusBarHelper
     public void HideStatusBar() => IsVisible = false;
 
     public void ShowStatusBar() => IsVisible = true;
+}
+
+/// <summary>
+/// The phone's screen behind the app's window: it hands the window and its pages the app's
+/// MauiContext, whose services (the animation manager a page's slide-in needs) a platform window
+/// would give, and draws nothing.
+/// </summary>
+public sealed class PhoneWindowHandler(IMauiContext mauiContext) : IElementHandler
+{
+    public IMauiContext? MauiContext => mauiContext;
+    public object? PlatformView => null;
+    public IElement? VirtualView { get; private set; }
+    public void SetMauiContext(IMauiContext context) { }
+    public void SetVirtualView(IElement view) => VirtualView = view;
+    public void UpdateValue(string property) { }
+    public void Invoke(string command, object? args = null) { }
+    public void DisconnectHandler() => VirtualView = null;
 }

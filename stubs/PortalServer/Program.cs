@@ -93,6 +93,9 @@ public static class PortalServerApp
         });
         app.MapGet("/Account/ForgottenPassword", () => Results.Content(Page("Forgotten password", "<p>Ask your maternity unit to reset your password.</p>"), "text/html"));
         app.MapGet("/ManageGPAccess", (Guid entityId) => Results.Content(Page("Share your notes with your GP", $"<p>Care record {entityId}</p>"), "text/html"));
+        // The help pages the login help and the tutorial page open in the browser.
+        app.MapGet("/Help/Faq", () => Results.Content(Page("Frequently asked questions", "<p>Ask your maternity unit for your invite and security phrase.</p>"), "text/html"));
+        app.MapGet("/Help/Tutorial", () => Results.Content(Page("Maternity user tutorial", "<p>A tour of BadgerNotes.</p>"), "text/html"));
 
         // NHS login: Login signs in as an identity that has an account (the seeded patient unless nhsNumber says
         // otherwise), Register makes a new identity for account creation; both redirect to Success with a refresh token.

@@ -21,6 +21,7 @@ public class PageNavigationService : INavigationService
     readonly IPageAccessor _pageAccessor;
     List<(Page Page, INavigationParameters Parameters)> _shown = new();
     List<Page> _removed = new();
+    List<Func<Task>> _deferred = new();
 
     public PageNavigationService(IContainerProvider container, IWindowManager windowManager, IEventAggregator eventAggregator, IPageAccessor pageAccessor)
     {
@@ -38,8 +39,11 @@ public class PageNavigationService : INavigationService
         await ConfirmAsync(from, navigationParameters);
         _shown = new();
         _removed = new();
+        _deferred = new();
         var absolute = uri.OriginalString.StartsWith('/');
         await ProcessNavigation(absolute ? null : from, UriParsingHelper.GetUriSegments(uri), navigationParameters, null, true);
+        for (var i = 0; i < _deferred.Count; i++)
+            await _deferred[i]();
         if (from != null)
             MvvmHelpers.OnNavigatedFrom(from, navigationParameters);
         // A container page passes the call on to its visible child; each target is called once.
@@ -127,8 +131,17 @@ public class PageNavigationService : INavigationService
         await ShowAndContinueAsync(page, pageParameters, segments, parameters, useModalNavigation, animated);
     }
 
-    protected Task ProcessNavigationForContentPage(Page currentPage, string segmentName, Queue<string> segments, INavigationParameters parameters, bool? useModalNavigation, bool animated) =>
-        PushAsync(MvvmHelpers.NavigationPageOf(currentPage), segmentName, segments, parameters, useModalNavigation, animated);
+    // A modal page over a page still being built waits until that page is shown: showing a window's
+    // page closes its modal pages.
+    protected Task ProcessNavigationForContentPage(Page currentPage, string segmentName, Queue<string> segments, INavigationParameters parameters, bool? useModalNavigation, bool animated)
+    {
+        if (useModalNavigation == true && currentPage.Window == null)
+        {
+            _deferred.Add(() => PushAsync(MvvmHelpers.NavigationPageOf(currentPage), segmentName, segments, parameters, useModalNavigation, animated));
+            return Task.CompletedTask;
+        }
+        return PushAsync(MvvmHelpers.NavigationPageOf(currentPage), segmentName, segments, parameters, useModalNavigation, animated);
+    }
 
     // An empty NavigationPage (just made for a "NavigationPage" segment) takes the page as its root.
     protected Task ProcessNavigationForNavigationPage(NavigationPage currentPage, string segmentName, Queue<string> segments, INavigationParameters parameters, bool? useModalNavigation, bool animated) =>
