@@ -55,6 +55,8 @@ public sealed class ScreensFixture : PortalFixture
         AppLook.Install();
         var activation = new ActivationState(new MauiContext(Builder.Services.BuildServiceProvider()));
         Window = (Window)((IApplication)Application.Current!).CreateWindow(activation);
+        // The phone's screen gives the pages the app's services, as animating a page needs.
+        Window.Handler = new PhoneWindowHandler(activation.Context);
     }
 
     /// <summary>The app's window, empty as the CreateWindow callback leaves it until a test navigates.</summary>

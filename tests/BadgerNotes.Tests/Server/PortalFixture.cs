@@ -52,7 +52,8 @@ public class PortalFixture : IAsyncLifetime
 
     private WebApplication _server = null!;
     // The phone stays installed after these tests (later ones may use it), so its folder is reused, not deleted.
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "badgernotes-server-tests");
+    // One folder a fixture: work a fixture leaves running keeps to its own database file.
+    private readonly string _folder;
     private Application? _app;
     public IContainerProvider Container { get; private set; } = null!;
     public State State => _server.Services.GetRequiredService<State>();
@@ -61,6 +62,8 @@ public class PortalFixture : IAsyncLifetime
 
     /// <summary>The builder UsePrism configured; a fixture that shows screens takes the app's window from it.</summary>
     protected MauiAppBuilder Builder { get; private set; } = null!;
+
+    public PortalFixture() => _folder = Path.Combine(Path.GetTempPath(), "badgernotes-server-tests", GetType().Name);
 
     public T Get<T>() => Container.Resolve<T>();
 
