@@ -51,9 +51,9 @@ public class PortalFixture : IAsyncLifetime
     public static readonly CancellationToken Ct = CancellationToken.None;
 
     private WebApplication _server = null!;
-    // The phone stays installed after these tests (later ones may use it), so its folder is not deleted; it is
-    // one per test run, as runs of other checkouts may share the machine.
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), $"badgernotes-server-tests-{Environment.ProcessId}");
+    // The phone stays installed after these tests (later ones may use it), so its folder is not deleted.
+    // One folder a fixture and a test run (runs of other checkouts may share the machine): work a fixture leaves running keeps to its own database file.
+    private readonly string _folder;
     private Application? _app;
     public IContainerProvider Container { get; private set; } = null!;
     public State State => _server.Services.GetRequiredService<State>();
@@ -62,6 +62,8 @@ public class PortalFixture : IAsyncLifetime
 
     /// <summary>The builder UsePrism configured; a fixture that shows screens takes the app's window from it.</summary>
     protected MauiAppBuilder Builder { get; private set; } = null!;
+
+    public PortalFixture() => _folder = Path.Combine(Path.GetTempPath(), $"badgernotes-server-tests-{Environment.ProcessId}", GetType().Name);
 
     public T Get<T>() => Container.Resolve<T>();
 
