@@ -49,6 +49,8 @@ public class PubSubEvent : EventBase
 {
     public void Subscribe(Action action) => Add(action);
 
+    public void Unsubscribe(Action action) => Remove(action);
+
     public void Publish()
     {
         foreach (var action in Subscribers<Action>())

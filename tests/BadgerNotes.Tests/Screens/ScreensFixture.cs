@@ -55,13 +55,15 @@ public sealed class ScreensFixture : PortalFixture
         AppLook.Install();
         var activation = new ActivationState(new MauiContext(Builder.Services.BuildServiceProvider()));
         Window = (Window)((IApplication)Application.Current!).CreateWindow(activation);
+        // The phone's screen gives the pages the app's services, as animating a page needs.
+        Window.Handler = new PhoneWindowHandler(activation.Context);
     }
 
     /// <summary>The app's window, empty as the CreateWindow callback leaves it until a test navigates.</summary>
     protected override void Configure(PrismAppBuilder prism) =>
         prism.RegisterTypes(RegisterForScreens).CreateWindow((_, _) => Task.CompletedTask);
 
-    /// <summary>MauiProgram.RegisterTypes' lines the fixture lacks that build now, and the phone's helpers.</summary>
+    /// <summary>MauiProgram.RegisterTypes' lines the fixture lacks that build now, and the phone's helpers and camera.</summary>
     private static void RegisterForScreens(IContainerRegistry r)
     {
         r.RegisterInstance<IBrowser>(Phone.Browser);
@@ -85,6 +87,9 @@ public sealed class ScreensFixture : PortalFixture
         r.RegisterSingleton<IThemeManager, ThemeManager>();
         r.RegisterSingleton<IMigrateSecureStorageService, MigrateSecureStorageService>();
         r.RegisterSingleton<ILegacySecureStorage, LegacySecureStorage>();
+        r.RegisterSingleton<Microsoft.Extensions.Logging.ILogger, LoggerWrapper>();
+        // The phone's stand-ins come after the app's registrations, as in the host.
+        r.Register<ICameraService, PhoneCamera>();
     }
 
     /// <summary>Registers pages (RegisterForNavigation&lt;TPage, TViewModel&gt;) or services in the app's container.</summary>
