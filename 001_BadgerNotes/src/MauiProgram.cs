@@ -1,9 +1,10 @@
+#if ANDROID
 using Android.App;
 using Android.Content.Res;
 using Android.OS;
+#endif
 using BadgerNotes.Converters;
 using BadgerNotes.CustomControls;
-using BadgerNotes.Data.EntityFramework;
 using BadgerNotes.Data.Models;
 using BadgerNotes.Data.Models.Dal;
 using BadgerNotes.Data.Models.Interfaces;
@@ -15,11 +16,12 @@ using BadgerNotes.Handlers;
 using BadgerNotes.Helpers;
 using BadgerNotes.Migrations;
 using BadgerNotes.Migrations.Helpers;
-using BadgerNotes.Models.Enums;
 using BadgerNotes.Models.MessageTypes;
+#if ANDROID
 using BadgerNotes.Platforms;
 using BadgerNotes.Platforms.Android;
 using BadgerNotes.Platforms.Android.Handler;
+#endif
 using BadgerNotes.Resources.Strings;
 using BadgerNotes.Services;
 using BadgerNotes.Services.Core;
@@ -104,18 +106,25 @@ public static class MauiProgram
             .UseMauiCompatibility()
             .ConfigureMauiHandlers(handlers =>
             {
+#if ANDROID
                 // Maps the shared CustomVideoView control to its Android handler. Without this the
                 // control has no native view.
                 handlers.AddHandler(typeof(CustomVideoView), typeof(MauiVideoHandler));
+#endif
             })
             .ConfigureLifecycleEvents(events =>
             {
+#if ANDROID
                 events.AddAndroid(android =>
                 {
                     // OnStop fires each time the activity is no longer visible, so every trip to
                     // the background records a time and a flag.
                     android.OnStop(activity => OnSleep());
                 });
+#else
+                // The phone's stand-in (stubs/Device) raises its stop as the "OnStop" event.
+                events.AddEvent<Action>("OnStop", OnSleep);
+#endif
             })
             .ConfigureFonts(fonts =>
             {
@@ -326,7 +335,9 @@ public static class MauiProgram
     /// <param name="containerRegistry"></param>
     private static void RegisterTypes(IContainerRegistry containerRegistry)
     {
+#if ANDROID
         AndroidInitializer.RegisterTypes(containerRegistry);
+#endif
         // The platform singletons are registered as instances so services resolve the same objects
         // the static accessors return. IPreferences.Default is registered under both the interface
         // and its concrete type.
@@ -339,7 +350,8 @@ public static class MauiProgram
         containerRegistry.RegisterInstance(SecureStorage.Default);
         containerRegistry.RegisterInstance(Browser.Default);
         containerRegistry.Register<ICameraService, CameraService>();
-        containerRegistry.Register<IFileSystem, FileSystem>();
+        containerRegistry.Register<System.IO.Abstractions.IFileSystem, System.IO.Abstractions.FileSystem>();
+        containerRegistry.Register<INavigationService, CustomPageNavigationService>();
 
         // TempRepository is a singleton, so temporary state lives in one instance for the whole
         // app lifetime.
@@ -592,7 +604,7 @@ public static class MauiProgram
 
                 foreach (Message message in offlineReadMessagesList.ToArray())
                 {
-                    bool apiSuccess = await messageInboxService.MarkAsRead(user.SelectedEntityId, message);
+                    bool apiSuccess = await messageInboxService.MarkAsRead(user.SelectedEntityId, message, CancellationToken.None);
                     // A message whose send failed stays in the stored queue and is retried on the
                     // next reconnect.
                     if (apiSuccess && tempOfflineReadMessagesList.Count > 0)

@@ -22,13 +22,15 @@ public static class AndroidHead
     /// <summary>
     /// Starts the app made by <paramref name="createMauiApp"/> (MauiProgram.CreateMauiApp) on the installed
     /// phone, as the Android head does: the platform services registered with the app's, then the window,
-    /// the push token and the touch hook. <paramref name="pagesChanged"/> hears each page stack the start shows.
+    /// the push token and the touch hook. <paramref name="beforeWindow"/> runs once the app's services are
+    /// registered; <paramref name="pagesChanged"/> hears each page stack the start shows.
     /// </summary>
-    public static Task<PhoneApp> StartAsync(Func<MauiApp> createMauiApp, Action<string>? pagesChanged = null) =>
+    public static Task<PhoneApp> StartAsync(Func<MauiApp> createMauiApp, Action<string>? pagesChanged = null, Action? beforeWindow = null) =>
         PhoneApp.StartAsync(() =>
         {
             var mauiApp = createMauiApp();
             RegisterTypes(ContainerLocator.Current);
+            beforeWindow?.Invoke();
             return mauiApp;
         }, app =>
         {
@@ -51,6 +53,7 @@ public static class AndroidHead
         containerRegistry.RegisterInstance<IStatusBarHelper>(Phone.StatusBar);
         containerRegistry.RegisterSingleton<IHttpHelper, AndroidHttpHelper>();
         containerRegistry.Register<IDevicePushNotificationService, PhoneNotifications>();
+        containerRegistry.Register<ICameraService, PhoneCamera>();
     }
 }
 

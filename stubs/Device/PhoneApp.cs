@@ -4,6 +4,7 @@
 // lifecycle event an app joins its own stop handling to), the network switched, push messages
 // delivered, and the touch screen over the window. It tells when the app's work has settled.
 using System.Diagnostics;
+using System.Reflection;
 using Microsoft.Maui.LifecycleEvents;
 using Microsoft.Maui.Networking;
 using Mopups.Services;
@@ -29,6 +30,12 @@ public sealed class PhoneApp
         Application = application;
         Window = window;
         Screen = new TouchScreen(window);
+        // A new window page is heard at once (the start's first page may not stay long).
+        window.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(Window.Page))
+                ReportPages();
+        };
     }
 
     public MauiApp MauiApp { get; }
@@ -46,13 +53,16 @@ public sealed class PhoneApp
         await MopupService.Instance.PopAllAsync(false);
         var mauiApp = createMauiApp();
         var application = (Application)mauiApp.Services.GetRequiredService<IApplication>();
+        LoadAssemblies(application.GetType().Assembly);
         Application.Current = application;
         var context = new MauiContext(mauiApp.Services);
         var window = (Window)((IApplication)application).CreateWindow(new ActivationState(context));
+        window.Handler = new PhoneWindowHandler(context);
         ((IWindow)window).Created();
         ((IWindow)window).Activated();
         var app = new PhoneApp(mauiApp, application, window);
         onCreate?.Invoke(app);
+        app.ReportPages();
         await app.SettleAsync();
         return app;
     }
@@ -118,6 +128,18 @@ public sealed class PhoneApp
         return space < 0 ? (text, "") : (text[..space], text[(space + 1)..].Trim());
     }
 
+    // The app's assemblies are all loaded before its pages are, as an installed app's are: MAUI's XAML
+    // reader looks its types up in the assemblies loaded, and looks again (from scratch) whenever one
+    // is missing, which pages read on other threads here (there is no one UI thread) must not meet.
+    static void LoadAssemblies(Assembly assembly)
+    {
+        var loaded = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.FullName).ToHashSet();
+        var next = new Queue<Assembly>([assembly]);
+        while (next.TryDequeue(out var current))
+            foreach (var name in current.GetReferencedAssemblies().Where(n => loaded.Add(n.FullName)))
+                next.Enqueue(Assembly.Load(name));
+    }
+
     /// <summary>The user leaves the app (home button): the activity pauses and stops.</summary>
     public void Sleep()
     {
@@ -149,8 +171,7 @@ public sealed class PhoneApp
         {
             await Task.Delay(50);
             var now = Snapshot();
-            if (Safe(() => Screen.PageStack) is { } pages && pages != _pages)
-                PagesChanged?.Invoke(_pages = pages);
+            ReportPages();
             if (now != last || Volatile.Read(ref _requests) > 0 || now.Contains("Busy = True"))
                 (last, stableSince) = (now, DateTime.UtcNow);
             else if (DateTime.UtcNow - stableSince > TimeSpan.FromMilliseconds(400))
@@ -159,6 +180,13 @@ public sealed class PhoneApp
     }
 
     string? _pages;
+
+    void ReportPages()
+    {
+        lock (Screen)
+            if (Safe(() => Screen.PageStack) is { } pages && pages != _pages)
+                PagesChanged?.Invoke(_pages = pages);
+    }
 
     string Snapshot() => Safe(Screen.ToString) ?? "";
 

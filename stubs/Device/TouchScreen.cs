@@ -159,7 +159,8 @@ public sealed class TouchScreen(Window window)
             text.AppendLine($"  view {view.GetType().Name} ({viewModel.GetType().Name})");
             Describe(text, viewModel, "    ");
         }
-        foreach (var holder in Holders(page).Where(h => h.BindingContext != null && h.BindingContext != page.BindingContext))
+        var shown = new HashSet<object>(Views(page).Select(v => v.ViewModel).Append(page.BindingContext ?? page), ReferenceEqualityComparer.Instance);
+        foreach (var holder in Holders(page).Where(h => h.BindingContext != null && shown.Add(h.BindingContext)))
         {
             text.AppendLine($"  in {holder.GetType().Name}" + (holder is TabbedPage tabs
                 ? " tabs: " + string.Join(", ", tabs.Children.Select(t => (t == tabs.CurrentPage ? "*" : "") + t.Title)) : ""));

@@ -9,6 +9,9 @@ namespace Mopups.Pages
         public bool CloseWhenBackgroundIsClicked { get; set; } = true;
 
         public Animations.MoveAnimation Animation { get; set; }
+
+        // The back button closes the popup (MopupService pops it) unless a popup answers true here.
+        protected override bool OnBackButtonPressed() => false;
     }
 }
 

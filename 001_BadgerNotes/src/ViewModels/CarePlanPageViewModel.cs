@@ -305,14 +305,16 @@ public class CarePlanPageViewModel : AppBaseViewModel
         return timeline;
     }
 
+    // A refresh that is asked for (a push message, a recording's result) reads the inbox from the
+    // server again, however recently it was read.
     private async void OnRefreshNotificationBadge()
     {
-        await InvokeAsync(() => RefreshUnreadMessagesAsync(GetCurrentCancellationToken()));
+        await InvokeAsync(() => RefreshUnreadMessagesAsync(GetCurrentCancellationToken(), forceRefresh: true));
     }
 
-    private async Task RefreshUnreadMessagesAsync(CancellationToken token)
+    private async Task RefreshUnreadMessagesAsync(CancellationToken token, bool forceRefresh = false)
     {
-        _unreadMessages = await _messageInboxService.GetUnreadMessageCount(PregnancyEntityId, token);
+        _unreadMessages = await _messageInboxService.GetUnreadMessageCount(PregnancyEntityId, token, forceRefresh);
         RaisePropertyChanged(nameof(HasUnreadMessages));
         RaisePropertyChanged(nameof(UnreadMessagesCount));
     }

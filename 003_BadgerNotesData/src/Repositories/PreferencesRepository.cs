@@ -1,6 +1,7 @@
 using Priderel.PatientPortal.ServiceModels.CareLocationLocalPreferences;
 using BadgerNotes.Data.Models.Dal;
 using System;
+using System.Threading;
 using System.Linq;
 using System.Threading.Tasks;
 using Priderel.PatientPortal.ServiceModels.Preferences.MaternityNotes;
@@ -13,6 +14,10 @@ namespace BadgerNotes.Data.Repositories
     public class PreferencesRepository : IPreferencesRepository
     {
         private readonly IDatabaseContextService _databaseContextService;
+
+        // Pages that load together (the main tabs, the PIN's next step) upsert the same record's
+        // preferences at once: one upsert at a time, so two never both find no row and insert it.
+        private static readonly SemaphoreSlim Upserting = new(1, 1);
 
         public PreferencesRepository(IDatabaseContextService databaseContextService)
         {
@@ -28,13 +33,21 @@ namespace BadgerNotes.Data.Repositories
             CareLocationPreferences offlineItem = ConvertOnlineToOffline(careLocation, pregnancyEntityId);
 
             // The existence check blocks on its query synchronously before the awaited write.
-            if (HasCareLocationPreferences(offlineItem.PregnancyEntityId))
+            await Upserting.WaitAsync().ConfigureAwait(false);
+            try
             {
-                await _databaseContextService.UpdateAsync(offlineItem).ConfigureAwait(false);
+                if (HasCareLocationPreferences(offlineItem.PregnancyEntityId))
+                {
+                    await _databaseContextService.UpdateAsync(offlineItem).ConfigureAwait(false);
+                }
+                else
+                {
+                    await _databaseContextService.InsertAsync(offlineItem).ConfigureAwait(false);
+                }
             }
-            else
+            finally
             {
-                await _databaseContextService.InsertAsync(offlineItem).ConfigureAwait(false);
+                Upserting.Release();
             }
         }
 
@@ -45,13 +58,21 @@ namespace BadgerNotes.Data.Repositories
         {
             var offlineItem = ConvertOnlineToOffline(motherModel, pregnancyEntityId);
 
-            if (HasMotherPreferences(pregnancyEntityId))
+            await Upserting.WaitAsync().ConfigureAwait(false);
+            try
             {
-                await _databaseContextService.UpdateAsync(offlineItem).ConfigureAwait(false);
+                if (HasMotherPreferences(pregnancyEntityId))
+                {
+                    await _databaseContextService.UpdateAsync(offlineItem).ConfigureAwait(false);
+                }
+                else
+                {
+                    await _databaseContextService.InsertAsync(offlineItem).ConfigureAwait(false);
+                }
             }
-            else
+            finally
             {
-                await _databaseContextService.InsertAsync(offlineItem).ConfigureAwait(false);
+                Upserting.Release();
             }
         }
 
