@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using BadgerNotes.Data.Models.Dal;
 using BadgerNotes.Data.Models.Interfaces;
@@ -14,6 +15,10 @@ namespace BadgerNotes.Data.Repositories
     public class MotherRegistrationRepository : IMotherRegistrationRepository
     {
         private readonly IDatabaseContextService _databaseContextService;
+
+        // The care plan and the conversations tab load the booked details together: one upsert at
+        // a time, so two never both find no row and insert it.
+        private static readonly SemaphoreSlim Upserting = new(1, 1);
 
         public MotherRegistrationRepository(IDatabaseContextService databaseContextService)
         {
@@ -40,16 +45,23 @@ namespace BadgerNotes.Data.Repositories
                 PregnancyEntityId = entityId
             };
             
-            // Runs a synchronous count on the calling thread before the async write. The check and
-            // the write are separate steps, so two concurrent upserts can both take the insert
-            // path.
-            if(HasMotherRegistration(motherRegistration.PregnancyEntityId))
+            // Runs a synchronous count on the calling thread before the async write; the check and
+            // the write hold the upsert lock together.
+            await Upserting.WaitAsync().ConfigureAwait(false);
+            try
             {
-                await _databaseContextService.UpdateAsync(motherRegistration);
+                if(HasMotherRegistration(motherRegistration.PregnancyEntityId))
+                {
+                    await _databaseContextService.UpdateAsync(motherRegistration);
+                }
+                else
+                {
+                    await _databaseContextService.InsertAsync(motherRegistration);
+                }
             }
-            else
+            finally
             {
-                await _databaseContextService.InsertAsync(motherRegistration);
+                Upserting.Release();
             }
         }
 
