@@ -16,7 +16,6 @@ using LocalizationResourceManager.Maui;
 using Mopups.Services;
 using Priderel.Shared.Mobile.Framework;
 using Priderel.Shared.Mobile.Framework.CustomControls.FlyoutView;
-using Priderel.Shared.Mobile.Framework.Helpers;
 using Priderel.Shared.Mobile.Framework.Mvvm;
 using Prism;
 using Prism.Ioc;
@@ -67,8 +66,6 @@ public sealed class ScreensFixture : PortalFixture
     private static void RegisterForScreens(IContainerRegistry r)
     {
         r.RegisterInstance<IBrowser>(Phone.Browser);
-        r.RegisterInstance<IKeyboardHelper>(Phone.Keyboard);
-        r.RegisterInstance<IStatusBarHelper>(Phone.StatusBar);
         r.Register<ICameraService, CameraService>();
         r.RegisterSingleton<ITempRepository, TempRepository>();
         r.Register<IBaseServiceContainer, BaseServiceContainer>();
@@ -88,8 +85,8 @@ public sealed class ScreensFixture : PortalFixture
         r.RegisterSingleton<IMigrateSecureStorageService, MigrateSecureStorageService>();
         r.RegisterSingleton<ILegacySecureStorage, LegacySecureStorage>();
         r.RegisterSingleton<Microsoft.Extensions.Logging.ILogger, LoggerWrapper>();
-        // The phone's stand-ins come after the app's registrations, as in the host.
-        r.Register<ICameraService, PhoneCamera>();
+        // The phone's stand-ins (keyboard, status bar, camera...) come after the app's registrations, as in the host.
+        AndroidHead.RegisterTypes(r);
     }
 
     /// <summary>Registers pages (RegisterForNavigation&lt;TPage, TViewModel&gt;) or services in the app's container.</summary>
