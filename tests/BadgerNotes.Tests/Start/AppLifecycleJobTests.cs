@@ -83,7 +83,7 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
     {
         await phone.StartAsync();
         await phone.ShownAsync("WelcomePage");
-        await phone.RunAsync("tap LoginCommand", "tap NhsLoginCommand");
+        await phone.RunAsync("tap LoginCommand", "tap NhsLoginCommand", "type IsPositiveResponseChecked true", "tap ContinueCommand");
         await phone.ShownAsync("CreatePinPage");
         await phone.RunAsync($"type Pin {PhoneAppFixture.JanePin}", $"type RetypedPin {PhoneAppFixture.JanePin}", "tap NextCommand");
         await phone.WaitForAsync(() => phone.Screen.PageStack.Contains("MainTabsPage"), "the main tabs");

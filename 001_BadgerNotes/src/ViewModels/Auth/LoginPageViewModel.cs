@@ -214,7 +214,8 @@ public class LoginPageViewModel : BaseExternalLinkViewModel
     {
         Busy = true;
 
-        await Navigation.NavigateAsync("NhsLoginPage", new NavigationParameters { { KnownNavigationParameters.UseModalNavigation, true } });
+        // NHS login serves GP practices in England only: the popup asks first, then opens NhsLoginPage.
+        await Navigation.NavigateAsync("ConfirmGpLocationPopup");
 
         Busy = false;
     }
