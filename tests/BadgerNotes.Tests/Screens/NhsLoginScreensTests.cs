@@ -5,33 +5,26 @@ using BadgerNotes.Models;
 using BadgerNotes.Models.Navigation;
 using BadgerNotes.Resources.Strings;
 using BadgerNotes.Services.Core.Interfaces;
-using BadgerNotes.Services.Interfaces;
 using BadgerNotes.ViewModels.Auth;
-using BadgerNotes.ViewModels.Popups;
 using BadgerNotes.Views.Auth;
-using BadgerNotes.Views.Popups;
 using PortalServer;
-using Priderel.PatientPortal.ServiceModels.IdentityProviders;
 using Priderel.Shared.Mobile.Framework.Popup.Views;
 using Prism.Ioc;
 using Prism.Navigation;
-using static BadgerNotes.Tests.Server.PortalFixture;
 
 namespace BadgerNotes.Tests.Screens;
 
 /// <summary>
-/// NHS login (area 2): the identity-provider choice, the GP-location question, signing in and
-/// registering through the server's NHS login pages in the phone's web view, the errors and
-/// re-authentication. The other areas' pages the NHS pages go on to stand in as empty pages under
-/// their names, keeping what they are given.
+/// NHS login's (area 2) error paths and details the job tests (Jobs/SignInJobTests, J29) don't take:
+/// the failed sign-in, the registration outcomes other than success, the details and errors read off
+/// the server's NHS login pages in the phone's web view, and changing NHS login details. The other
+/// areas' pages the NHS pages go on to stand in as empty pages under their names, keeping what they are given.
 /// </summary>
 [Collection(ScreensCollection.Name)]
 public class NhsLoginScreensTests(ScreensFixture screens) : IAsyncLifetime
 {
     public sealed class LoginPage : ContentPage;
     public sealed class WelcomePage : ContentPage;
-    public sealed class VerifyNumberPage : ContentPage;
-    public sealed class CreatePinPage : ContentPage;
     public sealed class EnterPinPage : ContentPage;
 
     public sealed class Arrival : INavigatedAware
@@ -43,8 +36,6 @@ public class NhsLoginScreensTests(ScreensFixture screens) : IAsyncLifetime
 
     private static void Register(IContainerRegistry r)
     {
-        r.RegisterForNavigation<IdentityProviderSelectionPage, IdentityProviderSelectionPageViewModel>();
-        r.RegisterForNavigation<ConfirmGpLocationPopup, ConfirmGpLocationPopupViewModel>();
         r.RegisterForNavigation<NhsLoginPage, NhsLoginPageViewModel>();
         r.RegisterForNavigation<NhsLoginRegisterPage, NhsLoginRegisterPageViewModel>();
         r.RegisterForNavigation<FinishAccountCreationPage, FinishAccountCreationPageViewModel>();
@@ -52,8 +43,6 @@ public class NhsLoginScreensTests(ScreensFixture screens) : IAsyncLifetime
         r.RegisterForNavigation<NhsLoginChangeDetailsPage, NhsLoginChangeDetailsPageViewModel>();
         r.RegisterForNavigation<LoginPage, Arrival>();
         r.RegisterForNavigation<WelcomePage, Arrival>();
-        r.RegisterForNavigation<VerifyNumberPage, Arrival>();
-        r.RegisterForNavigation<CreatePinPage, Arrival>();
         r.RegisterForNavigation<EnterPinPage, Arrival>();
     }
 
@@ -82,19 +71,6 @@ public class NhsLoginScreensTests(ScreensFixture screens) : IAsyncLifetime
     private async Task<string> ErrorShownAsync(Page? not = null) =>
         ((NhsLoginErrorPageViewModel)(await ShownAsync<NhsLoginErrorPage>(page => page != not && ((NhsLoginErrorPageViewModel)page.BindingContext).ErrorMessage != null)).BindingContext).ErrorMessage;
 
-    private INavigationParameters Given => screens.TopViewModel<Arrival>().Parameters;
-
-    private async Task<string?> ConfigAsync(string key) => (await screens.Get<IConfigurationRepository>().GetConfigurationAsync(key))?.Value;
-
-    /// <summary>The signed-in state: the stored user, NHS login's token for the session refresh, and a session the server takes.</summary>
-    private async Task AssertSignedInWithNhsLoginAsync(Guid userId)
-    {
-        Assert.Equal(userId.ToString(), (await screens.Get<IAuthService>().GetCurrentUserCredentials()).Id);
-        Assert.Equal(IdentityProviderType.NhsLogin.ToString(), await ConfigAsync("IDENTITY_PROVIDER_TYPE"));
-        Assert.False(string.IsNullOrEmpty(await ConfigAsync("REFRESH_TOKEN")));
-        Assert.Equal(userId, (await screens.Get<IMembershipService>().GetCurrentUserAsync(Ct))!.UserId);
-    }
-
     /// <summary>An unused invite for Ann Doe, kept in secure storage as CreateAccountPage keeps it.</summary>
     private async Task<Invite> NewInviteAsync()
     {
@@ -103,87 +79,6 @@ public class NhsLoginScreensTests(ScreensFixture screens) : IAsyncLifetime
             screens.State.Invites.Add(invite);
         await Phone.SecureStorage.SetAsync("InviteId", invite.Id.ToString());
         return invite;
-    }
-
-    private Task OpenIdentityProviderSelectionAsync(Invite invite) => screens.NavigateAsync("IdentityProviderSelectionPage", new NavigationParameters
-    {
-        { NavigationParams.Email, invite.Email }, { NavigationParams.SignUpCode, invite.SecurityPhrase }, { NavigationParams.InviteId, invite.Id }, { "useModalNavigation", true }
-    });
-
-    [Fact]
-    public async Task EachIdentityProviderChoiceIsRecordedForTheInviteAndLeadsOn()
-    {
-        var invite = await NewInviteAsync();
-        await OpenIdentityProviderSelectionAsync(invite);
-        screens.TopViewModel<IdentityProviderSelectionPageViewModel>().NhsLoginRegisterCommand.Execute(null);
-        await ShownAsync<ConfirmGpLocationPopup>();
-        Assert.Equal(IdentityProviderType.NhsLogin, invite.SelectedIdentityProviderType);
-        screens.TopViewModel<ConfirmGpLocationPopupViewModel>().CloseCommand.Execute(null);
-
-        // The standard account is verified with a code sent for the invite.
-        await ShownAsync<IdentityProviderSelectionPage>();
-        screens.TopViewModel<IdentityProviderSelectionPageViewModel>().StandardAccountRegisterCommand.Execute(null);
-        await ShownAsync<VerifyNumberPage>();
-        Assert.Equal(IdentityProviderType.Standard, invite.SelectedIdentityProviderType);
-        Assert.NotNull(invite.Code);
-        Assert.Equal((invite.Id, false), (Given.GetValue<Guid>(NavigationParams.InviteId), Given.GetValue<bool>(NavigationParams.IsFromLogin)));
-    }
-
-    [Fact]
-    public void TheGpLocationAnswerDecidesWhetherNhsLoginCanGoOn()
-    {
-        (bool Continue, bool Unavailable, bool CreateAccountReminder) Answer(bool fromIdentityProviderSelection, bool gpInEngland)
-        {
-            var popup = screens.Get<ConfirmGpLocationPopupViewModel>();
-            popup.Initialize(new NavigationParameters { { NavigationParams.IsFromIdentityProviderSelection, fromIdentityProviderSelection } });
-            if (gpInEngland)
-                popup.IsPositiveResponseChecked = true;
-            else
-                popup.IsNegativeResponseChecked = true;
-            return (popup.ShowContinueButton, popup.ShowNhsLoginUnavailableText, popup.ShowCreateAccountText);
-        }
-
-        Assert.Equal((false, true, false), Answer(true, false));
-        Assert.Equal((true, false, false), Answer(true, true));
-        // Signing in with NHS login only reaches an account that exists.
-        Assert.Equal((true, false, true), Answer(false, true));
-    }
-
-    [Fact]
-    public async Task SigningInWithNhsLoginStoresTheUserAndSessionThenSetsUpThePin()
-    {
-        await screens.NavigateAsync("LoginPage");
-        await screens.NavigateAsync("ConfirmGpLocationPopup");
-        var popup = screens.TopViewModel<ConfirmGpLocationPopupViewModel>();
-        popup.IsPositiveResponseChecked = true;
-        popup.ContinueCommand.Execute(null);
-
-        await ShownAsync<CreatePinPage>();
-        Assert.True(Given.GetValue<bool>(NavigationParams.IsNewLogin));
-        await AssertSignedInWithNhsLoginAsync(JaneId);
-    }
-
-    [Fact]
-    public async Task ReauthenticatingWithNhsLoginClearsTheRequestAndReturnsToThePin()
-    {
-        // Signed in with NHS login, whose token has been revoked: the server asks for a new NHS login.
-        await screens.SignInAsync();
-        var config = screens.Get<IConfigurationRepository>();
-        await config.UpdateConfigurationAsync("IDENTITY_PROVIDER_TYPE", IdentityProviderType.NhsLogin.ToString());
-        await config.UpdateConfigurationAsync("REFRESH_TOKEN", "nhs-revoked-token-1");
-        Phone.Preferences.Set(SettingsKeys.IsPinSetup, true);
-        var reauthentications = screens.Reauthentications;
-        Assert.False((await screens.Get<IAuthService>().RefreshSession(Ct)).Success);
-        Assert.Equal(reauthentications + 1, screens.Reauthentications);
-
-        // What the app does on that request.
-        Phone.Preferences.Set(SettingsKeys.RequiresReauthentication, true);
-        await screens.NavigateAsync("/NhsLoginPage", new NavigationParameters { { "useModalNavigation", true }, { "animated", false } });
-
-        await ShownAsync<EnterPinPage>();
-        Assert.False(Phone.Preferences.Get(SettingsKeys.RequiresReauthentication, false));
-        Assert.NotEqual("nhs-revoked-token-1", await ConfigAsync("REFRESH_TOKEN"));
-        await AssertSignedInWithNhsLoginAsync(JaneId);
     }
 
     [Fact]
@@ -218,25 +113,6 @@ public class NhsLoginScreensTests(ScreensFixture screens) : IAsyncLifetime
             lock (screens.State)
                 accounts.ForEach(account => account.Nhs.UserId = account.UserId);
         }
-    }
-
-    [Fact]
-    public async Task RegisteringWithNhsLoginMakesTheAccountForTheInviteThenSetsUpThePin()
-    {
-        var invite = await NewInviteAsync();
-        await OpenIdentityProviderSelectionAsync(invite);
-        screens.TopViewModel<IdentityProviderSelectionPageViewModel>().NhsLoginRegisterCommand.Execute(null);
-        await ShownAsync<ConfirmGpLocationPopup>();
-        screens.TopViewModel<ConfirmGpLocationPopupViewModel>().IsPositiveResponseChecked = true;
-        screens.TopViewModel<ConfirmGpLocationPopupViewModel>().ContinueCommand.Execute(null);
-
-        await ShownAsync<FinishAccountCreationPage>();
-        screens.TopViewModel<FinishAccountCreationPageViewModel>().CreateAccountCommand.Execute(null);
-        await ShownAsync<CreatePinPage>();
-        Assert.True(Given.GetValue<bool>(NavigationParams.IsFromRegistration));
-        Assert.True(invite.Used);
-        var account = screens.State.Accounts.Single(a => a.Profile.EmailAddress == invite.Email);
-        await AssertSignedInWithNhsLoginAsync(account.Id);
     }
 
     [Fact]
