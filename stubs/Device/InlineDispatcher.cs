@@ -1,9 +1,13 @@
-// Stand-in for the phone's UI thread (MAUI IDispatcherProvider/IDispatcher/IDispatcherTimer).
-// Headless there is no UI thread to marshal to, so every thread counts as the UI thread: Dispatch runs the
-// work at once on the calling thread (IsDispatchRequired is false, so bindings update as the source changes
-// and a test sees the new value straight after), delayed work and timer ticks run on the thread pool after
-// their delay. No SynchronizationContext is installed: awaits continue on the thread pool, so no
-// sync-over-async call (Task.Run(...).Result) in the app can deadlock on a busy UI thread.
+// Stand-in for the phone's UI thread (MAUI IDispatcherProvider/IDispatcher/IDispatcherTimer, and the
+// SynchronizationContext a UI thread gives the awaits that start on it). Headless there is no UI thread,
+// so the UI thread is a turn that any thread may take, one at a time, as the one UI thread runs its work
+// one piece after another (MAUI's XAML reader and its views are not safe on two threads at once). Work
+// dispatched runs at once on the calling thread when the turn is free or already its own (so a test sees
+// the new value straight after), else after the work that holds it; an await begun in UI work continues
+// in a later turn, delayed work and timer ticks take one after their delay. Nothing waits for the turn
+// while it holds another lock, so a sync-over-async call (Task.Run(...).Result) in UI work cannot
+// deadlock: its task runs on the thread pool, outside the turn.
+using System.Collections.Concurrent;
 using Microsoft.Maui.Dispatching;
 
 namespace BadgerNotes.Device;
@@ -16,28 +20,93 @@ public sealed class InlineDispatcherProvider : IDispatcherProvider
 
 public sealed class InlineDispatcher : IDispatcher
 {
-    public bool IsDispatchRequired => false;
+    public PhoneUiThread UiThread { get; } = new();
+
+    public bool IsDispatchRequired => !UiThread.IsCurrent;
 
     public bool Dispatch(Action action)
     {
-        action();
+        UiThread.Run(action);
         return true;
     }
 
     public bool DispatchDelayed(TimeSpan delay, Action action)
     {
-        _ = Task.Run(async () =>
-        {
-            await Task.Delay(delay);
-            action();
-        });
+        _ = Task.Delay(delay).ContinueWith(_ => UiThread.Run(action), TaskScheduler.Default);
         return true;
     }
 
-    public IDispatcherTimer CreateTimer() => new InlineDispatcherTimer();
+    public IDispatcherTimer CreateTimer() => new InlineDispatcherTimer(UiThread);
 }
 
-public sealed class InlineDispatcherTimer : IDispatcherTimer
+public sealed class PhoneUiThread : SynchronizationContext
+{
+    readonly object _turn = new();
+    readonly ConcurrentQueue<(SendOrPostCallback Work, object? State)> _queue = new();
+    int _draining;
+
+    /// <summary>Whether the calling thread holds the UI thread's turn.</summary>
+    public bool IsCurrent => Monitor.IsEntered(_turn);
+
+    /// <summary>Whether no UI work waits for its turn.</summary>
+    public bool IsIdle => _queue.IsEmpty && Volatile.Read(ref _draining) == 0;
+
+    /// <summary>Runs the work now if the turn is free or the caller's, else after the work that holds it.</summary>
+    public void Run(Action action)
+    {
+        if (!Monitor.TryEnter(_turn))
+        {
+            Post(_ => action(), null);
+            return;
+        }
+        try { Within(action); }
+        finally { Monitor.Exit(_turn); }
+    }
+
+    /// <summary>Starts async work on the UI thread: its awaits continue there.</summary>
+    public Task InvokeAsync(Func<Task> work)
+    {
+        Task task = null!;
+        Send(_ => task = work(), null);
+        return task;
+    }
+
+    public override void Send(SendOrPostCallback d, object? state)
+    {
+        lock (_turn)
+            Within(() => d(state));
+    }
+
+    public override void Post(SendOrPostCallback d, object? state)
+    {
+        _queue.Enqueue((d, state));
+        Drain();
+    }
+
+    public override SynchronizationContext CreateCopy() => this;
+
+    void Drain()
+    {
+        if (Interlocked.CompareExchange(ref _draining, 1, 0) != 0) return;
+        ThreadPool.UnsafeQueueUserWorkItem(_ =>
+        {
+            while (_queue.TryDequeue(out var item))
+                Send(item.Work, item.State);
+            Volatile.Write(ref _draining, 0);
+            if (!_queue.IsEmpty) Drain();
+        }, null);
+    }
+
+    void Within(Action action)
+    {
+        var previous = Current;
+        SetSynchronizationContext(this);
+        try { action(); }
+        finally { SetSynchronizationContext(previous); }
+    }
+}
+
+public sealed class InlineDispatcherTimer(PhoneUiThread uiThread) : IDispatcherTimer
 {
     int _run;
 
@@ -57,7 +126,7 @@ public sealed class InlineDispatcherTimer : IDispatcherTimer
             {
                 await Task.Delay(Interval);
                 if (run != _run) return;
-                Tick?.Invoke(this, EventArgs.Empty);
+                uiThread.Run(() => Tick?.Invoke(this, EventArgs.Empty));
             } while (IsRepeating && run == _run);
             if (run == _run) IsRunning = false;
         });

@@ -71,10 +71,10 @@ public static class Phone
         Set(typeof(Microsoft.Maui.ApplicationModel.DataTransfer.Share), Share);
 
         Microsoft.Maui.Dispatching.DispatcherProvider.SetCurrent(DispatcherProvider);
-        // MainThread has no dispatcher fallback on plain net10.0: every thread counts as the main thread
-        // and work runs at once, as the dispatcher does.
+        // MainThread has no dispatcher fallback on plain net10.0: it is the dispatcher's UI thread.
+        var uiThread = DispatcherProvider.Dispatcher.UiThread;
         typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)!
-            .Invoke(null, [(Func<bool>)(() => true), (Action<Action>)(action => action())]);
+            .Invoke(null, [(Func<bool>)(() => uiThread.IsCurrent), (Action<Action>)uiThread.Run]);
     }
 
     static void Set(Type essentialsClass, object implementation)

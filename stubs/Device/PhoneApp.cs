@@ -38,6 +38,8 @@ public sealed class PhoneApp
         };
     }
 
+    static PhoneUiThread UiThread => Phone.DispatcherProvider.Dispatcher.UiThread;
+
     public MauiApp MauiApp { get; }
     public Application Application { get; }
     public Window Window { get; }
@@ -51,17 +53,21 @@ public sealed class PhoneApp
     public static async Task<PhoneApp> StartAsync(Func<MauiApp> createMauiApp, Action<PhoneApp>? onCreate = null)
     {
         await MopupService.Instance.PopAllAsync(false);
-        var mauiApp = createMauiApp();
-        var application = (Application)mauiApp.Services.GetRequiredService<IApplication>();
-        LoadAssemblies(application.GetType().Assembly);
-        Application.Current = application;
-        var context = new MauiContext(mauiApp.Services);
-        var window = (Window)((IApplication)application).CreateWindow(new ActivationState(context));
-        window.Handler = new PhoneWindowHandler(context);
-        ((IWindow)window).Created();
-        ((IWindow)window).Activated();
-        var app = new PhoneApp(mauiApp, application, window);
-        onCreate?.Invoke(app);
+        PhoneApp app = null!;
+        UiThread.Send(_ =>
+        {
+            var mauiApp = createMauiApp();
+            var application = (Application)mauiApp.Services.GetRequiredService<IApplication>();
+            LoadAssemblies(application.GetType().Assembly);
+            Application.Current = application;
+            var context = new MauiContext(mauiApp.Services);
+            var window = (Window)((IApplication)application).CreateWindow(new ActivationState(context));
+            window.Handler = new PhoneWindowHandler(context);
+            ((IWindow)window).Created();
+            ((IWindow)window).Activated();
+            app = new PhoneApp(mauiApp, application, window);
+            onCreate?.Invoke(app);
+        }, null);
         app.ReportPages();
         await app.SettleAsync();
         return app;
@@ -82,20 +88,22 @@ public sealed class PhoneApp
         {
             case "tap":
                 var (command, argument) = Split(rest);
-                Screen.Tap(command, argument.Length > 0 ? argument : null);
+                UiThread.Send(_ => Screen.Tap(command, argument.Length > 0 ? argument : null), null);
                 break;
             case "type":
                 var (property, text) = Split(rest);
-                Screen.Type(property, text);
+                UiThread.Send(_ => Screen.Type(property, text), null);
                 break;
             case "press":
-                Screen.Press(rest);
+                UiThread.Send(_ => Screen.Press(rest), null);
                 break;
             case "tab":
-                Screen.Tab(rest);
+                UiThread.Send(_ => Screen.Tab(rest), null);
                 break;
             case "back":
-                if (!await Screen.BackAsync())
+                var went = true;
+                await UiThread.InvokeAsync(async () => went = await Screen.BackAsync());
+                if (!went)
                     note = "nothing to go back to: the phone leaves the app";
                 break;
             case "sleep":
@@ -109,7 +117,7 @@ public sealed class PhoneApp
                 break;
             case "push":
                 var shown = Phone.Messaging.Shown.Count;
-                await Phone.Messaging.DeliverAsync(rest);
+                await UiThread.InvokeAsync(() => Phone.Messaging.DeliverAsync(rest));
                 note = Phone.Messaging.Shown.Count > shown ? "notification: " + Phone.Messaging.Shown.Last() : "no notification shown";
                 break;
             case "wait":
@@ -141,22 +149,23 @@ public sealed class PhoneApp
     }
 
     /// <summary>The user leaves the app (home button): the activity pauses and stops.</summary>
-    public void Sleep()
+    public void Sleep() => UiThread.Send(_ =>
     {
         ((IWindow)Window).Deactivated();
         MauiApp.Services.GetService<ILifecycleEventService>()?.InvokeEvents<Action>("OnStop", stop => stop());
         ((IWindow)Window).Stopped();
-    }
+    }, null);
 
     /// <summary>The user comes back to the app: the activity restarts and resumes.</summary>
-    public void Resume()
+    public void Resume() => UiThread.Send(_ =>
     {
         ((IWindow)Window).Resumed();
         ((IWindow)Window).Activated();
-    }
+    }, null);
 
     /// <summary>Switches the phone's network off or on (ConnectivityChanged is raised).</summary>
-    public void SetOnline(bool online) => Phone.Connectivity.NetworkAccess = online ? NetworkAccess.Internet : NetworkAccess.None;
+    public void SetOnline(bool online) =>
+        UiThread.Send(_ => Phone.Connectivity.NetworkAccess = online ? NetworkAccess.Internet : NetworkAccess.None, null);
 
     /// <summary>
     /// Waits until the app's work has settled: no web request open, no view model busy and the screen
@@ -172,7 +181,7 @@ public sealed class PhoneApp
             await Task.Delay(50);
             var now = Snapshot();
             ReportPages();
-            if (now != last || Volatile.Read(ref _requests) > 0 || now.Contains("Busy = True"))
+            if (now != last || Volatile.Read(ref _requests) > 0 || !UiThread.IsIdle || now.Contains("Busy = True"))
                 (last, stableSince) = (now, DateTime.UtcNow);
             else if (DateTime.UtcNow - stableSince > TimeSpan.FromMilliseconds(400))
                 return;
