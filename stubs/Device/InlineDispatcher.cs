@@ -6,7 +6,9 @@
 // the new value straight after), else after the work that holds it; an await begun in UI work continues
 // in a later turn, delayed work and timer ticks take one after their delay. Nothing waits for the turn
 // while it holds another lock, so a sync-over-async call (Task.Run(...).Result) in UI work cannot
-// deadlock: its task runs on the thread pool, outside the turn.
+// deadlock: its task runs on the thread pool, outside the turn. When the app's process ends (a new app
+// starts, or the phone is put away) its UI thread ends with it: what was queued or comes later for it never
+// runs. An exception nothing catches in queued work crashes the app: its UI thread ends and keeps it.
 using System.Collections.Concurrent;
 using Microsoft.Maui.Dispatching;
 
@@ -20,7 +22,14 @@ public sealed class InlineDispatcherProvider : IDispatcherProvider
 
 public sealed class InlineDispatcher : IDispatcher
 {
-    public PhoneUiThread UiThread { get; } = new();
+    public PhoneUiThread UiThread { get; private set; } = new();
+
+    /// <summary>The app's process ends: its UI thread ends, and a new one serves what starts next.</summary>
+    public void EndUiThread()
+    {
+        UiThread.End();
+        UiThread = new();
+    }
 
     public bool IsDispatchRequired => !UiThread.IsCurrent;
 
@@ -44,6 +53,10 @@ public sealed class PhoneUiThread : SynchronizationContext
     readonly object _turn = new();
     readonly ConcurrentQueue<(SendOrPostCallback Work, object? State)> _queue = new();
     int _draining;
+    volatile bool _ended;
+
+    /// <summary>What crashed the app: an exception nothing caught in work that waited for its turn.</summary>
+    public Exception? Crash { get; private set; }
 
     /// <summary>Whether the calling thread holds the UI thread's turn.</summary>
     public bool IsCurrent => Monitor.IsEntered(_turn);
@@ -54,6 +67,7 @@ public sealed class PhoneUiThread : SynchronizationContext
     /// <summary>Runs the work now if the turn is free or the caller's, else after the work that holds it.</summary>
     public void Run(Action action)
     {
+        if (_ended) return;
         if (!Monitor.TryEnter(_turn))
         {
             Post(_ => action(), null);
@@ -79,6 +93,7 @@ public sealed class PhoneUiThread : SynchronizationContext
 
     public override void Post(SendOrPostCallback d, object? state)
     {
+        if (_ended) return;
         _queue.Enqueue((d, state));
         Drain();
     }
@@ -90,11 +105,24 @@ public sealed class PhoneUiThread : SynchronizationContext
         if (Interlocked.CompareExchange(ref _draining, 1, 0) != 0) return;
         ThreadPool.UnsafeQueueUserWorkItem(_ =>
         {
-            while (_queue.TryDequeue(out var item))
-                Send(item.Work, item.State);
+            while (!_ended && _queue.TryDequeue(out var item))
+            {
+                try { Send(item.Work, item.State); }
+                catch (Exception e)
+                {
+                    Crash = e;
+                    End();
+                }
+            }
             Volatile.Write(ref _draining, 0);
             if (!_queue.IsEmpty) Drain();
         }, null);
+    }
+
+    internal void End()
+    {
+        _ended = true;
+        _queue.Clear();
     }
 
     void Within(Action action)

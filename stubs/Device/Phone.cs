@@ -37,10 +37,12 @@ public static class Phone
 
     /// <summary>
     /// Makes a fresh phone whose stored state lives under <paramref name="appDataFolder"/> and installs it as
-    /// Essentials' defaults and MAUI's dispatcher. Call before building the app; calling again replaces the phone.
+    /// Essentials' defaults and MAUI's dispatcher. Call before building the app; calling again replaces the phone
+    /// (an app running on the old one is gone with it: its UI thread ends).
     /// </summary>
     public static void Install(string appDataFolder)
     {
+        DispatcherProvider.Dispatcher.EndUiThread();
         AppDataFolder = Path.GetFullPath(appDataFolder);
         Directory.CreateDirectory(AppDataFolder);
         Preferences = new FilePreferences(Path.Combine(AppDataFolder, "Preferences"));
@@ -72,9 +74,9 @@ public static class Phone
 
         Microsoft.Maui.Dispatching.DispatcherProvider.SetCurrent(DispatcherProvider);
         // MainThread has no dispatcher fallback on plain net10.0: it is the dispatcher's UI thread.
-        var uiThread = DispatcherProvider.Dispatcher.UiThread;
+        var dispatcher = DispatcherProvider.Dispatcher;
         typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)!
-            .Invoke(null, [(Func<bool>)(() => uiThread.IsCurrent), (Action<Action>)uiThread.Run]);
+            .Invoke(null, [(Func<bool>)(() => dispatcher.UiThread.IsCurrent), (Action<Action>)(action => dispatcher.UiThread.Run(action))]);
     }
 
     static void Set(Type essentialsClass, object implementation)

@@ -53,6 +53,7 @@ public sealed class PhoneApp
     public static async Task<PhoneApp> StartAsync(Func<MauiApp> createMauiApp, Action<PhoneApp>? onCreate = null)
     {
         await MopupService.Instance.PopAllAsync(false);
+        Phone.DispatcherProvider.Dispatcher.EndUiThread();
         PhoneApp app = null!;
         UiThread.Send(_ =>
         {
@@ -179,6 +180,8 @@ public sealed class PhoneApp
         while (DateTime.UtcNow < end)
         {
             await Task.Delay(50);
+            if (UiThread.Crash is { } crash)
+                throw new InvalidOperationException("The app crashed.", crash);
             var now = Snapshot();
             ReportPages();
             if (now != last || Volatile.Read(ref _requests) > 0 || !UiThread.IsIdle || now.Contains("Busy = True"))
