@@ -87,7 +87,7 @@ public sealed class TouchScreen(Window window)
         info.SetValue(owner, text.Contains('[') && TryResolve(target, text, out var item) ? item : Convert(text, info.PropertyType));
     }
 
-    /// <summary>Clicks the named button (x:Name, AutomationId or its text), for handlers in code-behind.</summary>
+    /// <summary>Clicks the named button (x:Name, AutomationId or its text), for handlers in code-behind, or touches the named view (its tap, or the tap of the row holding it).</summary>
     public void Press(string name)
     {
         Touched?.Invoke();
@@ -99,13 +99,22 @@ public sealed class TouchScreen(Window window)
             case ImageButton imageButton:
                 imageButton.SendClicked();
                 break;
-            case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is { } tap:
+            case View view when TapOf(view) is { } found:
                 typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!
-                    .Invoke(tap, [view, null]);
+                    .Invoke(found.Tap, [found.View, null]);
                 break;
             default:
                 throw new InvalidOperationException($"No button '{name}' on {Top}.");
         }
+    }
+
+    // The tap gesture a touch on the element reaches: its own, else that of the nearest view holding it.
+    static (View View, TapGestureRecognizer Tap)? TapOf(Element? element)
+    {
+        for (; element != null; element = element.Parent)
+            if (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is { } tap)
+                return (view, tap);
+        return null;
     }
 
     /// <summary>Chooses a tab of the tabbed page holding the visible page, by its title or index.</summary>
@@ -324,7 +333,8 @@ public sealed class TouchScreen(Window window)
     };
 
     // The view model's values: simple ones as they are, lists as a count and their first items, the
-    // app's model objects in short; services are left out. Its commands are named on one line.
+    // app's model objects in short (their simple values, then their lists' counts); services are left
+    // out. Its commands are named on one line.
     static void Describe(StringBuilder text, object model, string indent, bool commandsOnly = false)
     {
         var commands = new List<string>();
@@ -368,11 +378,12 @@ public sealed class TouchScreen(Window window)
         if (item.GetType().GetMethod(nameof(ToString), System.Type.EmptyTypes)!.DeclaringType != typeof(object))
             return Cut(item.ToString());
         var values = item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
-            .Where(p => p.GetIndexParameters().Length == 0 && IsSimple(p.PropertyType))
+            .Where(p => p.GetIndexParameters().Length == 0 && (IsSimple(p.PropertyType) || typeof(ICollection).IsAssignableFrom(p.PropertyType)))
             .Select(p => (p.Name, Value: Safe(() => p.GetValue(item))))
             .Where(p => p.Value is not null and not "" && !(p.Value is Guid g && g == Guid.Empty))
+            .OrderBy(p => p.Value is ICollection)
             .Take(4)
-            .Select(p => $"{p.Name}={Format(p.Value)}");
+            .Select(p => $"{p.Name}={(p.Value is ICollection list ? $"{list.Count} item(s)" : Format(p.Value))}");
         return "{" + string.Join(", ", values) + "}";
     }
 
