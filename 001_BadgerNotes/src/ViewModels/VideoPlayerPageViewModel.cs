@@ -133,6 +133,7 @@ namespace BadgerNotes.ViewModels
             var token = GetCurrentCancellationToken();
 
             var data = await _videoService.GetVideoDataAsync(_entityId, _videoId, token).ConfigureAwait(false);
+            Busy = false;
 
             if (data == null)
             {

@@ -137,4 +137,122 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         await phone.ShownAsync("NutshellPage");
         await phone.WaitForAsync(() => (string?)phone.Screen.Read("Overview.Title") == "Week 12", "week 12 in a nutshell");
     }
+
+    [Fact]
+    public async Task J12_AnAppointmentOpensFromTheTimelineAndTakesItsUrinalysisAndBloodPressureReadingWhenDue()
+    {
+        var appointment = Server(s => s.Records[Pregnancy].Appointments.Single(a => a.NoteSessionID == new Guid("77777777-7777-7777-7777-777777777703")));
+        var due = appointment.DatetimeUtc;
+        await phone.StartAsync();
+        await phone.SignInAsync();
+        await CarePlanShownAsync();
+        var caption = $"Label_Caption_Appointment {appointment.DateReadable}Week 20Anomaly scan";
+        try
+        {
+            // Days away, the reading is not taken yet.
+            await phone.RunAsync($"press {caption}");
+            await phone.WaitForAsync(() => phone.Screen.Top == "AppointmentDetailPage" && phone.Screen.Read("Appointment.Reason") is "20-week check", "the appointment");
+            Assert.Equal(appointment.BloodPressureUrinalysisPromptWaitingText, phone.Screen.Read("RecordingLabel"));
+            await phone.RunAsync("tap AddRecordingCommand");
+            Assert.Equal("AppointmentDetailPage", phone.Screen.Top);
+
+            // Ten minutes before it: the reading, a systolic pressure out of range refused, then sent.
+            Server(_ => appointment.DatetimeUtc = DateTime.UtcNow.AddMinutes(10));
+            await phone.RunAsync("tap BackCommand", $"press {caption}");
+            await phone.WaitForAsync(() => phone.Screen.Read("RecordingLabel") is string label && label == AppResources.AddUrianalysisAndBloodPressureRecording, "the reading offered");
+            await phone.RunAsync("tap AddRecordingCommand");
+            await phone.WaitForAsync(() => phone.Screen.Top == "AddUrinalysisAndBPRecordingPage" && phone.Screen.Read("DigFields") is System.Collections.ICollection { Count: > 0 }, "the reading");
+            await phone.RunAsync("type DigFields[1].Value 20", "type DigFields[2].Value 80", "tap SaveCommand");
+            Assert.Equal(false, phone.Screen.Read("DigFields[1].IsValid"));
+            await phone.RunAsync("type DigFields[1].Value 120", "tap SaveCommand");
+            await phone.WaitForAsync(() => phone.Screen.Top == "AppointmentDetailPage" && phone.Screen.Read("RecordingLabel") is string label && label == AppResources.ViewUrianalysisAndBloodPressureRecording, "the reading sent");
+            Assert.True(Server(s => s.Records[Pregnancy].BpUrinalysis.Any(r => r.AppointmentDateTimeUTC == appointment.DatetimeUtc)));
+        }
+        finally
+        {
+            Server(s => s.Records[Pregnancy].BpUrinalysis.RemoveAll(r => r.AppointmentDateTimeUTC == appointment.DatetimeUtc));
+            Server(_ => appointment.DatetimeUtc = due);
+        }
+    }
+
+    [Fact]
+    public async Task J13_AHomeBloodPressureReadingFromTheTimelineShowsItsResultThenItsListOfReadings()
+    {
+        await phone.StartAsync();
+        await phone.SignInAsync();
+        await CarePlanShownAsync();
+        var recordings = Server(s => s.Records[Pregnancy].Hypertensive!.Recordings!.ToList());
+        try
+        {
+            await phone.RunAsync("press Label_Caption_Home blood pressureWeek 20Anomaly scan");
+            await phone.WaitForAsync(() => phone.Screen.Top == "EventDetailPage" && phone.Screen.Read("BloodPressureRecordings") is System.Collections.ICollection { Count: 2 }, "the event");
+            await phone.RunAsync("tap AddRecordingCommand");
+            await phone.WaitForAsync(() => phone.Screen.Top == "AddRecordingPage" && phone.Screen.Read("DigFields") is System.Collections.ICollection { Count: > 0 }, "the reading");
+
+            // The diastolic pressure left out: the reading is not sent.
+            await phone.RunAsync("type DigFields[1].Value 150", "tap SaveCommand");
+            Assert.Equal((false, "AddRecordingPage"), (phone.Screen.Read("DigFields[2].IsValid"), phone.Screen.Top));
+            await phone.RunAsync("type DigFields[2].Value 95", "tap SaveCommand");
+            await phone.ShownAsync("HealthRecordingPopup");
+            Assert.Equal($"{AppResources.HealthRecordingWarningTitle} / Your reading is outside the expected range. Please contact your maternity unit. / [{AppResources.Close}]", phone.Screen.PopupText);
+
+            await phone.RunAsync("tap CloseCommand");
+            await phone.WaitForAsync(() => phone.Screen.Top == "EventDetailPage" && phone.Screen.Read("BloodPressureRecordings") is System.Collections.ICollection { Count: 3 }, "the new reading listed");
+        }
+        finally
+        {
+            Server(s => s.Records[Pregnancy].Hypertensive!.Recordings = recordings);
+        }
+    }
+
+    [Fact]
+    public async Task J14_AWeeksDiaryEntryIsWrittenWithAPhotoAndTheBabyDiarysPictureAndVideoOpen()
+    {
+        await phone.StartAsync();
+        await phone.SignInAsync();
+        await CarePlanShownAsync();
+        var photo = Server(s => s.Records[Pregnancy].Images.Single(image => image.EntryNumberKey == 12).ImageData);
+        try
+        {
+            await phone.RunAsync("press Label_DiaryEntry_13");
+            await phone.WaitForAsync(() => phone.Screen.Top == "DiaryPage" && phone.Screen.Read("Busy") is false, "week 13's diary");
+
+            // The camera closed without a photo: nothing changes; then a photo, cropped, is the week's photo.
+            await phone.RunAsync("tap ShowOptionsCommand", "tap SelectCommand SourceItems[0]");
+            Assert.Equal((false, "DiaryPage"), (phone.Screen.Read("HasImage"), phone.Screen.Top));
+            File.WriteAllBytes(Phone.PictureFile = Path.Combine(Phone.AppDataFolder, "camera.png"), photo);
+            await phone.RunAsync("tap ShowOptionsCommand", "tap SelectCommand SourceItems[0]");
+            await phone.ShownAsync("ImageCropPopup");
+            await phone.RunAsync("press ConfirmButton");
+            await phone.WaitForAsync(() => phone.Screen.Read("HasImage") is true, "the photo");
+            Assert.Equal(photo, Server(s => s.Records[Pregnancy].Images.Single(image => image.EntryNumberKey == 13).ImageData));
+
+            await phone.RunAsync("tap EditDiaryEntryCommand", "type Text Heard the heartbeat.", "tap ConfirmCommand");
+            await phone.WaitForAsync(() => phone.Screen.Read("DiaryEntry") is "Heard the heartbeat.", "the diary entry");
+            Assert.Equal("Heard the heartbeat.", Server(s => s.Records[Pregnancy].DiaryEntries.Single(entry => entry.EntryNumberKey == 13).DiaryEntry));
+
+            // Back on the timeline, the week shows its diary entry and photo.
+            await phone.RunAsync("tap BackCommand");
+            await phone.WaitForAsync(() => phone.Screen.Read("TimelineModel.Entries[1].ShowDiaryEntry") is true && phone.Screen.Read("TimelineModel.Entries[1].ShowImage") is true, "week 13 with its diary");
+        }
+        finally
+        {
+            Phone.PictureFile = null;
+            Server(s => s.Records[Pregnancy].Images.RemoveAll(image => image.EntryNumberKey == 13));
+            Server(s => s.Records[Pregnancy].DiaryEntries.RemoveAll(entry => entry.EntryNumberKey == 13));
+        }
+
+        // The baby diary: a day's picture, then a day's video, played.
+        await ChooseRecordAsync(BabyDiary, "CarePlanPage");
+        await CarePlanShownAsync();
+        await phone.RunAsync("tap ViewBabyDiaryTopImageCommand TimelineModel.Entries[0].BabyDiaryEntries[0]");
+        await phone.WaitForAsync(() => phone.Screen.Top == "ImagePage" && phone.Screen.Read("ImagePath") is string path && File.Exists(Path.Combine(Path.GetTempPath(), path)), "the picture");
+        await phone.RunAsync("tap CancelCommand");
+        await phone.ShownAsync("CarePlanPage");
+        await phone.RunAsync("tap ViewBabyDiaryTopImageCommand TimelineModel.Entries[1].BabyDiaryEntries[0]");
+        await phone.ShownAsync("ImagePage");
+        await phone.RunAsync("tap OpenVideoPlayerCommand");
+        await phone.WaitForAsync(() => phone.Screen.Top == "VideoPlayerPage" && phone.Screen.Read("Busy") is false, "the video");
+        Assert.StartsWith($"{phone.BaseUrl}api/BabyDiaryApi/DownloadVideo/{BabyDiary}", (string?)phone.Screen.Read("VideoStreamUrl"));
+    }
 }
