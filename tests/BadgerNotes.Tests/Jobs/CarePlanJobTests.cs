@@ -255,4 +255,67 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         await phone.WaitForAsync(() => phone.Screen.Top == "VideoPlayerPage" && phone.Screen.Read("Busy") is false, "the video");
         Assert.StartsWith($"{phone.BaseUrl}api/BabyDiaryApi/DownloadVideo/{BabyDiary}", (string?)phone.Screen.Read("VideoStreamUrl"));
     }
+
+    [Fact]
+    public async Task J15_AWeeksRecommendedReadingListsItsLeafletsAndOpensOne()
+    {
+        await phone.StartAsync();
+        await phone.SignInAsync();
+        await CarePlanShownAsync();
+        await phone.RunAsync("press Label_Reading_12");
+        await phone.WaitForAsync(() => phone.Screen.Top == "RecommendedReadingPage" && phone.Screen.Read("RecommendedReading.Items") is System.Collections.ICollection { Count: > 0 }, "the reading");
+        Assert.Equal("Dating scan Week 12", phone.Screen.Read("RecommendedReading.Header"));
+
+        // A leaflet needs the network.
+        await phone.RunAsync("offline", "tap OpenLeafletCommand RecommendedReading.Items[0].IdString");
+        Assert.StartsWith(AppResources.GeneralOfflineWarning, phone.Screen.PopupText);
+        await phone.RunAsync("back", "online", "tap OpenLeafletCommand RecommendedReading.Items[0].IdString");
+        await phone.WaitForAsync(() => Phone.Browser.Opened.LastOrDefault()?.ToString() == (string?)phone.Screen.Read("RecommendedReading.Items[0].Url"), "the leaflet in the browser");
+    }
+
+    [Fact]
+    public async Task J21_ACareRecordIsAddedByItsPhraseChosenThenHidden()
+    {
+        await phone.StartAsync();
+        await phone.SignInAsync();
+        await CarePlanShownAsync();
+        var invite = Server(s => s.Invites.Single(i => i.Id == new Guid("66666666-6666-6666-6666-666666666662")));
+        try
+        {
+            await OpenFromFlyoutAsync("AddCareRecordPage");
+            await phone.ShownAsync("AddCareRecordPage");
+
+            // A phrase no invite has is refused.
+            await phone.RunAsync("type ActivationPhrase red river", "tap NextCommand");
+            await phone.WaitForAsync(() => phone.Screen.Read("ErrorText") is string error && error == AppResources.CareRecordAddActivationFailure, "the phrase refused");
+
+            await phone.RunAsync("type ActivationPhrase green river", "tap NextCommand");
+            await phone.ShownAsync("VerifyNumberPage");
+            await phone.RunAsync($"type Code {Server(_ => invite.Code)}", "tap NextCommand");
+
+            // The popup offers the records the invite added; the one chosen opens.
+            await phone.WaitForAsync(() => phone.Screen.Top == "CareRecordSelectPopup" && phone.Screen.Read("CareRecords") is System.Collections.ICollection { Count: 2 }, "the new records");
+            Assert.Equal([NewPregnancy, NewBabyDiary], ((IEnumerable<CareRecordModel>)phone.Screen.Read("CareRecords")!).Select(r => r.Id).Order());
+            await phone.RunAsync($"tap SelectCareRecordCommand CareRecords[{Index<CareRecordModel>("CareRecords", r => r.Id == NewBabyDiary)}]");
+            await phone.WaitForAsync(() => phone.Screen.Top == "CarePlanPage" && phone.Screen.Read("SelectedCareRecord") is CareRecordModel { Id: var id } && id == NewBabyDiary, "the new baby diary");
+            Assert.Equal(5, ((System.Collections.ICollection)phone.Screen.Read("CareRecords")!).Count);
+
+            // The new pregnancy, closed, is hidden.
+            await OpenFromFlyoutAsync("ManageCareRecordsPage");
+            await phone.WaitForAsync(() => phone.Screen.Top == "ManageCareRecordsPage" && phone.Screen.Read("CareRecords") is System.Collections.ICollection { Count: 5 }, "the records to manage");
+            await phone.RunAsync($"tap CareRecordVisibilityChangeCommand CareRecords[{Index<CareRecordModel>("CareRecords", r => r.Id == NewPregnancy)}]");
+            await phone.WaitForAsync(() => Server(s => Jane(s).Grants.Single(g => g.EntityId == NewPregnancy).IsHidden), "the record hidden on the server");
+            Assert.True(((IEnumerable<CareRecordModel>)phone.Screen.Read("CareRecords")!).Single(r => r.Id == NewPregnancy).IsHidden);
+            await phone.RunAsync("tap BackCommand");
+            await phone.WaitForAsync(() => phone.Screen.Top == "CarePlanPage" && phone.Screen.Read("CareRecords") is System.Collections.ICollection { Count: 4 }, "the flyout without it");
+        }
+        finally
+        {
+            Server(s =>
+            {
+                invite.Used = false;
+                Jane(s).Grants.RemoveAll(g => g.EntityId == NewPregnancy || g.EntityId == NewBabyDiary);
+            });
+        }
+    }
 }
