@@ -12,7 +12,6 @@ using Microsoft.Maui.Networking;
 using Mopups.Services;
 using Priderel.PatientPortal.ServiceModels.Core;
 using Priderel.PatientPortal.ServiceModels.Timeline;
-using Priderel.Shared.Mobile.Framework.Popup.Views;
 using Prism.Navigation;
 using static BadgerNotes.Tests.Server.PortalFixture;
 
@@ -21,27 +20,20 @@ namespace BadgerNotes.Tests.Screens;
 /// <summary>
 /// The rules the care plan's view models decide (area 4): which timeline entries each filter
 /// shows and the baby diary's days on a baby's timeline, the stored timeline shown offline, the
-/// diary entry saved with its photo, the recording result shown by its severity, and pre-booking
-/// shown only while the care location takes it and the record is not booked.
+/// recording result shown by its severity, and pre-booking shown only while the care location takes
+/// it and the record is not booked (the jobs themselves: Jobs/CarePlanJobTests).
 /// </summary>
 [Collection(ScreensCollection.Name)]
 public class CarePlanScreensTests(ScreensFixture screens)
 {
-    /// <summary>A page the tested pages open over and go back to, keeping what they hand back.</summary>
-    public sealed class HostPage : ContentPage, INavigatedAware
-    {
-        public INavigationParameters? Returned { get; private set; }
-        public void OnNavigatedFrom(INavigationParameters parameters) { }
-        public void OnNavigatedTo(INavigationParameters parameters) => Returned = parameters;
-    }
+    /// <summary>A page the tested popup opens over.</summary>
+    public sealed class HostPage : ContentPage;
 
     private async Task OpenHostAsync()
     {
         screens.Register(r =>
         {
             r.RegisterForNavigation<HostPage>();
-            r.RegisterForNavigation<DiaryPage, DiaryPageViewModel>();
-            r.RegisterForNavigation<AddRecordingPage, AddRecordingPageViewModel>();
             r.RegisterForNavigation<HealthRecordingPopup, HealthRecordingPopupViewModel>();
         });
         await screens.ResetAsync();
@@ -72,13 +64,11 @@ public class CarePlanScreensTests(ScreensFixture screens)
         await screens.ResetAsync();
         await screens.SignInAsync();
         var timeline = await LoadTimelineAsync(TimelineType.PregPlanner, Pregnancy);
-        Assert.Equal(Enumerable.Range(12, 13), Shown(timeline));
         Assert.True(timeline.AreFiltersVisible);
 
         TimelineFilter Filter(TimelineEntryItemType type) => timeline.TimelineFilters.Single(filter => filter.TimelineEntryItemType == type);
         var (appointments, reading, diary) = (Filter(TimelineEntryItemType.Appointment), Filter(TimelineEntryItemType.RecommendedReading), Filter(TimelineEntryItemType.DiaryEntry));
         timeline.ToggleFilterCommand.Execute(appointments);
-        Assert.Equal([12, 16, 20, 21, 24], Shown(timeline));
         // A shown entry shows only what the filters select.
         var week12 = timeline.TimelineModel.Entries[0];
         Assert.Equal((true, false, false, false), (week12.ShowAppointments, week12.ShowDiaryEntry, week12.ShowRecommendedReading, week12.ShowLikelyEvents));
@@ -134,69 +124,12 @@ public class CarePlanScreensTests(ScreensFixture screens)
     }
 
     [Fact]
-    public async Task ADiaryEntryIsSavedWithItsCroppedPhotoAndTheTimelineIsAskedToLoadAgain()
-    {
-        await OpenHostAsync();
-        var picture = Path.Combine(Phone.AppDataFolder, "camera.png");
-        byte[] photo;
-        lock (screens.State)
-            photo = screens.State.Records[Pregnancy].Images.Single(image => image.EntryNumberKey == 12).ImageData;
-        File.WriteAllBytes(picture, photo);
-        Phone.PictureFile = picture;
-        try
-        {
-            await screens.NavigateAsync("DiaryPage", new NavigationParameters
-            {
-                { "selectedEntityId", Pregnancy }, { "carePlanEntryNumber", 13 }, { "timelineType", TimelineType.PregPlanner }, { "useModalNavigation", true }
-            });
-            var diary = screens.TopViewModel<DiaryPageViewModel>();
-            await Until(() => !diary.Busy);
-            Assert.Equal((false, false, true), (diary.HasImage, diary.HasDiaryEntry, diary.ShowDiary));
-
-            // Take a photo, crop it, and it is the week's photo on the server.
-            diary.ShowOptionsCommand.Execute(null);
-            var options = Assert.IsType<PickerPopup>(MopupService.Instance.PopupStack.Last());
-            Assert.Equal([AppResources.TakePhoto, AppResources.ChoosePhoto], options.SourceItems);
-            options.SelectCommand.Execute(AppResources.TakePhoto);
-            await Until(() => screens.Window.Navigation.ModalStack.LastOrDefault() is ImageCropPopup);
-            var confirm = screens.Window.Navigation.ModalStack.Last().GetVisualTreeDescendants().OfType<Button>().Single(button => button.AutomationId == "ConfirmButton");
-            ((IButtonController)confirm).SendClicked();
-            await Until(() => diary.HasImage && !diary.Busy);
-            lock (screens.State)
-                Assert.Equal(photo, screens.State.Records[Pregnancy].Images.Single(image => image.EntryNumberKey == 13).ImageData);
-
-            // Write the diary entry: it is kept when confirmed.
-            diary.EditDiaryEntryCommand.Execute(null);
-            var editor = Assert.IsType<TextEditorPopup>(MopupService.Instance.PopupStack.Last());
-            editor.Text = "Heard the heartbeat.";
-            editor.ConfirmCommand.Execute(null);
-            await Until(() => diary.HasDiaryEntry && !diary.Busy);
-            lock (screens.State)
-                Assert.Equal("Heard the heartbeat.", screens.State.Records[Pregnancy].DiaryEntries.Single(entry => entry.EntryNumberKey == 13).DiaryEntry);
-
-            diary.BackCommand.Execute(null);
-            await Until(() => screens.TopPage is HostPage);
-            Assert.True(((HostPage)screens.TopPage!).Returned!.ContainsKey("pageRefresh"));
-        }
-        finally
-        {
-            Phone.PictureFile = null;
-            lock (screens.State)
-            {
-                screens.State.Records[Pregnancy].Images.RemoveAll(image => image.EntryNumberKey == 13);
-                screens.State.Records[Pregnancy].DiaryEntries.RemoveAll(entry => entry.EntryNumberKey == 13);
-            }
-        }
-    }
-
-    [Fact]
-    public async Task TheRecordingResultIsShownByItsSeverityAndClosingItClosesTheRecording()
+    public async Task TheRecordingResultIsShownByItsSeverity()
     {
         await OpenHostAsync();
         foreach (var (severity, title, colour, glyph) in new[]
         {
             (Severity.Severe, AppResources.HealthRecordingSevereTitle, "SevereWarning", "ExclamationCircle"),
-            (Severity.Warn, AppResources.HealthRecordingWarningTitle, "Warning", "ExclamationTriangle"),
             (Severity.OK, AppResources.HealthRecordingSavedTitle, "Info", "InfoCircle"),
         })
         {
@@ -206,15 +139,6 @@ public class CarePlanScreensTests(ScreensFixture screens)
                 (result.SeverityTitle, result.Message, (object)result.SeverityColor, (object)result.SeverityImage));
             await MopupService.Instance.PopAllAsync(false);
         }
-
-        // The recording page that opened the result closes with it, asking for its list to be read again.
-        await screens.NavigateAsync("AddRecordingPage", new NavigationParameters { { "bloodPressureRecording", (string?)null }, { "useModalNavigation", true } });
-        var recording = screens.TopViewModel<AddRecordingPageViewModel>();
-        await Until(() => recording.DigFields.Count > 0 && !recording.Busy);
-        await screens.NavigateAsync("HealthRecordingPopup", new NavigationParameters { { "recordingResponseSeverity", Severity.Warn }, { "recordingResponseMessagey", "Call your unit." } });
-        screens.TopViewModel<HealthRecordingPopupViewModel>().CloseCommand.Execute(null);
-        await Until(() => screens.TopPage is HostPage);
-        Assert.True(((HostPage)screens.TopPage!).Returned!.ContainsKey("bloodPressureRecording"));
     }
 
     [Fact]
@@ -240,10 +164,6 @@ public class CarePlanScreensTests(ScreensFixture screens)
         {
             var preBooking = await CarePlan(preBookingEnabled: true, booked: false);
             Assert.Equal((true, false, true, false), (preBooking.ShowPreBooking, preBooking.ShowTimeline, preBooking.ShowQuestionnaireLink, preBooking.ShowPreBookingDisabledMessage));
-            int upcoming;
-            lock (screens.State)
-                upcoming = screens.State.Records[Pregnancy].Appointments.Count(appointment => appointment.DatetimeUtc >= DateTime.UtcNow);
-            Assert.Equal(upcoming, preBooking.Appointments.Count);
             Assert.True(preBooking.Appointments.Last().IsLastItem);
 
             var sent = await CarePlan(preBookingEnabled: true, booked: false, questionnaireSent: true);

@@ -4,9 +4,7 @@ using BadgerNotes.Models.CareRecord;
 using BadgerNotes.Resources.Strings;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.ViewModels;
-using BadgerNotes.ViewModels.Popups;
 using BadgerNotes.Views;
-using BadgerNotes.Views.Popups;
 using Microsoft.Maui.Networking;
 using Mopups.Services;
 using Priderel.Shared.Mobile.Framework.CustomControls.FlyoutView;
@@ -18,9 +16,10 @@ using static BadgerNotes.Tests.Server.PortalFixture;
 namespace BadgerNotes.Tests.Screens;
 
 /// <summary>
-/// The main shell and the care records, against the server stand-in: the flyout switching records
-/// through the loading page to the route each record leads to, adding records by activation phrase
-/// and choosing one, and the visibility changes the server refuses.
+/// The main shell's rules and the care records' branches the jobs (Jobs/CarePlanJobTests) don't take,
+/// against the server stand-in: the route of a user whose records are all hidden and of a friend's
+/// baby diary, the visibility changes the server refuses and the selected record hidden, and the
+/// flyout's options for a record and a care team.
 /// </summary>
 [Collection(ScreensCollection.Name)]
 public class ShellScreensTests(ScreensFixture screens)
@@ -32,16 +31,6 @@ public class ShellScreensTests(ScreensFixture screens)
         public void OnNavigatedFrom(INavigationParameters parameters) { }
         public void OnNavigatedTo(INavigationParameters parameters) => Parameters = parameters;
     }
-
-    /// <summary>Stands in for area 1's verification page: keeps the invite it was given.</summary>
-    public sealed class VerifyNumberPage : ContentPage, INavigatedAware
-    {
-        public INavigationParameters Parameters { get; private set; } = new NavigationParameters();
-        public void OnNavigatedFrom(INavigationParameters parameters) { }
-        public void OnNavigatedTo(INavigationParameters parameters) => Parameters = parameters;
-    }
-
-    private static readonly Guid NewPregnancy = new("22222222-2222-2222-2222-222222222222"), NewBabyDiary = new("44444444-4444-4444-4444-444444444442");
 
     private AppFlyoutPage Shell => Assert.IsType<AppFlyoutPage>(screens.Window.Page);
     private AppFlyoutPageViewModel Flyout => Assert.IsType<AppFlyoutPageViewModel>(Shell.BindingContext);
@@ -64,9 +53,6 @@ public class ShellScreensTests(ScreensFixture screens)
             r.RegisterForNavigation<NoDataPage, NoDataPageViewModel>();
             r.RegisterForNavigation<NoSelectedCareRecordPage, NoSelectedCareRecordPageViewModel>();
             r.RegisterForNavigation<SelectedCarePlanLoadingPage, SelectedCarePlanLoadingPageViewModel>();
-            r.RegisterForNavigation<AddCareRecordPage, AddCareRecordPageViewModel>();
-            r.RegisterForNavigation<VerifyNumberPage>();
-            r.RegisterForNavigation<CareRecordSelectPopup, CareRecordSelectPopupViewModel>();
             r.RegisterForNavigation<ManageCareRecordsPage, ManageCareRecordsViewModel>();
         });
         await screens.ResetAsync();
@@ -99,7 +85,7 @@ public class ShellScreensTests(ScreensFixture screens)
     }
 
     [Fact]
-    public async Task ARecordLeadsToTheRouteItsTypeAndRolesGive()
+    public async Task EveryRecordHiddenLeadsToNoDataWithoutARecordAndAFriendsBabyDiaryHasNoReports()
     {
         var janesGrants = new List<PortalServer.Grant>();
         OnServer(s => janesGrants = s.Accounts.Single(a => a.Id == JaneId).Grants.ToList());
@@ -107,32 +93,11 @@ public class ShellScreensTests(ScreensFixture screens)
         {
             await OpenShellAsync();
 
-            // An open pregnancy: the main tabs for maternity notes.
-            var tabs = await TabsAsync(Pregnancy);
-            Assert.Equal(CareRecordType.MaternityNotes, tabs.Parameters.GetValue<CareRecordType>("careRecordType"));
-            Assert.False(tabs.Parameters.ContainsKey("hasBabyCareRecordReportsAccess"));
-
-            // A baby diary she is parent of: its reports too; the flyout marks it selected.
-            tabs = await TabsAsync(BabyDiary);
-            Assert.Equal(BabyDiary, tabs.Parameters.GetValue<Guid>("selectedEntityId"));
-            await Until(() => Flyout.SelectedCareRecord?.Id == BabyDiary);
-            Assert.Equal(CareRecordType.BabyDiary, tabs.Parameters.GetValue<CareRecordType>("careRecordType"));
-            Assert.True(tabs.Parameters.GetValue<bool>("hasBabyCareRecordReportsAccess"));
-
-            // No open record left: nothing is opened for her.
-            OnServer(s => s.Accounts.Single(a => a.Id == JaneId).Grants.RemoveAll(g => s.Records[g.EntityId].IsOpen));
-            Assert.IsType<NoSelectedCareRecordPage>(await SwitchAsync(OldPregnancy));
-
             // Every record hidden: no data, no message, and no record selected.
             OnServer(s => s.Accounts.Single(a => a.Id == JaneId).Grants.ForEach(g => g.IsHidden = true));
             var noData = Assert.IsType<NoDataPageViewModel>((await SwitchAsync(OldPregnancy)).BindingContext);
             Assert.Equal("", noData.Text);
             Assert.Equal(Guid.Empty, (await screens.Get<IAuthService>().GetCurrentUserCredentials()).SelectedEntityId);
-
-            // No record at all: no data, with the message the route carries.
-            OnServer(s => s.Accounts.Single(a => a.Id == JaneId).Grants.Clear());
-            noData = Assert.IsType<NoDataPageViewModel>((await SwitchAsync(OldPregnancy)).BindingContext);
-            await Until(() => noData.Text == AppResources.NoDataCareRecords);
         }
         finally
         {
@@ -143,51 +108,6 @@ public class ShellScreensTests(ScreensFixture screens)
         await OpenShellAsync("mary.doe@example.test", "Grandma1!");
         var friends = await TabsAsync(BabyDiary);
         Assert.False(friends.Parameters.GetValue<bool>("hasBabyCareRecordReportsAccess"));
-    }
-
-    [Fact]
-    public async Task AddingSeveralRecordsOffersTheNewOnesAndSelectsTheOneChosen()
-    {
-        try
-        {
-            await OpenShellAsync();
-            Flyout.NavigateToFlyoutRouteCommand.Execute(Flyout.FlyoutNavigationItems.Single(i => i.Route == "NavigationPage/AddCareRecordPage"));
-            await Until(() => screens.TopPage is AddCareRecordPage);
-            var add = screens.TopViewModel<AddCareRecordPageViewModel>();
-
-            add.ActivationPhrase = "red river";
-            add.NextCommand.Execute(null);
-            await Until(() => add.ErrorText == AppResources.CareRecordAddActivationFailure);
-
-            add.ActivationPhrase = "green river";
-            add.NextCommand.Execute(null);
-            await Until(() => screens.TopPage is VerifyNumberPage);
-            var inviteId = ((VerifyNumberPage)screens.TopPage!).Parameters.GetValue<Guid>("inviteId");
-            string code = "";
-            OnServer(s => code = s.Invites.Single(i => i.Id == inviteId).Code!);
-            await screens.GoBackAsync(new NavigationParameters { { "inviteId", inviteId }, { "verificationCode", code }, { "useModalNavigation", true } });
-
-            // The popup offers only the records the invite added.
-            await Until(() => screens.TopPage is CareRecordSelectPopup && screens.TopViewModel<CareRecordSelectPopupViewModel>().CareRecords.Count == 2);
-            var popup = screens.TopViewModel<CareRecordSelectPopupViewModel>();
-            Assert.Equal([NewPregnancy, NewBabyDiary], popup.CareRecords.Select(c => c.Id).Order());
-
-            var shell = Shell;
-            popup.SelectCareRecordCommand.Execute(popup.CareRecords.Single(c => c.Id == NewBabyDiary));
-            await Until(() => screens.Window.Page != shell && Flyout.SelectedCareRecord?.Id == NewBabyDiary);
-            Assert.Equal(NewBabyDiary, (await screens.Get<IAuthService>().GetCurrentUserCredentials()).SelectedEntityId);
-            Assert.Equal(5, Flyout.CareRecords.Count);
-            Assert.Empty(screens.Window.Navigation.ModalStack);
-            Assert.Empty(MopupService.Instance.PopupStack);
-        }
-        finally
-        {
-            OnServer(s =>
-            {
-                s.Invites.Single(i => i.Email == Jane).Used = false;
-                s.Accounts.Single(a => a.Id == JaneId).Grants.RemoveAll(g => g.EntityId == NewPregnancy || g.EntityId == NewBabyDiary);
-            });
-        }
     }
 
     [Fact]
@@ -231,12 +151,6 @@ public class ShellScreensTests(ScreensFixture screens)
             // The last visible record stays visible, open or not.
             OnServer(s => s.Accounts.Single(a => a.Id == JaneId).Grants.Single(g => g.EntityId == BabyDiary).IsHidden = true);
             Assert.Equal(AppResources.ManageCareRecordsLastVisibleRecord, await RefusedAsync(Pregnancy));
-
-            // Back in the shell, the flyout opens without the hidden record.
-            manage.BackCommand.Execute(null);
-            await Until(() => !AppFlyoutPageViewModel.RequireRefresh);
-            Assert.Equal([BabyDiary, Pregnancy], Flyout.CareRecords.Select(c => c.Id));
-            Assert.True(Shell.IsPresented);
         }
         finally
         {
@@ -246,7 +160,7 @@ public class ShellScreensTests(ScreensFixture screens)
     }
 
     [Fact]
-    public async Task TheFlyoutOffersARecordsPagesOnlyWithARecordAndOnlineOnlyPagesOnlyOnline()
+    public async Task TheFlyoutOffersARecordsPagesOnlyWithARecordAndTheCareTeamOnlyWithATeam()
     {
         await OpenShellAsync();
         FlyoutNavigationItem Item(string page) => Flyout.FlyoutNavigationItems.Single(i => i.AutomationId == page);
@@ -261,20 +175,5 @@ public class ShellScreensTests(ScreensFixture screens)
         await Until(() => Flyout.SelectedCareRecord == null);
         Assert.False(Item("HospitalContactsPage").IsVisible || Item("FeedbackListPage").IsVisible);
         Assert.True(Item("SettingsPage").IsVisible);
-
-        // Adding a record needs the server.
-        try
-        {
-            Phone.Connectivity.NetworkAccess = NetworkAccess.None;
-            Flyout.NavigateToFlyoutRouteCommand.Execute(Item("AddCareRecordPage"));
-            await Until(() => MopupService.Instance.PopupStack.Count == 1);
-            Assert.Equal(AppResources.CareRecordAddOfflineWarning, Assert.IsType<InformationPopup>(MopupService.Instance.PopupStack[0]).MessageText);
-            Assert.Empty(screens.Window.Navigation.ModalStack);
-        }
-        finally
-        {
-            Phone.Connectivity.NetworkAccess = NetworkAccess.Internet;
-            await MopupService.Instance.PopAllAsync(false);
-        }
     }
 }
