@@ -2,7 +2,6 @@ using BadgerNotes.Device;
 using BadgerNotes.Models.CareRecord;
 using BadgerNotes.Resources.Strings;
 using BadgerNotes.Tests.Start;
-using Microsoft.Maui.Networking;
 using PortalServer;
 using Priderel.Shared.Mobile.Framework.CustomControls.FlyoutView;
 
@@ -60,13 +59,13 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         await phone.StartAsync();
         await phone.SignInAsync();
         await CarePlanShownAsync();
-        Assert.Equal([AppResources.CarePlanPageTitle, "My record", "Conversations", "Library"], Tabs());
+        Assert.Equal([AppResources.CarePlanPageTitle, AppResources.MaternityRecordTabTitle, AppResources.ConversationsTabTitle, AppResources.LibraryTabTitle], Tabs());
         await phone.RunAsync("tab Library");
         await phone.ShownAsync("LibraryPage");
         await phone.RunAsync("tab 0");
 
         await ChooseRecordAsync(BabyDiary, "CarePlanPage");
-        Assert.Equal([AppResources.TimelinePageTitle, "Reports", "Library"], Tabs());
+        Assert.Equal([AppResources.TimelinePageTitle, AppResources.BabyReportsTabTitle, AppResources.LibraryTabTitle], Tabs());
 
         // Adding a record needs the network: offline, the flyout says so.
         await phone.RunAsync("offline");
@@ -77,7 +76,7 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         var grants = Server(s => Jane(s).Grants.ToList());
         try
         {
-            // No open record left: none is selected, and the page says so.
+            // No open record left: the page says so (and offers to add one).
             Server(s => Jane(s).Grants.RemoveAll(g => s.Records[g.EntityId].IsOpen));
             await ChooseRecordAsync(OldPregnancy, "NoSelectedCareRecordPage");
             Assert.Equal(AppResources.NoOpenRecords, phone.Screen.Read("CareRecordsText"));
