@@ -95,8 +95,9 @@ public class CarePlanJobTests(PhoneAppFixture phone)
     [Fact]
     public async Task J11_PreBookingWhileNotBookedThenTheTimelineItsFiltersANutshellAndTheBabysDays()
     {
-        // Not booked yet, at a unit that takes pre-booking questionnaires: the questionnaire and the upcoming appointments.
+        // Not booked yet, at a unit that takes pre-booking questionnaires: the upcoming appointments, and the questionnaire, answered.
         var record = Server(s => s.Records[Pregnancy]);
+        var form = Server(_ => record.Registration!.DIGViewModel);
         Server(_ => (record.Preferences!.CareLocationPreferences.MatNotesPrebookingEnabled, record.Booked) = (true, false));
         try
         {
@@ -109,13 +110,14 @@ public class CarePlanJobTests(PhoneAppFixture phone)
             await phone.RunAsync("offline", "tap NavigateToPreBookingQuestionnairePageCommand");
             Assert.StartsWith(AppResources.GeneralOfflineWarning, phone.Screen.PopupText);
             await phone.RunAsync("back", "online", "tap NavigateToPreBookingQuestionnairePageCommand");
-            await phone.WaitForAsync(() => phone.Screen.Top == "PreBookingModifyPage" && phone.Screen.Read("DigFields") is System.Collections.ICollection { Count: > 0 }, "the questionnaire");
-            await phone.RunAsync("tap CancelCommand");
+            await phone.WaitForAsync(() => phone.Screen.Top == "PreBookingModifyPage" && phone.Screen.Read("DigFields[5].Value") is "Teacher", "the questionnaire");
+            await phone.RunAsync("type DigFields[5].Value Head teacher", "tap SaveCommand");
             await phone.ShownAsync("CarePlanPage");
+            Assert.Contains("Head teacher", Server(_ => Newtonsoft.Json.JsonConvert.SerializeObject(record.Registration!.DIGViewModel)));
         }
         finally
         {
-            Server(_ => (record.Preferences!.CareLocationPreferences.MatNotesPrebookingEnabled, record.Booked) = (false, true));
+            Server(_ => (record.Preferences!.CareLocationPreferences.MatNotesPrebookingEnabled, record.Booked, record.Registration!.DIGViewModel) = (false, true, form));
         }
 
         // The earlier pregnancy: its weeks, and its baby's days with his diary.
