@@ -72,7 +72,7 @@ public sealed class TouchScreen(Window window)
         run.Execute(parameter);
     }
 
-    /// <summary>Sets a bound property as its Entry would (or as a picker does, to an item of a bound list: "List[i]"), else types into the named entry.</summary>
+    /// <summary>Sets a bound property as its Entry would (or as a picker does, to an item of a bound list: "List[i]"; a switch's value stays a bool), else types into the named entry.</summary>
     public void Type(string property, string text)
     {
         Touched?.Invoke();
@@ -84,7 +84,7 @@ public sealed class TouchScreen(Window window)
         var (target, _) = Find(property, _ => true);
         var (owner, name) = Owner(target, property);
         var info = owner.GetType().GetProperty(name) ?? throw new InvalidOperationException($"No property '{property}'.");
-        info.SetValue(owner, text.Contains('[') && TryResolve(target, text, out var item) ? item : Convert(text, info.PropertyType));
+        info.SetValue(owner, text.Contains('[') && TryResolve(target, text, out var item) ? item : Convert(text, info.GetValue(owner) is bool ? typeof(bool) : info.PropertyType));
     }
 
     /// <summary>Clicks the named button (x:Name, AutomationId or its text), for handlers in code-behind.</summary>
