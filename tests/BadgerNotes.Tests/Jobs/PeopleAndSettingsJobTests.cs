@@ -1,6 +1,7 @@
 using BadgerNotes.Device;
 using BadgerNotes.Models.Shared;
 using BadgerNotes.Resources.Strings;
+using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Tests.Start;
 using BadgerNotes.Themes;
 using PortalServer;
@@ -176,8 +177,12 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
             await phone.ShownAsync("CarePlanPage");
             Assert.Equal(ThemeType.Dark, phone.Get<IThemeManager>().CurrentTheme);
 
+            // The account deletion page sends the user to the hospital's contacts.
             await MenuAsync(DeleteAccount, "DeleteAccountPage");
-            await phone.RunAsync("tap BackCommand");
+            await phone.RunAsync("tap OpenHospitalContactsCommand");
+            await phone.ShownAsync("HospitalContactsPage");
+            await phone.WaitForAsync(() => phone.Screen.Read("ShowHospitalContacts") is true, "the hospital's contacts");
+            await phone.RunAsync("tap BackCommand", "tap BackCommand");
             await phone.ShownAsync("CarePlanPage");
             await MenuAsync(Settings, "SettingsPage");
             await phone.RunAsync("tap LogoutCommand");
@@ -185,6 +190,8 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
             await phone.RunAsync("tap ConfirmCommand");
             await phone.ShownAsync("WelcomePage");
             Assert.Equal("WelcomePage", phone.Screen.PageStack);
+            Assert.Null(await phone.Get<IAuthService>().GetCurrentUserCredentials());
+            Assert.Empty(await phone.Get<IMembershipService>().GetAllOfflineUserRolesAsync());
         }
         finally
         {

@@ -1,4 +1,3 @@
-using BadgerNotes.Resources.Strings;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Tests.Server;
 using BadgerNotes.ViewModels.FriendsAndFamily;
@@ -7,13 +6,13 @@ using Mopups.Services;
 using Priderel.PatientPortal.ServiceModels.FriendsAndFamily;
 using Priderel.PatientPortal.ServiceModels.Membership;
 using Priderel.PatientPortal.ServiceModels.Security;
-using Priderel.Shared.Mobile.Framework.Popup.Views;
 
 namespace BadgerNotes.Tests.Screens;
 
 /// <summary>
-/// The friends and family rules the signed-in parent meets on her screens, against the server
-/// stand-in: what an invite needs before it is sent, and a cancelled invite leaving her list.
+/// The friends and family rules the signed-in parent meets on her screens that the friends and family
+/// job (J20) doesn't take, against the server stand-in: an invite's required fields, and an invite of
+/// two roles listed as one row and cancelled whole.
 /// </summary>
 [Collection(ScreensCollection.Name)]
 public class PeopleScreensTests(ScreensFixture screens)
@@ -38,7 +37,7 @@ public class PeopleScreensTests(ScreensFixture screens)
     }
 
     [Fact]
-    public async Task AnInviteIsSentOnlyWithAnEmailASecurityPhraseAndSomeAccess()
+    public async Task AnInviteWithoutAnEmailOrASecurityPhraseIsMarkedAndNotSent()
     {
         var list = await OpenListAsync();
         list.InviteNewUserCommand.Execute(null);
@@ -48,42 +47,16 @@ public class PeopleScreensTests(ScreensFixture screens)
         int Invites() { lock (screens.State) return screens.State.Invites.Count; }
         var before = Invites();
 
-        // Nothing filled in: the e-mail and the security phrase are marked, nothing is sent.
+        invite.EntityRoleFields.Single().HasReportsAccess = true;
         invite.SaveCommand.Execute(null);
         await Until(() => invite.CanExecute);
         Assert.Equal(["EmailAddress", "ActivationPhrase"], invite.DigFields.Where(field => !field.IsValid).Select(field => field.FieldName));
-
-        // Filled in as the form's entries fill it, but no access chosen: the user is told, nothing is sent.
-        foreach (var (name, text) in new[] { ("Forename", "Sue"), ("Surname", "Smith"), ("EmailAddress", " sue.smith@example.test "), ("ActivationPhrase", "red apple") })
-        {
-            var field = invite.DigFields.Single(f => f.FieldName == name);
-            field.Value = text;
-            field.IsValid = true;
-        }
-        invite.SaveCommand.Execute(null);
-        var popup = await PopupAsync<InformationPopup>();
-        Assert.Equal(AppResources.FriendsInviteNoAccessWarning, popup.MessageText);
-        popup.ConfirmCommand.Execute(null);
-        await Until(() => invite.CanExecute);
         Assert.Equal(before, Invites());
         Assert.IsType<InviteUserPage>(screens.TopPage);
-
-        // Reports access to the baby's diary: the invite goes, and the list shows it on return.
-        var access = Assert.Single(invite.EntityRoleFields);
-        access.HasReportsAccess = true;
-        invite.SaveCommand.Execute(null);
-        await Until(() => screens.TopPage is FriendsAndFamilyPage);
-        lock (screens.State)
-        {
-            var sent = screens.State.Invites.Single(i => i.Email == "sue.smith@example.test");
-            Assert.Equal(("red apple", "Sue", "Smith"), (sent.SecurityPhrase, sent.Forename, sent.Surname));
-            Assert.Equal([(PortalFixture.BabyDiary, PatientRoles.BabyDiaryFriendReportId)], sent.EntityRoles.Select(role => (role.EntityId, role.RoleId)));
-        }
-        await Until(() => list.InvitedUsers.Items.Any(item => item.Title.StartsWith("Sue Smith")));
     }
 
     [Fact]
-    public async Task ACancelledInviteLeavesTheList()
+    public async Task AnInviteGivingBothRolesIsOneRowCancelledWhole()
     {
         // An invite giving both roles, which the list groups into one row.
         var list = await OpenListAsync(async () => Assert.True(await screens.Get<IMembershipService>().InviteFriendsAndFamilyAsync(
@@ -105,12 +78,6 @@ public class PeopleScreensTests(ScreensFixture screens)
         lock (screens.State)
             Assert.DoesNotContain(screens.State.Invites, i => i.Email == "ann.lee@example.test");
         Assert.Empty(MopupService.Instance.PopupStack);
-    }
-
-    private static async Task<T> PopupAsync<T>()
-    {
-        await Until(() => MopupService.Instance.PopupStack.LastOrDefault() is T);
-        return (T)(object)MopupService.Instance.PopupStack.Last();
     }
 
     private static async Task Until(Func<bool> done)

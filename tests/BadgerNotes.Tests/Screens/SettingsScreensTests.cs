@@ -12,16 +12,13 @@ using Prism.Navigation;
 namespace BadgerNotes.Tests.Screens;
 
 /// <summary>
-/// The settings rules, each reached from the settings page as the user reaches it, against the
-/// server stand-in: the password and PIN changes and what they check, the profile saved only when
-/// changed, and logging out.
+/// The settings rules the settings job (J23) doesn't take, each reached from the settings page as the
+/// user reaches it, against the server stand-in: what the password and PIN changes refuse, the profile's
+/// save waiting for a change, and log out asking first.
 /// </summary>
 [Collection(ScreensCollection.Name)]
 public class SettingsScreensTests(ScreensFixture screens)
 {
-    /// <summary>Stands in for the welcome page (the start-up screens' own) that log out goes to.</summary>
-    public sealed class WelcomePage : ContentPage;
-
     private async Task<SettingsPageViewModel> OpenSettingsAsync()
     {
         screens.Register(r =>
@@ -30,7 +27,6 @@ public class SettingsScreensTests(ScreensFixture screens)
             r.RegisterForNavigation<ChangePasswordPage, ChangePasswordPageViewModel>();
             r.RegisterForNavigation<ChangePinCodePage, ChangePinCodePageViewModel>();
             r.RegisterForNavigation<ProfilePage, ProfilePageViewModel>();
-            r.RegisterForNavigation<WelcomePage>();
         });
         await screens.ResetAsync();
         await screens.SignInAsync();
@@ -45,41 +41,19 @@ public class SettingsScreensTests(ScreensFixture screens)
     }
 
     [Fact]
-    public async Task APasswordChangeIsRefusedWhenTheNewOnesDifferOrTheServerSaysNo()
+    public async Task APasswordChangeIsRefusedWhenTheServerSaysNo()
     {
         var settings = await OpenSettingsAsync();
         settings.NavigateToPageCommand.Execute(settings.Personalisation.Items.Single(item => item.Title == AppResources.SettingsGroupSecChangePassword));
         await Until(() => screens.TopPage is ChangePasswordPage);
         var page = screens.TopViewModel<ChangePasswordPageViewModel>();
 
-        async Task UpdateAsync(string old, string password, string retyped)
-        {
-            (page.OldPassword, page.Password, page.RetypedPassword) = (old, password, retyped);
-            page.UpdateCommand.Execute(null);
-            await Until(() => page.CanExecute);
-        }
-
-        await UpdateAsync(PortalFixture.JanePassword, "Badger2Notes!", "Badger2Notez!");
-        Assert.Equal(AppResources.UpdatePasswordNotMatch, page.ErrorText);
-        await UpdateAsync("NotMyPassword1!", "Badger2Notes!", "Badger2Notes!");
+        (page.OldPassword, page.Password, page.RetypedPassword) = ("NotMyPassword1!", "Badger2Notes!", "Badger2Notes!");
+        page.UpdateCommand.Execute(null);
+        await Until(() => page.CanExecute);
         Assert.Equal(AppResources.UpdatePasswordFailed, page.ErrorText);
         Assert.Equal(PortalFixture.JanePassword, ServerPassword());
         Assert.IsType<ChangePasswordPage>(screens.TopPage);
-
-        // Accepted: the phone renews its session with the new password from now on.
-        try
-        {
-            await UpdateAsync(PortalFixture.JanePassword, "Badger2Notes!", "Badger2Notes!");
-            await Until(() => screens.TopPage is SettingsPage);
-            Assert.Equal("Badger2Notes!", ServerPassword());
-            Assert.Equal("Badger2Notes!", (await screens.Get<IAuthService>().GetCurrentUserCredentials()).Password);
-            Assert.True((await screens.Get<IAuthService>().RefreshSession(PortalFixture.Ct)).Success);
-        }
-        finally
-        {
-            lock (screens.State)
-                screens.State.ByEmail(PortalFixture.Jane)!.Password = PortalFixture.JanePassword;
-        }
     }
 
     [Fact]
@@ -105,14 +79,11 @@ public class SettingsScreensTests(ScreensFixture screens)
         await UpdateAsync("135792", "123456", "123456");
         Assert.Equal(AppResources.InvalidPinComplexity, page.ErrorText);
         Assert.Equal("135792", (await auth.GetCurrentUserCredentials()).Passcode);
-
-        await UpdateAsync("135792", "246813", "246813");
-        await Until(() => screens.TopPage is SettingsPage);
-        Assert.Equal("246813", (await auth.GetCurrentUserCredentials()).Passcode);
+        Assert.IsType<ChangePinCodePage>(screens.TopPage);
     }
 
     [Fact]
-    public async Task TheProfileIsSavedOnlyWhenChanged()
+    public async Task TheProfileCanBeSavedOnlyOnceChanged()
     {
         await OpenSettingsAsync();
         await screens.NavigateAsync("NavigationPage/ProfilePage", new NavigationParameters { { KnownNavigationParameters.UseModalNavigation, true } });
@@ -121,25 +92,12 @@ public class SettingsScreensTests(ScreensFixture screens)
         Assert.Equal(["Jane", "Doe", PortalFixture.Jane, "07700 900001"], page.DigFields.Select(field => field.Value));
         Assert.False(page.SaveCommand.CanExecute(null));
 
-        var mobile = page.DigFields.Single(field => field.FieldName == "MobilePhone");
-        mobile.Value = "07700 900555";
+        page.DigFields.Single(field => field.FieldName == "MobilePhone").Value = "07700 900555";
         Assert.True(page.SaveCommand.CanExecute(null));
-        try
-        {
-            page.SaveCommand.Execute(null);
-            await Until(() => screens.TopPage is SettingsPage);
-            lock (screens.State)
-                Assert.Equal("07700 900555", screens.State.ByEmail(PortalFixture.Jane)!.Profile.MobilePhone);
-        }
-        finally
-        {
-            lock (screens.State)
-                screens.State.ByEmail(PortalFixture.Jane)!.Profile.MobilePhone = "07700 900001";
-        }
     }
 
     [Fact]
-    public async Task LoggingOutAsksFirstThenWipesTheSessionBeforeTheWelcomePage()
+    public async Task LoggingOutAsksFirstAndNoKeepsTheSession()
     {
         var settings = await OpenSettingsAsync();
         var auth = screens.Get<IAuthService>();
@@ -149,12 +107,6 @@ public class SettingsScreensTests(ScreensFixture screens)
         await Until(() => settings.CanExecute);
         Assert.NotNull(await auth.GetCurrentUserCredentials());
         Assert.IsType<SettingsPage>(screens.TopPage);
-
-        settings.LogoutCommand.Execute(null);
-        (await ConfirmAsync()).ConfirmCommand.Execute(null);
-        await Until(() => screens.TopPage is WelcomePage);
-        Assert.Null(await auth.GetCurrentUserCredentials());
-        Assert.Empty(await screens.Get<IMembershipService>().GetAllOfflineUserRolesAsync());
     }
 
     private static async Task<ConfirmPopup> ConfirmAsync()
