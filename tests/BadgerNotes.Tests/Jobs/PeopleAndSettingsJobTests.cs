@@ -182,7 +182,9 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
             await phone.RunAsync("tap OpenHospitalContactsCommand");
             await phone.ShownAsync("HospitalContactsPage");
             await phone.WaitForAsync(() => phone.Screen.Read("ShowHospitalContacts") is true, "the hospital's contacts");
-            await phone.RunAsync("tap BackCommand", "tap BackCommand");
+            await phone.RunAsync("tap BackCommand");
+            await phone.ShownAsync("DeleteAccountPage");
+            await phone.RunAsync("tap BackCommand");
             await phone.ShownAsync("CarePlanPage");
             await MenuAsync(Settings, "SettingsPage");
             await phone.RunAsync("tap LogoutCommand");
