@@ -266,7 +266,7 @@ public class DatabaseContextService : IDatabaseContextService
         => _connection.ExecuteScalar<T>(query, args);
     public async Task<T?> ExecuteScalarAsync<T>(string query, params object[] args) where T : new()
     {
-        async Task<T?> Execute() => await _connectionAsync.ExecuteScalarAsync<T>(query, args);
+        async Task<T?> Execute() => await _connectionAsync.ExecuteScalarAsync<T>(query, args).ConfigureAwait(false);
         return await AttemptAndRetry(Execute).ConfigureAwait(false);
     }
 
@@ -290,7 +290,7 @@ public class DatabaseContextService : IDatabaseContextService
         => _connection.Query<T>(query, args);
     public async Task<List<T>?> QueryAsync<T>(string query, params object[] args) where T : new()
     {
-        async Task<List<T>?> Execute() => await _connectionAsync.QueryAsync<T>(query, args);
+        async Task<List<T>?> Execute() => await _connectionAsync.QueryAsync<T>(query, args).ConfigureAwait(false);
         return await AttemptAndRetry(Execute).ConfigureAwait(false);
     }
 
