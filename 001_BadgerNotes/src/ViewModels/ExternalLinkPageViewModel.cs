@@ -73,6 +73,7 @@ public class ExternalLinkPageViewModel : AppBaseViewModel
             SubTitle = AppResources.ShareNotesWithGPHelpText;
         }
 
+        base.Busy = false;
         await base.OnNavigatedToNewAsync(parameters);
     }
 
