@@ -138,6 +138,7 @@ namespace BadgerNotes.ViewModels
                     // The item is already shown as read before the service call, so a failed call
                     // leaves the list out of step with the store.
                     await _messageInboxService.MarkAsRead(_selectedEntityId, message, GetCurrentCancellationToken());
+                    _messageInboxService.RefreshMessageCounter();
                 }
             
             Busy = false;
