@@ -37,10 +37,10 @@ namespace BadgerNotes.Views
                 var glossaryViewModel = ContainerLocator.Container.Resolve<GlossaryViewModel>();
                 AddTabToPage(glossaryView, glossaryViewModel, BadgerNotes.Resources.Strings.AppResources.GlossaryTabTitle, parameters);
 
-                if (isTabs == true)
+                if (isTabs == true || SFTabsView.IsLoaded)
                 {
-                    // On a rebuild, IsActive is resynced by hand here. On a first build the Loaded
-                    // handler does it.
+                    // On a rebuild, or once the tab view has loaded, IsActive is resynced by hand
+                    // here. On a first build before it loads the Loaded handler does it.
                     TabView_OnSelectionChanged(this, null);
                 }
             }
