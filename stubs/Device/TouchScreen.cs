@@ -87,7 +87,7 @@ public sealed class TouchScreen(Window window)
         info.SetValue(owner, text.Contains('[') && TryResolve(target, text, out var item) ? item : Convert(text, info.PropertyType));
     }
 
-    /// <summary>Clicks the named button (x:Name, AutomationId or its text), for handlers in code-behind.</summary>
+    /// <summary>Clicks the named button (x:Name, AutomationId or its text), for handlers in code-behind, or taps the row a label shows that text in.</summary>
     public void Press(string name)
     {
         Touched?.Invoke();
@@ -108,10 +108,17 @@ public sealed class TouchScreen(Window window)
         }
     }
 
-    /// <summary>Chooses a tab of the tabbed page holding the visible page, by its title or index.</summary>
+    /// <summary>Chooses a tab of a tab view on the visible page by its header, else of the tabbed page holding it, by its title or index.</summary>
     public void Tab(string titleOrIndex)
     {
         Touched?.Invoke();
+        foreach (var view in VisiblePage is { } page ? Descendants(page) : [])
+            if (view.GetType().GetProperty("Items")?.GetValue(view) is IList items && view.GetType().GetProperty("SelectedIndex") is { } selected
+                && items.Cast<object>().ToList().FindIndex(i => string.Equals(i.GetType().GetProperty("Header")?.GetValue(i) as string, titleOrIndex, StringComparison.OrdinalIgnoreCase)) is >= 0 and var found)
+            {
+                selected.SetValue(view, found);
+                return;
+            }
         var tabs = Holders(VisiblePage).OfType<TabbedPage>().FirstOrDefault() ?? VisiblePage as TabbedPage
             ?? throw new InvalidOperationException($"{Top} has no tabs.");
         tabs.CurrentPage = int.TryParse(titleOrIndex, out var index)
@@ -205,20 +212,22 @@ public sealed class TouchScreen(Window window)
         throw new InvalidOperationException($"No '{path}' on {Top}.");
     }
 
-    // The element named so in the top page: x:Name, AutomationId, StyleId, or a button's text.
+    // The element named so in the top page: x:Name, AutomationId, StyleId, a button's text, or the row a label shows it in.
     Element? Named(string name)
     {
         if (TopPage is not { } page)
             return null;
         return page.FindByName(name) as Element
             ?? Descendants(page).FirstOrDefault(e => e is VisualElement v && (v.AutomationId == name || v.StyleId == name))
-            ?? Descendants(page).OfType<Button>().FirstOrDefault(b => string.Equals(b.Text, name, StringComparison.OrdinalIgnoreCase));
+            ?? Descendants(page).OfType<Button>().FirstOrDefault(b => string.Equals(b.Text, name, StringComparison.OrdinalIgnoreCase))
+            ?? Descendants(page).OfType<Label>().Where(l => l.IsVisible && l.Text == name)
+                .Select(l => SelfAndAncestors(l).FirstOrDefault(e => e is View { GestureRecognizers.Count: > 0 })).FirstOrDefault(row => row != null);
     }
 
-    // The argument: an item of a bound list ("Items[2]"), else the text converted to what the command takes.
+    // The argument: an item of a bound list ("Items[2]") or a bound value ("Item.Child"), else the text converted to what the command takes.
     static object? Argument(object target, ICommand command, string argument)
     {
-        if (argument.Contains('[') && TryResolve(target, argument, out var item))
+        if ((argument.Contains('[') || argument.Contains('.')) && TryResolve(target, argument, out var item))
             return item;
         var type = command.GetType();
         while (type != null && !(type.IsGenericType && type.GetGenericArguments().Length == 1))
@@ -296,6 +305,13 @@ public sealed class TouchScreen(Window window)
         for (var parent = page?.Parent; parent != null; parent = parent.Parent)
             if (parent is Page holder)
                 yield return holder;
+    }
+
+    // The element and the views holding it, nearest first.
+    static IEnumerable<Element> SelfAndAncestors(Element element)
+    {
+        for (Element? e = element; e is not (null or Page); e = e.Parent)
+            yield return e;
     }
 
     static Page? Leaf(Page? page) => page switch
