@@ -96,6 +96,11 @@ public static class PortalServerApp
         // The help pages the login help and the tutorial page open in the browser.
         app.MapGet("/Help/Faq", () => Results.Content(Page("Frequently asked questions", "<p>Ask your maternity unit for your invite and security phrase.</p>"), "text/html"));
         app.MapGet("/Help/Tutorial", () => Results.Content(Page("Maternity user tutorial", "<p>A tour of BadgerNotes.</p>"), "text/html"));
+        // A library's files (a chart's PDF), at the address its knibblet names under the portal.
+        app.MapGet("/Library/Files/{id:guid}.pdf", (Guid id) =>
+        {
+            lock (s) return s.Files.TryGetValue(id, out var f) ? Results.Bytes(f.Bytes, f.MimeType) : Results.NotFound();
+        });
 
         // NHS login: Login signs in as an identity that has an account (the seeded patient unless nhsNumber says
         // otherwise), Register makes a new identity for account creation; both redirect to Success with a refresh token.
