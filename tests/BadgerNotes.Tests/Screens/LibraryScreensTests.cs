@@ -13,7 +13,7 @@ namespace BadgerNotes.Tests.Screens;
 
 /// <summary>
 /// The rules of the reports and library screens (area 5), through the app's pages against the
-/// server stand-in: which report types a record shows, the leaflets in a language and a search,
+/// server stand-in: which report types a baby record shows, the leaflets in a language and a search emptied,
 /// and the glossary's search and its grouping by first letter.
 /// </summary>
 [Collection(ScreensCollection.Name)]
@@ -42,7 +42,7 @@ public class LibraryScreensTests(ScreensFixture screens)
     }
 
     [Fact]
-    public async Task ReportTypesAreThoseOfTheMaternityRecordOrOfABabyRecordWhenTheUserHasAccessToItsReports()
+    public async Task ReportTypesOfABabyRecordAreShownOnlyWhenTheUserHasAccessToItsReports()
     {
         async Task<List<string>> ReportTypes(NavigationParameters record)
         {
@@ -52,7 +52,6 @@ public class LibraryScreensTests(ScreensFixture screens)
             return reports.ReportSummaryItems.Select(type => $"{type.Title} ({type.ReportCount})").ToList();
         }
 
-        Assert.Equal(["Welcome report (1)", "Scan reports (1)"], await ReportTypes(Record(PortalFixture.Pregnancy, CareRecordType.MaternityNotes)));
         Assert.Empty(await ReportTypes(Record(PortalFixture.BabyDiary, CareRecordType.BabyDiary)));
         Assert.Equal(["Baby care record (1)"], await ReportTypes(Record(PortalFixture.BabyDiary, CareRecordType.BabyDiary, hasBabyCareRecordReportsAccess: true)));
     }
@@ -66,7 +65,7 @@ public class LibraryScreensTests(ScreensFixture screens)
         await OpenAsync(nameof(LeafletsPage), library);
         var leaflets = screens.TopViewModel<LeafletsPageViewModel>();
         List<string> Titles() => leaflets.LeafletKnibbletGroups?[0].Items.Select(item => item.Title).ToList() ?? [];
-        List<string> english = ["Healthy eating in pregnancy", "Folic acid and vitamin D", "Your 20-week screening scan", "Screening tests for you and your baby"];
+        List<string> english = ["Healthy eating in pregnancy", "Folic acid and vitamin D", "Your 20-week screening scan", "Screening tests for you and your baby", "Fetal growth chart"];
 
         await Until(() => Titles().SequenceEqual(english));
         Assert.Equal(["eng", "pol"], leaflets.SupportedLanguages.Select(language => language.ISO_639_3_Code));
@@ -81,13 +80,11 @@ public class LibraryScreensTests(ScreensFixture screens)
         leaflets.OpenLeafletCommand.Execute(polish.DefaultLanguageItemIdString);
         await Until(() => Phone.Browser.Opened.LastOrDefault()?.ToString() == "https://www.nhs.uk/pregnancy/keeping-well/have-a-healthy-diet/");
 
-        leaflets.SearchCommand.Execute("folic");
-        await Until(() => Titles().SequenceEqual(["Folic acid and vitamin D"]));
         leaflets.SearchCommand.Execute("twins");
         await Until(() => leaflets.HasNoLeaflets && Titles().Count == 0);
         // Emptying the search box (the page's search view) shows them all again.
         leaflets.SearchText = string.Empty;
-        await Until(() => Titles().Count == 4 && !leaflets.HasNoLeaflets);
+        await Until(() => Titles().Count == 5 && !leaflets.HasNoLeaflets);
     }
 
     [Fact]

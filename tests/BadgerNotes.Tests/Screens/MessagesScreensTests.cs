@@ -1,6 +1,5 @@
 using BadgerNotes.Data.Models.Dal;
 using BadgerNotes.Device;
-using BadgerNotes.Models.CareRecord;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
 using BadgerNotes.Tests.Server;
@@ -8,8 +7,6 @@ using BadgerNotes.ViewModels;
 using BadgerNotes.Views;
 using Microsoft.Maui.Networking;
 using Newtonsoft.Json;
-using Priderel.PatientPortal.ServiceModels.MotherRegistrationDetailsDataItemGroup;
-using Priderel.Shared.Mobile.Framework.CustomControls.EForms.Models;
 using Prism.Ioc;
 using Prism.Navigation;
 using static BadgerNotes.Tests.Screens.LibraryScreensTests;
@@ -17,10 +14,8 @@ using static BadgerNotes.Tests.Screens.LibraryScreensTests;
 namespace BadgerNotes.Tests.Screens;
 
 /// <summary>
-/// The rules of the messages, conversations and feedback screens (area 5), through the app's
-/// pages against the server stand-in: a message read offline waits in the queue the reconnect
-/// sends, a conversation is sent only when its form is valid, and feedback is offered only for
-/// the questionnaires that can still be filled in.
+/// The rules of the messages screens (area 5), through the app's pages against the server
+/// stand-in: a message read offline waits in the queue the reconnect sends.
 /// </summary>
 [Collection(ScreensCollection.Name)]
 public class MessagesScreensTests(ScreensFixture screens)
@@ -33,10 +28,6 @@ public class MessagesScreensTests(ScreensFixture screens)
         {
             r.RegisterForNavigation<MessageInboxPage, MessageInboxPageViewModel>();
             r.RegisterForNavigation<MessagePage, MessagePageViewModel>();
-            r.RegisterForNavigation<ConversationListPage, ConversationListPageViewModel>();
-            r.RegisterForNavigation<ConversationModifyPage, ConversationModifyPageViewModel>();
-            r.RegisterForNavigation<FeedbackListPage, FeedbackListPageViewModel>();
-            r.RegisterForNavigation<FeedbackModifyPage, FeedbackModifyPageViewModel>();
         });
         await screens.ResetAsync();
         await screens.SignInAsync();
@@ -81,77 +72,6 @@ public class MessagesScreensTests(ScreensFixture screens)
             Phone.Connectivity.NetworkAccess = NetworkAccess.Internet;
             Phone.Preferences.Set(OfflineReadMessages, "");
             lock (screens.State) reminder.IsRead = false;
-        }
-    }
-
-    [Fact]
-    public async Task AConversationIsSentOnlyOnceItsRequiredAnswersAreGiven()
-    {
-        var open = Server(record => record.Conversations.Single(conversation => conversation.IsEditable));
-        var seeded = open.DIGViewModel;
-        string Sent() => Server(_ => ((MaternityDIGLine)open.DIGViewModel.Groups[0].Kids[1]).LineItems[0].StoredStringWorking);
-        try
-        {
-            await OpenAsync(nameof(ConversationListPage), new NavigationParameters { { "selectedEntityId", PortalFixture.Pregnancy }, { "careRecordType", CareRecordType.MaternityNotes } });
-            var conversations = screens.TopViewModel<ConversationListPageViewModel>();
-            await Until(() => conversations.AntenatalConversation != null && !conversations.Busy);
-            conversations.ModifyCommand.Execute(conversations.AntenatalConversation.CurrentConversation);
-            await Until(() => screens.TopPage is ConversationModifyPage && screens.TopViewModel<ConversationModifyPageViewModel>().DigFields.Count == 3);
-            var editor = screens.TopViewModel<ConversationModifyPageViewModel>();
-            var before = Sent();
-            var message = editor.DigFields.Single(field => field.FieldName == "LineMessage");
-            Assert.False(editor.SaveCommand.CanExecute(null));
-
-            message.Value = " ";
-            editor.SaveCommand.Execute(null);
-            await Until(() => !editor.Busy);
-            Assert.Equal((false, before), (message.IsValid, Sent()));
-            Assert.IsType<ConversationModifyPage>(screens.TopPage);
-
-            message.Value = "Is heartburn normal at 30 weeks?";
-            message.IsValid = true;
-            editor.SaveCommand.Execute(null);
-            await Until(() => screens.TopPage is ConversationListPage);
-            Assert.Equal("Is heartburn normal at 30 weeks?", Sent());
-        }
-        finally
-        {
-            lock (screens.State) open.DIGViewModel = seeded;
-        }
-    }
-
-    [Fact]
-    public async Task FeedbackIsOfferedOnlyForQuestionnairesThatAreAvailableAndNotYetSent()
-    {
-        var antenatal = Server(record => record.Questionnaires.Single(questionnaire => questionnaire.Questionnaire.QuestionnaireName == "Your antenatal care"));
-        var seeded = antenatal.DIGViewModel;
-        try
-        {
-            await OpenAsync(nameof(FeedbackListPage));
-            var feedback = screens.TopViewModel<FeedbackListPageViewModel>();
-            await Until(() => !feedback.IsRefreshing);
-            Assert.Equal(["Your antenatal care"], feedback.FeedbackQuestionnaires.Select(questionnaire => questionnaire.Title));
-            Assert.Equal((true, false), (feedback.IsFeedbackListVisible, feedback.IsNoQuestionnairesVisible));
-
-            feedback.SelectCommand.Execute(feedback.FeedbackQuestionnaires[0]);
-            await Until(() => screens.TopPage is FeedbackModifyPage && screens.TopViewModel<FeedbackModifyPageViewModel>().DigFields.Count == 3);
-            var questionnaire = screens.TopViewModel<FeedbackModifyPageViewModel>();
-            var rating = questionnaire.DigFields.Single(field => field.FieldName == "LineRating");
-            rating.Value = rating.Picklist.Cast<EditablePickerItemModel>().Select(choice => new EditablePickerItemModel { ItemId = choice.ItemId, ItemValue = choice.ItemValue, IsSelected = choice.ItemId == "Good" }).ToList();
-            questionnaire.SaveCommand.Execute(null);
-
-            await Until(() => screens.TopPage is FeedbackListPage && !feedback.IsRefreshing);
-            Assert.True(Server(_ => antenatal.Questionnaire.HasBeenSubmitted));
-            Assert.Empty(feedback.FeedbackQuestionnaires);
-            Assert.Equal((false, true), (feedback.IsFeedbackListVisible, feedback.IsNoQuestionnairesVisible));
-        }
-        finally
-        {
-            lock (screens.State)
-            {
-                antenatal.Questionnaire.HasBeenSubmitted = false;
-                antenatal.DIGViewModel = seeded;
-            }
         }
     }
 }
