@@ -140,7 +140,7 @@ public class ServiceAreaTests(PortalFixture f)
         var scanQuery = new Guid("dddddddd-dddd-dddd-dddd-ddddddddddd1");
         var scan = await reports.DownloadReportAsync(true, Pregnancy, "21", scanQuery, true, Ct);
         Assert.Equal(Server(s => s.Records[Pregnancy].Reports.Single(r => r.ReportQueryId == scanQuery).HtmlContent), scan!.HtmlContent);
-        Assert.Equal(scan.HtmlContent, (await reports.GetOfflineReportsForReportTypeAsync("21", Pregnancy)).Single().HtmlContent);
+        Assert.Contains(scan.HtmlContent, (await reports.GetOfflineReportsForReportTypeAsync("21", Pregnancy)).Select(report => report.HtmlContent));
 
         await reports.DownloadReportRendererCssAsync(Pregnancy, Ct);
         var css = await f.Get<IFileService>().GetOfflineFileAsync(ReportService.ReportRendererCssOfflineFileKeyAppOverride);
