@@ -56,7 +56,7 @@ public sealed class PhoneAppFixture : IAsyncLifetime
     {
         // The last app (one process runs them all) finishes what it was doing, popups and all.
         if (App != null)
-            await App.SettleAsync(TimeSpan.FromSeconds(10));
+            await EndLastAppAsync();
         if (!samePhone)
         {
             Folder = Path.Combine(Path.GetTempPath(), "badgernotes-phone-tests", $"{Environment.ProcessId}-{++_phones}");
@@ -133,11 +133,19 @@ public sealed class PhoneAppFixture : IAsyncLifetime
     {
         if (App != null)
         {
-            await App.SettleAsync(TimeSpan.FromSeconds(10));
+            await EndLastAppAsync();
             if (Application.Current == App.Application)
                 Application.Current = null;
         }
         await _server.StopAsync();
         await _server.DisposeAsync();
+    }
+
+    // The last app settles, and its idle session ends with its process: its timer would otherwise tick on
+    // into later tests, and time out (into whatever container is then current) when a test moves the clock.
+    private async Task EndLastAppAsync()
+    {
+        await App.SettleAsync(TimeSpan.FromSeconds(10));
+        Get<IIdleActivityService>().EndTrackSession();
     }
 }
