@@ -134,6 +134,8 @@ public sealed class PhoneAppFixture : IAsyncLifetime
         if (App != null)
         {
             await App.SettleAsync(TimeSpan.FromSeconds(10));
+            // The app's process ends with the tests: its UI thread (and the idle timer that ticks in it) with it.
+            Phone.DispatcherProvider.Dispatcher.EndUiThread();
             if (Application.Current == App.Application)
                 Application.Current = null;
         }
