@@ -18,16 +18,6 @@ public class CarePlanJobTests(PhoneAppFixture phone)
     private static readonly Guid Pregnancy = new("22222222-2222-2222-2222-222222222221"), OldPregnancy = new("22222222-2222-2222-2222-222222222220"),
         BabyDiary = new("44444444-4444-4444-4444-444444444441"), NewPregnancy = new("22222222-2222-2222-2222-222222222222"), NewBabyDiary = new("44444444-4444-4444-4444-444444444442");
 
-    private T Server<T>(Func<State, T> read)
-    {
-        lock (phone.State) return read(phone.State);
-    }
-
-    private void Server(Action<State> change)
-    {
-        lock (phone.State) change(phone.State);
-    }
-
     private static Account Jane(State s) => s.ByEmail(PhoneAppFixture.Jane)!;
 
     /// <summary>The index of the first item of a bound list that matches.</summary>
@@ -73,22 +63,22 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         Assert.Equal(AppResources.CareRecordAddOfflineWarning, phone.Screen.PopupText?.Split(" / ")[0]);
         await phone.RunAsync("back", "online");
 
-        var grants = Server(s => Jane(s).Grants.ToList());
+        var grants = phone.Server(s => Jane(s).Grants.ToList());
         try
         {
             // No open record left: the page says so (and offers to add one).
-            Server(s => Jane(s).Grants.RemoveAll(g => s.Records[g.EntityId].IsOpen));
+            phone.Server(s => Jane(s).Grants.RemoveAll(g => s.Records[g.EntityId].IsOpen));
             await ChooseRecordAsync(OldPregnancy, "NoSelectedCareRecordPage");
             Assert.Equal(AppResources.NoOpenRecords, phone.Screen.Read("CareRecordsText"));
 
             // No record at all: no data, with the message.
-            Server(s => Jane(s).Grants.Clear());
+            phone.Server(s => Jane(s).Grants.Clear());
             await phone.RunAsync($"tap NavigateToCareRecordCommand CareRecords[0]");
             await phone.WaitForAsync(() => phone.Screen.Top == "NoDataPage" && (string?)phone.Screen.Read("Text") == AppResources.NoDataCareRecords, "no data");
         }
         finally
         {
-            Server(s => Jane(s).Grants = grants);
+            phone.Server(s => Jane(s).Grants = grants);
         }
     }
 
@@ -96,15 +86,15 @@ public class CarePlanJobTests(PhoneAppFixture phone)
     public async Task J11_PreBookingWhileNotBookedThenTheTimelineItsFiltersANutshellAndTheBabysDays()
     {
         // Not booked yet, at a unit that takes pre-booking questionnaires: the upcoming appointments, and the questionnaire, answered.
-        var record = Server(s => s.Records[Pregnancy]);
-        var form = Server(_ => record.Registration!.DIGViewModel);
-        Server(_ => (record.Preferences!.CareLocationPreferences.MatNotesPrebookingEnabled, record.Booked) = (true, false));
+        var record = phone.Server(s => s.Records[Pregnancy]);
+        var form = phone.Server(_ => record.Registration!.DIGViewModel);
+        phone.Server(_ => (record.Preferences!.CareLocationPreferences.MatNotesPrebookingEnabled, record.Booked) = (true, false));
         try
         {
             await phone.StartAsync();
             await phone.SignInAsync();
             await phone.WaitForAsync(() => phone.Screen.Read("ShowPreBooking") is true, "pre-booking");
-            Assert.Equal(Server(_ => record.Appointments.Count(a => a.DatetimeUtc >= DateTime.UtcNow)), ((System.Collections.ICollection)phone.Screen.Read("Appointments")!).Count);
+            Assert.Equal(phone.Server(_ => record.Appointments.Count(a => a.DatetimeUtc >= DateTime.UtcNow)), ((System.Collections.ICollection)phone.Screen.Read("Appointments")!).Count);
 
             // The questionnaire needs the network.
             await phone.RunAsync("offline", "tap NavigateToPreBookingQuestionnairePageCommand");
@@ -113,11 +103,11 @@ public class CarePlanJobTests(PhoneAppFixture phone)
             await phone.WaitForAsync(() => phone.Screen.Top == "PreBookingModifyPage" && phone.Screen.Read("DigFields[5].Value") is "Teacher", "the questionnaire");
             await phone.RunAsync("type DigFields[5].Value Head teacher", "tap SaveCommand");
             await phone.ShownAsync("CarePlanPage");
-            Assert.Contains("Head teacher", Server(_ => Newtonsoft.Json.JsonConvert.SerializeObject(record.Registration!.DIGViewModel)));
+            Assert.Contains("Head teacher", phone.Server(_ => Newtonsoft.Json.JsonConvert.SerializeObject(record.Registration!.DIGViewModel)));
         }
         finally
         {
-            Server(_ => (record.Preferences!.CareLocationPreferences.MatNotesPrebookingEnabled, record.Booked, record.Registration!.DIGViewModel) = (false, true, form));
+            phone.Server(_ => (record.Preferences!.CareLocationPreferences.MatNotesPrebookingEnabled, record.Booked, record.Registration!.DIGViewModel) = (false, true, form));
         }
 
         // The earlier pregnancy: its weeks, and its baby's days with his diary.
@@ -142,7 +132,7 @@ public class CarePlanJobTests(PhoneAppFixture phone)
     [Fact]
     public async Task J12_AnAppointmentOpensFromTheTimelineAndTakesItsUrinalysisAndBloodPressureReadingWhenDue()
     {
-        var appointment = Server(s => s.Records[Pregnancy].Appointments.Single(a => a.NoteSessionID == new Guid("77777777-7777-7777-7777-777777777703")));
+        var appointment = phone.Server(s => s.Records[Pregnancy].Appointments.Single(a => a.NoteSessionID == new Guid("77777777-7777-7777-7777-777777777703")));
         var due = appointment.DatetimeUtc;
         await phone.StartAsync();
         await phone.SignInAsync();
@@ -158,7 +148,7 @@ public class CarePlanJobTests(PhoneAppFixture phone)
             Assert.Equal("AppointmentDetailPage", phone.Screen.Top);
 
             // Ten minutes before it: the reading, a systolic pressure out of range refused, then sent.
-            Server(_ => appointment.DatetimeUtc = DateTime.UtcNow.AddMinutes(10));
+            phone.Server(_ => appointment.DatetimeUtc = DateTime.UtcNow.AddMinutes(10));
             await phone.RunAsync("tap BackCommand", $"press {caption}");
             await phone.WaitForAsync(() => phone.Screen.Read("RecordingLabel") is string label && label == AppResources.AddUrianalysisAndBloodPressureRecording, "the reading offered");
             await phone.RunAsync("tap AddRecordingCommand");
@@ -167,12 +157,12 @@ public class CarePlanJobTests(PhoneAppFixture phone)
             Assert.Equal(false, phone.Screen.Read("DigFields[1].IsValid"));
             await phone.RunAsync("type DigFields[1].Value 120", "tap SaveCommand");
             await phone.WaitForAsync(() => phone.Screen.Top == "AppointmentDetailPage" && phone.Screen.Read("RecordingLabel") is string label && label == AppResources.ViewUrianalysisAndBloodPressureRecording, "the reading sent");
-            Assert.True(Server(s => s.Records[Pregnancy].BpUrinalysis.Any(r => r.AppointmentDateTimeUTC == appointment.DatetimeUtc)));
+            Assert.True(phone.Server(s => s.Records[Pregnancy].BpUrinalysis.Any(r => r.AppointmentDateTimeUTC == appointment.DatetimeUtc)));
         }
         finally
         {
-            Server(s => s.Records[Pregnancy].BpUrinalysis.RemoveAll(r => r.AppointmentDateTimeUTC == appointment.DatetimeUtc));
-            Server(_ => appointment.DatetimeUtc = due);
+            phone.Server(s => s.Records[Pregnancy].BpUrinalysis.RemoveAll(r => r.AppointmentDateTimeUTC == appointment.DatetimeUtc));
+            phone.Server(_ => appointment.DatetimeUtc = due);
         }
     }
 
@@ -182,7 +172,7 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         await phone.StartAsync();
         await phone.SignInAsync();
         await CarePlanShownAsync();
-        var recordings = Server(s => s.Records[Pregnancy].Hypertensive!.Recordings!.ToList());
+        var recordings = phone.Server(s => s.Records[Pregnancy].Hypertensive!.Recordings!.ToList());
         try
         {
             await phone.RunAsync("press Label_Caption_Home blood pressureWeek 20Anomaly scan");
@@ -202,7 +192,7 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         }
         finally
         {
-            Server(s => s.Records[Pregnancy].Hypertensive!.Recordings = recordings);
+            phone.Server(s => s.Records[Pregnancy].Hypertensive!.Recordings = recordings);
         }
     }
 
@@ -212,7 +202,7 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         await phone.StartAsync();
         await phone.SignInAsync();
         await CarePlanShownAsync();
-        var photo = Server(s => s.Records[Pregnancy].Images.Single(image => image.EntryNumberKey == 12).ImageData);
+        var photo = phone.Server(s => s.Records[Pregnancy].Images.Single(image => image.EntryNumberKey == 12).ImageData);
         try
         {
             await phone.RunAsync("press Label_DiaryEntry_13");
@@ -226,11 +216,11 @@ public class CarePlanJobTests(PhoneAppFixture phone)
             await phone.ShownAsync("ImageCropPopup");
             await phone.RunAsync("press ConfirmButton");
             await phone.WaitForAsync(() => phone.Screen.Read("HasImage") is true, "the photo");
-            Assert.Equal(photo, Server(s => s.Records[Pregnancy].Images.Single(image => image.EntryNumberKey == 13).ImageData));
+            Assert.Equal(photo, phone.Server(s => s.Records[Pregnancy].Images.Single(image => image.EntryNumberKey == 13).ImageData));
 
             await phone.RunAsync("tap EditDiaryEntryCommand", "type Text Heard the heartbeat.", "tap ConfirmCommand");
             await phone.WaitForAsync(() => phone.Screen.Read("DiaryEntry") is "Heard the heartbeat.", "the diary entry");
-            Assert.Equal("Heard the heartbeat.", Server(s => s.Records[Pregnancy].DiaryEntries.Single(entry => entry.EntryNumberKey == 13).DiaryEntry));
+            Assert.Equal("Heard the heartbeat.", phone.Server(s => s.Records[Pregnancy].DiaryEntries.Single(entry => entry.EntryNumberKey == 13).DiaryEntry));
 
             // Back on the timeline, the week shows its diary entry and photo.
             await phone.RunAsync("tap BackCommand");
@@ -239,8 +229,8 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         finally
         {
             Phone.PictureFile = null;
-            Server(s => s.Records[Pregnancy].Images.RemoveAll(image => image.EntryNumberKey == 13));
-            Server(s => s.Records[Pregnancy].DiaryEntries.RemoveAll(entry => entry.EntryNumberKey == 13));
+            phone.Server(s => s.Records[Pregnancy].Images.RemoveAll(image => image.EntryNumberKey == 13));
+            phone.Server(s => s.Records[Pregnancy].DiaryEntries.RemoveAll(entry => entry.EntryNumberKey == 13));
         }
 
         // The baby diary: a day's picture, then a day's video, played.
@@ -280,7 +270,7 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         await phone.StartAsync();
         await phone.SignInAsync();
         await CarePlanShownAsync();
-        var invite = Server(s => s.Invites.Single(i => i.Id == new Guid("66666666-6666-6666-6666-666666666662")));
+        var invite = phone.Server(s => s.Invites.Single(i => i.Id == new Guid("66666666-6666-6666-6666-666666666662")));
         try
         {
             await OpenFromFlyoutAsync("AddCareRecordPage");
@@ -292,7 +282,7 @@ public class CarePlanJobTests(PhoneAppFixture phone)
 
             await phone.RunAsync("type ActivationPhrase green river", "tap NextCommand");
             await phone.ShownAsync("VerifyNumberPage");
-            await phone.RunAsync($"type Code {Server(_ => invite.Code)}", "tap NextCommand");
+            await phone.RunAsync($"type Code {phone.Server(_ => invite.Code)}", "tap NextCommand");
 
             // The popup offers the records the invite added; the one chosen opens.
             await phone.WaitForAsync(() => phone.Screen.Top == "CareRecordSelectPopup" && phone.Screen.Read("CareRecords") is System.Collections.ICollection { Count: 2 }, "the new records");
@@ -305,14 +295,14 @@ public class CarePlanJobTests(PhoneAppFixture phone)
             await OpenFromFlyoutAsync("ManageCareRecordsPage");
             await phone.WaitForAsync(() => phone.Screen.Top == "ManageCareRecordsPage" && phone.Screen.Read("CareRecords") is System.Collections.ICollection { Count: 5 }, "the records to manage");
             await phone.RunAsync($"tap CareRecordVisibilityChangeCommand CareRecords[{Index<CareRecordModel>("CareRecords", r => r.Id == NewPregnancy)}]");
-            await phone.WaitForAsync(() => Server(s => Jane(s).Grants.Single(g => g.EntityId == NewPregnancy).IsHidden), "the record hidden on the server");
+            await phone.WaitForAsync(() => phone.Server(s => Jane(s).Grants.Single(g => g.EntityId == NewPregnancy).IsHidden), "the record hidden on the server");
             Assert.True(((IEnumerable<CareRecordModel>)phone.Screen.Read("CareRecords")!).Single(r => r.Id == NewPregnancy).IsHidden);
             await phone.RunAsync("tap BackCommand");
             await phone.WaitForAsync(() => phone.Screen.Top == "CarePlanPage" && phone.Screen.Read("CareRecords") is System.Collections.ICollection { Count: 4 }, "the flyout without it");
         }
         finally
         {
-            Server(s =>
+            phone.Server(s =>
             {
                 invite.Used = false;
                 Jane(s).Grants.RemoveAll(g => g.EntityId == NewPregnancy || g.EntityId == NewBabyDiary);

@@ -17,7 +17,7 @@ public class LibraryJobTests(PhoneAppFixture phone)
 
     private T Server<T>(Func<PortalServer.Record, T> read)
     {
-        lock (phone.State) return read(phone.State.Records[Pregnancy]);
+        return phone.Server(s => read(s.Records[Pregnancy]));
     }
 
     private int Count(string list) => (phone.Screen.Read(list) as System.Collections.ICollection)?.Count ?? 0;

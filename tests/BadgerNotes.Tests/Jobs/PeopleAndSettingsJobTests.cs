@@ -22,11 +22,6 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
     // The menu's items, in the order AppFlyoutPageViewModel lists them.
     private const int HospitalContacts = 0, CareTeam = 1, FriendsAndFamily = 4, Settings = 7, Profile = 8, SystemTour = 10, DeleteAccount = 11;
 
-    private T Server<T>(Func<State, T> read)
-    {
-        lock (phone.State) return read(phone.State);
-    }
-
     private static Account Jane(State s) => s.ByEmail(PhoneAppFixture.Jane)!;
 
     private async Task SignedInAsync()
@@ -49,7 +44,7 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
     public async Task J20_AnInviteIsSentViewedResentAndCancelledAndAFriendsAccessChanged()
     {
         var email = $"sue.{Guid.NewGuid():N}@example.test";
-        var mary = Server(s => s.ByEmail("mary.doe@example.test")!);
+        var mary = phone.Server(s => s.ByEmail("mary.doe@example.test")!);
         try
         {
             await SignedInAsync();
@@ -63,11 +58,11 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
             await phone.ShownAsync("InformationPopup");
             Assert.Contains(AppResources.FriendsInviteNoAccessWarning, phone.Screen.PopupText);
             await phone.RunAsync("tap ConfirmCommand");
-            Assert.False(Server(s => s.Invites.Any(i => i.Email == email)));
+            Assert.False(phone.Server(s => s.Invites.Any(i => i.Email == email)));
 
             await phone.RunAsync("type EntityRoleFields[0].HasReportsAccess true", "tap SaveCommand");
             await phone.ShownAsync("FriendsAndFamilyPage");
-            var invite = Server(s => s.Invites.Single(i => i.Email == email));
+            var invite = phone.Server(s => s.Invites.Single(i => i.Email == email));
             Assert.Equal(("Sue", "Smith", "red apple"), (invite.Forename, invite.Surname, invite.SecurityPhrase));
             Assert.Equal([(BabyDiary, PatientRoles.BabyDiaryFriendReportId)], invite.EntityRoles.Select(role => (role.EntityId, role.RoleId)));
 
@@ -76,16 +71,16 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
             await phone.RunAsync($"tap ViewInvitedUserCommand InvitedUsers.Items[{Row("InvitedUsers.Items", "Sue Smith")}]");
             await phone.ShownAsync("ViewInvitePage");
             Assert.Equal((email, "Alfie Doe"), (phone.Screen.Read("Invite.Email"), phone.Screen.Read("CareRecordName")));
-            var sentOn = Server(_ => invite.InvitedOn);
+            var sentOn = phone.Server(_ => invite.InvitedOn);
             await phone.RunAsync("tap ResendInviteCommand");
             await phone.ShownAsync("FriendsAndFamilyPage");
-            Assert.True(Server(_ => invite.InvitedOn) > sentOn);
+            Assert.True(phone.Server(_ => invite.InvitedOn) > sentOn);
             await phone.RunAsync($"tap ViewInvitedUserCommand InvitedUsers.Items[{Row("InvitedUsers.Items", "Sue Smith")}]");
             await phone.ShownAsync("ViewInvitePage");
             await phone.RunAsync("tap CancelInviteCommand");
             await phone.ShownAsync("FriendsAndFamilyPage");
             await phone.WaitForAsync(() => Row("InvitedUsers.Items", "Sue Smith") < 0, "the invite gone");
-            Assert.False(Server(s => s.Invites.Any(i => i.Email == email)));
+            Assert.False(phone.Server(s => s.Invites.Any(i => i.Email == email)));
             Assert.True(Row("InvitedUsers.Items", "Tom Doe") >= 0);
 
             // Mary, who sees the baby's diary, is given its reports too.
@@ -94,7 +89,7 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
             Assert.Equal((true, false), ((bool)phone.Screen.Read("EntityRoleFields[0].HasDiaryAccess")!, (bool)phone.Screen.Read("EntityRoleFields[0].HasReportsAccess")!));
             await phone.RunAsync("type EntityRoleFields[0].HasReportsAccess true", "tap SaveCommand");
             await phone.ShownAsync("FriendsAndFamilyPage");
-            Assert.True(Server(_ => mary.Grants.Any(g => g.EntityId == BabyDiary && g.RoleId == PatientRoles.BabyDiaryFriendReportId)));
+            Assert.True(phone.Server(_ => mary.Grants.Any(g => g.EntityId == BabyDiary && g.RoleId == PatientRoles.BabyDiaryFriendReportId)));
         }
         finally
         {
@@ -129,7 +124,7 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
     public async Task J23_ProfileNotificationsPasswordPinAndThemeAreChangedThenTheUserLogsOut()
     {
         const string Password = "Badger2Notes!", Pin = "582936";
-        var (mobile, careNotifications) = Server(s => (Jane(s).Profile.MobilePhone, Jane(s).Profile.MatNotesMaternityCarePushNotificationOptIn));
+        var (mobile, careNotifications) = phone.Server(s => (Jane(s).Profile.MobilePhone, Jane(s).Profile.MatNotesMaternityCarePushNotificationOptIn));
         try
         {
             await SignedInAsync();
@@ -137,7 +132,7 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
             await phone.WaitForAsync(() => phone.Screen.Read("DigFields[3].Value") is "07700 900001", "the profile");
             await phone.RunAsync("type DigFields[3].Value 07700 900555", "tap SaveCommand");
             await phone.ShownAsync("CarePlanPage");
-            Assert.Equal("07700 900555", Server(s => Jane(s).Profile.MobilePhone));
+            Assert.Equal("07700 900555", phone.Server(s => Jane(s).Profile.MobilePhone));
 
             await MenuAsync(Settings, "SettingsPage");
             await phone.RunAsync("tap NavigateToPageCommand Notifications.Items[0]");
@@ -145,7 +140,7 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
             await phone.WaitForAsync(() => phone.Screen.Read("DigFields[4].Value") is true, "the notification choices");
             await phone.RunAsync("type DigFields[4].Value false", "tap SaveCommand");
             await phone.ShownAsync("SettingsPage");
-            Assert.False(Server(s => Jane(s).Profile.MatNotesMaternityCarePushNotificationOptIn));
+            Assert.False(phone.Server(s => Jane(s).Profile.MatNotesMaternityCarePushNotificationOptIn));
 
             // The new password retyped wrong is refused; right, the server holds it.
             await phone.RunAsync("tap NavigateToPageCommand Personalisation.Items[0]");
@@ -154,7 +149,7 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
             Assert.Equal(AppResources.UpdatePasswordNotMatch, phone.Screen.Read("ErrorText"));
             await phone.RunAsync($"type RetypedPassword {Password}", "tap UpdateCommand");
             await phone.ShownAsync("SettingsPage");
-            Assert.Equal(Password, Server(s => Jane(s).Password));
+            Assert.Equal(Password, phone.Server(s => Jane(s).Password));
 
             await phone.RunAsync("tap NavigateToPageCommand Personalisation.Items[1]");
             await phone.ShownAsync("ChangePinCodePage");

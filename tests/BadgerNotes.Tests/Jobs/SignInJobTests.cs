@@ -18,16 +18,6 @@ public class SignInJobTests(PhoneAppFixture phone)
     private const string Pin = PhoneAppFixture.JanePin;
     private static readonly Guid Pregnancy = new("22222222-2222-2222-2222-222222222221");
 
-    private T Server<T>(Func<State, T> read)
-    {
-        lock (phone.State) return read(phone.State);
-    }
-
-    private void Server(Action<State> change)
-    {
-        lock (phone.State) change(phone.State);
-    }
-
     private static Account Jane(State s) => s.ByEmail(PhoneAppFixture.Jane)!;
 
     /// <summary>The PIN typed twice on CreatePinPage, then the app opens on the care record (after the privacy notice when the server asks).</summary>
@@ -127,7 +117,7 @@ public class SignInJobTests(PhoneAppFixture phone)
     [Fact]
     public async Task J05_TheSeededInviteMakesAnAccountWithAPasswordAndAPin()
     {
-        var invite = Server(s => s.Invites.Single(i => i.Email == "tom.doe@example.test"));
+        var invite = phone.Server(s => s.Invites.Single(i => i.Email == "tom.doe@example.test"));
         try
         {
             await phone.StartAsync();
@@ -140,19 +130,19 @@ public class SignInJobTests(PhoneAppFixture phone)
             await phone.ShownAsync("IdentityProviderSelectionPage");
             await phone.RunAsync("tap StandardAccountRegisterCommand");
             await phone.ShownAsync("VerifyNumberPage");
-            await phone.RunAsync($"type Code {Server(_ => invite.Code)}", "tap NextCommand");
+            await phone.RunAsync($"type Code {phone.Server(_ => invite.Code)}", "tap NextCommand");
             await phone.ShownAsync("CreatePasswordPage");
             await phone.RunAsync("type Password NewPassword1!", "type RetypedPassword NewPassword1!", "tap NextCommand");
             await SetPinAsync(privacyNotice: true);
 
             Assert.Equal(invite.EntityRoles[0].EntityId, phone.Screen.Read("SelectedCareRecord.Id"));
-            Assert.True(Server(s => invite.Used && s.ByEmail(invite.Email)!.Password == "NewPassword1!" && !s.ByEmail(invite.Email)!.ShowPrivacyNoticePrompt));
+            Assert.True(phone.Server(s => invite.Used && s.ByEmail(invite.Email)!.Password == "NewPassword1!" && !s.ByEmail(invite.Email)!.ShowPrivacyNoticePrompt));
             Assert.Equal(IdentityProviderType.Standard, invite.SelectedIdentityProviderType);
         }
         finally
         {
             // The seeded invite waits unused again for the other jobs.
-            Server(s =>
+            phone.Server(s =>
             {
                 s.Accounts.RemoveAll(a => a.Profile.EmailAddress == invite.Email);
                 (invite.Used, invite.Code, invite.Sends, invite.SelectedIdentityProviderType) = (false, null, 0, null);
@@ -163,7 +153,7 @@ public class SignInJobTests(PhoneAppFixture phone)
     [Fact]
     public async Task J06_NhsLoginRegistersANewAccountFromAnInviteAndSignsInTheSeededPatient()
     {
-        var invite = Server(s =>
+        var invite = phone.Server(s =>
         {
             var seeded = s.Invites.Single(i => i.Email == "tom.doe@example.test");
             var copy = new Invite
@@ -191,7 +181,7 @@ public class SignInJobTests(PhoneAppFixture phone)
         await phone.ShownAsync("FinishAccountCreationPage");
         await phone.RunAsync("tap CreateAccountCommand");
         await SetPinAsync(privacyNotice: true);
-        Assert.True(Server(s => invite.Used && invite.SelectedIdentityProviderType == IdentityProviderType.NhsLogin && s.ByEmail(invite.Email)!.Profile.IdentityProviderType == IdentityProviderType.NhsLogin));
+        Assert.True(phone.Server(s => invite.Used && invite.SelectedIdentityProviderType == IdentityProviderType.NhsLogin && s.ByEmail(invite.Email)!.Profile.IdentityProviderType == IdentityProviderType.NhsLogin));
 
         // On another phone, NHS login signs in the patient it knows.
         await phone.StartAsync();
@@ -209,8 +199,8 @@ public class SignInJobTests(PhoneAppFixture phone)
     public async Task J07_ThePinIsSetEnteredRefusedWhenWrongAndForgottenAfterTheDetailsAndPrivacyNoticeChecks()
     {
         // NHS login holds a new mobile number for the patient.
-        var (nhs, mobile) = Server(s => (s.NhsAccounts.Single(n => n.UserId == Jane(s).Id), Jane(s).Profile.MobilePhone));
-        Server(_ => nhs.MobilePhone = "07700 900099");
+        var (nhs, mobile) = phone.Server(s => (s.NhsAccounts.Single(n => n.UserId == Jane(s).Id), Jane(s).Profile.MobilePhone));
+        phone.Server(_ => nhs.MobilePhone = "07700 900099");
         try
         {
             await phone.StartAsync();
@@ -220,7 +210,7 @@ public class SignInJobTests(PhoneAppFixture phone)
             Assert.Equal("07700 900099", phone.Screen.Read("DemographicDriftDetails[0].NewValue"));
             await phone.RunAsync("tap UpdateBadgerNotesCommand");
             await phone.ShownAsync("CreatePinPage");
-            Assert.Equal("07700 900099", Server(s => Jane(s).Profile.MobilePhone));
+            Assert.Equal("07700 900099", phone.Server(s => Jane(s).Profile.MobilePhone));
 
             // The PIN typed differently the second time is refused.
             await phone.RunAsync($"type Pin {Pin}", "type RetypedPin 147285", "tap NextCommand");
@@ -228,7 +218,7 @@ public class SignInJobTests(PhoneAppFixture phone)
             await SetPinAsync();
 
             // The next start asks for the PIN; a wrong one is refused; the server asks for the privacy notice first.
-            Server(s => Jane(s).ShowPrivacyNoticePrompt = true);
+            phone.Server(s => Jane(s).ShowPrivacyNoticePrompt = true);
             await phone.StartAsync(samePhone: true);
             await phone.ShownAsync("EnterPinPage");
             await phone.RunAsync("type Pin 111111", "tap NextCommand");
@@ -238,7 +228,7 @@ public class SignInJobTests(PhoneAppFixture phone)
             await phone.RunAsync("tap AcceptCommand");
             await phone.WaitForAsync(() => phone.Screen.PageStack.Contains("MainTabsPage"), "the main tabs");
             Assert.Equal(Pregnancy, phone.Screen.Read("SelectedCareRecord.Id"));
-            Assert.False(Server(s => Jane(s).ShowPrivacyNoticePrompt));
+            Assert.False(phone.Server(s => Jane(s).ShowPrivacyNoticePrompt));
 
             // A forgotten PIN logs out; the user starts again from the welcome page.
             await phone.StartAsync(samePhone: true);
@@ -253,7 +243,7 @@ public class SignInJobTests(PhoneAppFixture phone)
         }
         finally
         {
-            Server(s => (nhs.MobilePhone, Jane(s).Profile.MobilePhone, Jane(s).ShowPrivacyNoticePrompt) = (mobile, mobile, false));
+            phone.Server(s => (nhs.MobilePhone, Jane(s).Profile.MobilePhone, Jane(s).ShowPrivacyNoticePrompt) = (mobile, mobile, false));
         }
     }
 

@@ -19,16 +19,6 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
 {
     private static readonly Guid Pregnancy = new("22222222-2222-2222-2222-222222222221");
 
-    private T Server<T>(Func<PortalServer.State, T> read)
-    {
-        lock (phone.State) return read(phone.State);
-    }
-
-    private void Server(Action<PortalServer.State> change)
-    {
-        lock (phone.State) change(phone.State);
-    }
-
     [Fact]
     public async Task J27_TheIdleTimeoutAndMoreThanAMinuteAwayAskForThePinAgain()
     {
@@ -62,7 +52,7 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
         await phone.SignInAsync();
 
         // Another device changes the password: the server ends this phone's session (480 on its next call).
-        Server(s => s.Sessions.Values.Where(x => x.UserId == s.ByEmail(PhoneAppFixture.Jane)!.Id).ToList().ForEach(x => x.ForcedOut = true));
+        phone.Server(s => s.Sessions.Values.Where(x => x.UserId == s.ByEmail(PhoneAppFixture.Jane)!.Id).ToList().ForEach(x => x.ForcedOut = true));
         await phone.RunAsync("tap OpenMessageInboxCommand");
 
         // Welcome, with the message (and whatever the call that met the 480 says of its own).
@@ -89,7 +79,7 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
         await phone.WaitForAsync(() => phone.Screen.PageStack.Contains("MainTabsPage"), "the main tabs");
 
         // NHS login revokes the app's token; the next start refreshes the session with it (483).
-        Server(s => s.NhsAccounts.ForEach(n =>
+        phone.Server(s => s.NhsAccounts.ForEach(n =>
         {
             n.RevokedTokens.AddRange(n.RefreshTokens);
             n.RefreshTokens.Clear();
@@ -112,7 +102,7 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
         // Started offline, the app has not read the server's minimum version yet.
         await phone.StartAsync(beforeStart: () => Phone.Connectivity.NetworkAccess = Microsoft.Maui.Networking.NetworkAccess.None);
         await phone.ShownAsync("WelcomePage");
-        Server(s => s.MinimumSupportedAppVersion = $"{Phone.AppInfo.Version.Major + 1}.0");
+        phone.Server(s => s.MinimumSupportedAppVersion = $"{Phone.AppInfo.Version.Major + 1}.0");
         try
         {
             await phone.RunAsync("online", "sleep", "resume");
@@ -120,7 +110,7 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
         }
         finally
         {
-            Server(s => s.MinimumSupportedAppVersion = "0.0");
+            phone.Server(s => s.MinimumSupportedAppVersion = "0.0");
         }
     }
 
@@ -129,7 +119,7 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
     {
         await phone.StartAsync();
         await phone.SignInAsync();
-        var message = Server(s => s.Records[Pregnancy].Messages.First(m => !m.IsRead));
+        var message = phone.Server(s => s.Records[Pregnancy].Messages.First(m => !m.IsRead));
         await phone.RunAsync("tap OpenMessageInboxCommand");
         await phone.ShownAsync("MessageInboxPage");
         await phone.WaitForAsync(() => phone.Screen.Read("MessageList") is System.Collections.ICollection { Count: > 0 }, "the messages");
@@ -137,10 +127,10 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
 
         await phone.RunAsync("offline", $"tap ViewMessageCommand MessageList[{index}]");
         await phone.ShownAsync("MessagePage");
-        Assert.False(Server(_ => message.IsRead));
+        Assert.False(phone.Server(_ => message.IsRead));
 
         await phone.RunAsync("online");
-        await phone.WaitForAsync(() => Server(_ => message.IsRead), "the message read on the server");
+        await phone.WaitForAsync(() => phone.Server(_ => message.IsRead), "the message read on the server");
         Assert.Equal("", Phone.Preferences.Get("OfflineReadMessages", ""));
     }
 
@@ -149,11 +139,11 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
     {
         await phone.StartAsync();
         await phone.SignInAsync();
-        await phone.WaitForAsync(() => Server(s => s.PushRegistrations.Any(r => r.Handle == Phone.Messaging.Token && r.EntityId == Pregnancy)), "the registration");
+        await phone.WaitForAsync(() => phone.Server(s => s.PushRegistrations.Any(r => r.Handle == Phone.Messaging.Token && r.EntityId == Pregnancy)), "the registration");
         var unread = (string)phone.Screen.Read("UnreadMessagesCount")!;
 
         // The care team sends a message, and the server pushes it to the phone.
-        Server(s =>
+        phone.Server(s =>
         {
             var messages = s.Records[Pregnancy].Messages;
             messages.Add(new InboxMessage { Id = messages.Max(m => m.Id) + 1, Title = "New message", Content = "Please call the unit.", ReceivedOn = DateTime.UtcNow, UserId = s.ByEmail(PhoneAppFixture.Jane)!.Id });
@@ -188,7 +178,7 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
         await phone.WaitForAsync(() =>
         {
             phone.Get<ILogService>().UploadLogsAsync().Wait();
-            return Server(s => s.ExceptionLogs.Any(l => l.Description == "Failed to navigate to: NoSuchPage"));
+            return phone.Server(s => s.ExceptionLogs.Any(l => l.Description == "Failed to navigate to: NoSuchPage"));
         }, "the failed navigation in the logs");
     }
 }

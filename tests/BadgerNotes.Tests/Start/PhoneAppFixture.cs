@@ -40,6 +40,18 @@ public sealed class PhoneAppFixture : IAsyncLifetime
     /// <summary>The running app's service, as its container gives it.</summary>
     public T Get<T>() => ContainerLocator.Container.Resolve<T>();
 
+    /// <summary>Reads the server's state under its lock.</summary>
+    public T Server<T>(Func<State, T> read)
+    {
+        lock (State) return read(State);
+    }
+
+    /// <summary>Changes the server's state under its lock.</summary>
+    public void Server(Action<State> change)
+    {
+        lock (State) change(State);
+    }
+
     public async Task InitializeAsync()
     {
         _server = PortalServerApp.Build(["--urls", "http://127.0.0.1:0"]);
