@@ -18,12 +18,14 @@ namespace BadgerNotes.ViewModels
     {
         private readonly IMembershipService _membershipService;
         private readonly IPreferencesService _preferencesService;
+        private readonly IAppInstanceService _appInstanceService;
 
         public SelectedCarePlanLoadingPageViewModel(IBaseServiceContainer baseServiceContainer, ILogService logService,
-            IAuthService authService, IMembershipService membershipService, IPreferencesService preferencesService, IAnalyticsLogger analyticsLogger) : base(baseServiceContainer, logService, authService, analyticsLogger)
+            IAuthService authService, IMembershipService membershipService, IPreferencesService preferencesService, IAppInstanceService appInstanceService, IAnalyticsLogger analyticsLogger) : base(baseServiceContainer, logService, authService, analyticsLogger)
         {
             _membershipService = membershipService;
             _preferencesService = preferencesService;
+            _appInstanceService = appInstanceService;
         }
 
         public override async Task OnNavigatedToNewAsync(INavigationParameters parameters)
@@ -34,6 +36,9 @@ namespace BadgerNotes.ViewModels
             var selectedEntityId = Guid.Parse(parameters[NavigationParams.SelectedEntityId].ToString());
 
             await AuthService.ChangeSelectedEntity(selectedEntityId);
+
+            // The services' stamps are per service, not per record: the new record's pages refresh.
+            _appInstanceService.ClearLastRefreshDictionary();
             await _membershipService.UpdateUserRolesAsync(GetCurrentCancellationToken());
 
             var careRecordType = await _membershipService.GetRoleEntityTypeAsync(selectedEntityId);

@@ -50,9 +50,24 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         await phone.SignInAsync();
         await CarePlanShownAsync();
         Assert.Equal([AppResources.CarePlanPageTitle, AppResources.MaternityRecordTabTitle, AppResources.ConversationsTabTitle, AppResources.LibraryTabTitle], Tabs());
+        await phone.WaitForAsync(() => (string?)phone.Screen.Read("UnreadMessagesCount") == "1", "the 2026 record's unread message");
+        await phone.RunAsync("tab Conversations");
+        await phone.ShownAsync("ConversationListPage");
         await phone.RunAsync("tab Library");
         await phone.ShownAsync("LibraryPage");
         await phone.RunAsync("tab 0");
+
+        // Each record chosen shows its own bell, conversations and library, not the last record's.
+        await ChooseRecordAsync(OldPregnancy, "CarePlanPage");
+        await phone.WaitForAsync(() => (string?)phone.Screen.Read("UnreadMessagesCount") == "0", "the 2024 record's bell");
+        await phone.RunAsync("tab Conversations");
+        await phone.ShownAsync("ConversationListPage");
+        Assert.Equal(false, phone.Screen.Read("HasError"));
+        await phone.RunAsync("tab Library");
+        await phone.WaitForAsync(() => phone.Screen.Read("LibraryKnibbletGroups") is System.Collections.ICollection { Count: > 0 }, "the 2024 record's library");
+        await phone.RunAsync("tab 0");
+        await ChooseRecordAsync(Pregnancy, "CarePlanPage");
+        await phone.WaitForAsync(() => (string?)phone.Screen.Read("UnreadMessagesCount") == "1", "the 2026 record's bell again");
 
         await ChooseRecordAsync(BabyDiary, "CarePlanPage");
         Assert.Equal([AppResources.TimelinePageTitle, AppResources.BabyReportsTabTitle, AppResources.LibraryTabTitle], Tabs());

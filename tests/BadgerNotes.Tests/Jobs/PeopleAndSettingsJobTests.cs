@@ -189,6 +189,10 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
             Assert.Equal("WelcomePage", phone.Screen.PageStack);
             Assert.Null(await phone.Get<IAuthService>().GetCurrentUserCredentials());
             Assert.Empty(await phone.Get<IMembershipService>().GetAllOfflineUserRolesAsync());
+
+            // Signed in again at once, the bell counts the server's unread message.
+            await phone.SignInAsync(password: Password);
+            await phone.WaitForAsync(() => (string?)phone.Screen.Read("UnreadMessagesCount") == "1", "the unread message");
         }
         finally
         {

@@ -374,10 +374,7 @@ namespace BadgerNotes.Services.Core
 
         public void ClearLastRefreshDictionary()
         {
-            // Only the leaflet keys are cleared; AppVersionInfo and other timestamps keep
-            // throttling.
-            LastRefreshedUtc.TryRemove("LeafletsService_MaternityKnibbletGroups", out _);
-            LastRefreshedUtc.TryRemove("LeafletsService_NeonatalKnibbletGroups", out _);
+            LastRefreshedUtc.Clear();
         }
 
         public double MinutesSinceLastRefresh(string serviceName)
