@@ -140,9 +140,9 @@ namespace BadgerNotes.ViewModels
         {
             var cancellationToken = GetCurrentCancellationToken();
 
-            // Only edit and view modes pass the note creation timestamp; every other mode requests
-            // the conversation without it.
-            if (_selectedConversation.EditMode == DigEditMode.EditDig || _selectedConversation.EditMode == DigEditMode.ViewDig)
+            // Edit, restricted edit and view modes pass the note creation timestamp, so a past
+            // conversation opens as itself; every other mode requests the conversation without it.
+            if (_selectedConversation.EditMode == DigEditMode.EditDig || _selectedConversation.EditMode == DigEditMode.RestrictedEditDig || _selectedConversation.EditMode == DigEditMode.ViewDig)
             {
                 _model = await _conversationService.GetSupportConversationAsync(_selectedConversation.Id,
                 (SupportConversationType)_selectedConversation.ConversationType, _selectedConversation.NoteCreatedOnLocalUrlSafe, cancellationToken).ConfigureAwait(false);
@@ -159,8 +159,8 @@ namespace BadgerNotes.ViewModels
             if (_model != null && !cancellationToken.IsCancellationRequested)
             {
                 Title = _model.Title;
-                // Autosave entries are keyed by the conversation id.
-                DigAutoSaveEntityId = _selectedConversation.Id.ToString();
+                // Autosave entries are keyed by the record's id and the conversation type.
+                DigAutoSaveEntityId = $"{_selectedConversation.Id}{_selectedConversation.ConversationType}";
                 // Conversations that are not editable are shown read-only in the same form.
                 IsDigReadonly = !_model.IsEditable;
 

@@ -7,7 +7,7 @@ using Prism.Navigation;
 namespace BadgerNotes.Tests.Jobs;
 
 /// <summary>
-/// The jobs of the record, library and messages (J16–J19, J24, J25): the app started from MauiProgram
+/// The jobs of the record, library and messages (J16–J19, J24, J25), and the conversations' draft rule: the app started from MauiProgram
 /// on the phone and signed in as the seeded patient, driven through the host's commands.
 /// </summary>
 [Collection(PhoneAppCollection.Name)]
@@ -123,6 +123,15 @@ public class LibraryJobTests(PhoneAppFixture phone)
             await SignedInAsync();
             await phone.RunAsync("tab Conversations");
             await phone.WaitForAsync(() => phone.Screen.Read("AntenatalConversation.CurrentConversation.PageTitle") is "Antenatal conversation", "the conversations");
+
+            // A reviewed conversation opens as itself, read-only.
+            await phone.RunAsync("tap ViewCommand AntenatalConversation.Conversations[0]");
+            await phone.ShownAsync("ConversationModifyPage");
+            await phone.WaitForAsync(() => Count("DigFields") == 3, "the reviewed conversation");
+            Assert.Equal(("Is it safe to keep swimming at 18 weeks?", true), (phone.Screen.Read("DigFields[2].Value"), phone.Screen.Read("IsDigReadonly")));
+            await phone.RunAsync("tap CancelCommand");
+            await phone.ShownAsync("ConversationListPage");
+
             await phone.RunAsync("tap ModifyCommand AntenatalConversation.CurrentConversation");
             await phone.ShownAsync("ConversationModifyPage");
             await phone.WaitForAsync(() => Count("DigFields") == 3, "the conversation");
@@ -140,6 +149,29 @@ public class LibraryJobTests(PhoneAppFixture phone)
         {
             lock (phone.State) open.DIGViewModel = seeded;
         }
+    }
+
+    [Fact]
+    public async Task ADraftLeftInOneConversationTypeIsNotShownInAnother()
+    {
+        await SignedInAsync();
+        await phone.RunAsync("tab Conversations");
+        await phone.WaitForAsync(() => phone.Screen.Read("AntenatalConversation.CurrentConversation.PageTitle") is "Antenatal conversation", "the conversations");
+        async Task OpenAsync(string conversation)
+        {
+            await phone.RunAsync($"tap ModifyCommand {conversation}Conversation.CurrentConversation");
+            await phone.ShownAsync("ConversationModifyPage");
+            await phone.WaitForAsync(() => Count("DigFields") == 3 && (string?)phone.Screen.Read("Title") == $"{conversation} conversation", conversation);
+        }
+        await OpenAsync("Antenatal");
+        await phone.RunAsync("press Your message", "type Text Can I fly at 30 weeks?", "tap ConfirmCommand", "tap CancelCommand");
+        await phone.ShownAsync("ConversationListPage");
+
+        await OpenAsync("Birth");
+        Assert.Equal(false, phone.Screen.Read("FormHasChanges"));
+        await phone.RunAsync("tap CancelCommand");
+        await OpenAsync("Antenatal");
+        Assert.Equal(true, phone.Screen.Read("FormHasChanges"));
     }
 
     [Fact]
