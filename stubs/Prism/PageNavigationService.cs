@@ -159,10 +159,11 @@ public class PageNavigationService : INavigationService
         return ProcessNavigation(tab, segments, parameters, useModalNavigation, animated);
     }
 
-    // The new page becomes the detail (the old one leaves for good), unless it is to be modal.
+    // The new page becomes the detail (the old one leaves for good), unless it is to be modal over
+    // a detail already there: a flyout without a detail takes it as its detail whatever useModalNavigation says.
     protected async Task ProcessNavigationForFlyoutPage(FlyoutPage currentPage, string segmentName, Queue<string> segments, INavigationParameters parameters, bool? useModalNavigation, bool animated)
     {
-        if (useModalNavigation == true)
+        if (useModalNavigation == true && currentPage.Detail != null)
         {
             await PushAsync(null, segmentName, segments, parameters, true, animated);
             return;

@@ -230,6 +230,16 @@ public class SignInJobTests(PhoneAppFixture phone)
             Assert.Equal(Pregnancy, phone.Screen.Read("SelectedCareRecord.Id"));
             Assert.False(phone.Server(s => Jane(s).ShowPrivacyNoticePrompt));
 
+            // At a later unlock NHS login holds yet another number: the check, then the main tabs with the records.
+            phone.Server(_ => nhs.MobilePhone = "07700 900098");
+            await phone.StartAsync(samePhone: true);
+            await phone.ShownAsync("EnterPinPage");
+            await phone.RunAsync($"type Pin {Pin}", "tap NextCommand");
+            await phone.ShownAsync("DemographicDriftCheckPage");
+            await phone.RunAsync("tap UpdateBadgerNotesCommand");
+            await phone.WaitForAsync(() => phone.Screen.Top == "CarePlanPage" && phone.Screen.Read("CareRecords") is System.Collections.ICollection { Count: > 0 }, "the main tabs with the records");
+            Assert.Equal("07700 900098", phone.Server(s => Jane(s).Profile.MobilePhone));
+
             // A forgotten PIN logs out; the user starts again from the welcome page.
             await phone.StartAsync(samePhone: true);
             await phone.ShownAsync("EnterPinPage");

@@ -94,6 +94,32 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
         Assert.False(Phone.Preferences.Get(SettingsKeys.RequiresReauthentication, false));
         await phone.RunAsync($"type Pin {PhoneAppFixture.JanePin}", "tap NextCommand");
         await phone.WaitForAsync(() => phone.Screen.PageStack.Contains("MainTabsPage"), "the main tabs");
+
+        // Revoked again, and NHS login now finds no account: closing its error ends the re-login, and
+        // the next user, who signs in with a password, is asked for the PIN at the next start.
+        var accounts = phone.Server(s => s.NhsAccounts.Select(n => (Nhs: n, n.UserId)).ToList());
+        try
+        {
+            phone.Server(s => accounts.ForEach(a =>
+            {
+                a.Nhs.RevokedTokens.AddRange(a.Nhs.RefreshTokens);
+                a.Nhs.RefreshTokens.Clear();
+                a.Nhs.UserId = null;
+            }));
+            await phone.StartAsync(samePhone: true);
+            await phone.RunAsync($"type Pin {PhoneAppFixture.JanePin}", "tap NextCommand");
+            await phone.WaitForAsync(() => phone.Screen.PopupText?.Contains(AppResources.RequiresReauthentication) == true, "the re-authentication message");
+            await phone.RunAsync("tap ConfirmCommand");
+            await phone.ShownAsync("NhsLoginErrorPage");
+            await phone.RunAsync("tap CloseCommand");
+            await phone.SignInAsync();
+            await phone.StartAsync(samePhone: true);
+            await phone.ShownAsync("EnterPinPage");
+        }
+        finally
+        {
+            phone.Server(_ => accounts.ForEach(a => a.Nhs.UserId = a.UserId));
+        }
     }
 
     [Fact]

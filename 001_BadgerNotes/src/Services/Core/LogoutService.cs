@@ -1,5 +1,6 @@
 using BadgerNotes.Data.Repositories.Interfaces;
 using BadgerNotes.Helpers;
+using BadgerNotes.Models;
 using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
 using Priderel.PatientPortal.ServiceModels.Log;
@@ -85,6 +86,7 @@ namespace BadgerNotes.Services.Core
                 _preferences.Remove("IsLockedOut");
                 _preferences.Remove("IsInBackground");
                 _preferences.Remove("IsOnPinPage");
+                _preferences.Remove(SettingsKeys.RequiresReauthentication);
                 _secureStorage.Remove("username");
 
             }
