@@ -1,5 +1,5 @@
 // Stand-in for the phone itself: holds one instance of each Essentials stand-in and installs them
-// as Essentials' defaults, and the phone's web view and push messaging. The only place that reaches
+// as Essentials' defaults, and the phone's web view, carousel and push messaging. The only place that reaches
 // Essentials' internal SetDefault/SetCurrent.
 using System.Reflection;
 using Microsoft.Maui.ApplicationModel;
@@ -57,6 +57,7 @@ public static class Phone
         StatusBar = new PhoneStatusBar();
         WebView = new PhoneWebView();
         WebView.Install();
+        PhoneCarousel.Install();
         Messaging = new PhoneMessaging(AppDataFolder);
         PictureFile = null;
 

@@ -11,6 +11,7 @@ using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
 using BadgerNotes.ViewModels.BaseViewModels;
 using Microsoft.Maui.Networking;
+using Priderel.PatientPortal.ServiceModels.Appointments;
 using Priderel.PatientPortal.ServiceModels.BabiesTimeline;
 using Priderel.PatientPortal.ServiceModels.Timeline;
 using Priderel.Shared.Mobile.Framework.Logging;
@@ -277,7 +278,10 @@ public class CarePlanPageViewModel : AppBaseViewModel
             HasError = response == null;
             ShowQuestionnaireLink = !questionnaireSent;
             ShowPreBookingDisabledMessage = questionnaireSent;
-            Appointments = upcoming.Select((appointment, index) => new AppointmentDisplayModel(appointment, $"{AppResources.Appointment} {appointment.DateReadable}", index == upcoming.Count - 1)).ToList();
+            // A cancelled appointment reads cancelled, as on the timeline (TimelineHelper).
+            Appointments = upcoming.Select((appointment, index) => new AppointmentDisplayModel(appointment, appointment.StatusEnum == AppointmentStatus.Cancelled
+                ? $"{AppResources.CancelledLabelUpperCase}: {AppResources.Appointment} {appointment.DateReadable}"
+                : $"{AppResources.Appointment} {appointment.DateReadable}", index == upcoming.Count - 1)).ToList();
         }
 
         if (token.IsCancellationRequested)

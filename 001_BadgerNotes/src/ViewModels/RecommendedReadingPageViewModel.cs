@@ -21,13 +21,14 @@ namespace BadgerNotes.ViewModels;
 
 /// <summary>
 /// The leaflets recommended for one timeline entry: the entry's overview names them, the reference
-/// library holds them. A leaflet opens at its address: a PDF in the app's viewer, anything else in
-/// the browser.
+/// library holds them. A leaflet opens at its address (a chart's joined to the server's, as the
+/// library builds it): a PDF in the app's viewer, anything else in the browser.
 /// </summary>
 public class RecommendedReadingPageViewModel : BaseExternalLinkViewModel
 {
     private readonly IPregnancyPlannerService _pregnancyPlannerService;
     private readonly IReferenceLibraryControllerService _referenceLibraryControllerService;
+    private readonly IHttpService _httpService;
 
     private List<Knibblet> _leaflets = new();
     private GenericListViewGroup _recommendedReading = new();
@@ -85,11 +86,12 @@ public class RecommendedReadingPageViewModel : BaseExternalLinkViewModel
 
     public RecommendedReadingPageViewModel(IBaseServiceContainer baseServiceContainer, ILogService logService, IAuthService authService,
         IPregnancyPlannerService pregnancyPlannerService, IReferenceLibraryControllerService referenceLibraryControllerService,
-        IBrowser browser, IDeviceInfo deviceInfo, IAnalyticsLogger analyticsLogger)
+        IHttpService httpService, IBrowser browser, IDeviceInfo deviceInfo, IAnalyticsLogger analyticsLogger)
         : base(baseServiceContainer, logService, authService, browser, deviceInfo, analyticsLogger)
     {
         _pregnancyPlannerService = pregnancyPlannerService;
         _referenceLibraryControllerService = referenceLibraryControllerService;
+        _httpService = httpService;
 
         BackCommand = new DelegateCommand(async () =>
         {
@@ -173,17 +175,18 @@ public class RecommendedReadingPageViewModel : BaseExternalLinkViewModel
             return;
         }
 
-        if (leaflet.Url.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase))
+        var url = KnibbletHelper.BuildKnibbletUrl(leaflet.Url, leaflet.KnibbletType, _httpService.BaseUrl);
+        if (url.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase))
         {
             await Navigation.NavigateAsync("PdfViewerPage", new NavigationParameters
             {
-                { "pdfUrl", leaflet.Url },
+                { "pdfUrl", url },
                 { "pdfTitle", leaflet.Title }
             });
         }
         else
         {
-            await OpenLink(leaflet.Url);
+            await OpenLink(url);
         }
     }
 }

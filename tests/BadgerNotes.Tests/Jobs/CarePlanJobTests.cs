@@ -110,6 +110,9 @@ public class CarePlanJobTests(PhoneAppFixture phone)
             await phone.SignInAsync();
             await phone.WaitForAsync(() => phone.Screen.Read("ShowPreBooking") is true, "pre-booking");
             Assert.Equal(phone.Server(_ => record.Appointments.Count(a => a.DatetimeUtc >= DateTime.UtcNow)), ((System.Collections.ICollection)phone.Screen.Read("Appointments")!).Count);
+            // The cancelled one reads cancelled, as on the timeline.
+            var cancelled = phone.Server(_ => record.Appointments.Single(a => a.Status == "Cancelled").NoteSessionID);
+            Assert.StartsWith($"{AppResources.CancelledLabelUpperCase}: ", ((IEnumerable<Models.Timeline.AppointmentDisplayModel>)phone.Screen.Read("Appointments")!).Single(a => a.Appointment.NoteSessionID == cancelled).Caption);
 
             // The questionnaire needs the network.
             await phone.RunAsync("offline", "tap NavigateToPreBookingQuestionnairePageCommand");
@@ -277,6 +280,12 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         Assert.StartsWith(AppResources.GeneralOfflineWarning, phone.Screen.PopupText);
         await phone.RunAsync("back", "online", "tap OpenLeafletCommand RecommendedReading.Items[0].IdString");
         await phone.WaitForAsync(() => Phone.Browser.Opened.LastOrDefault()?.ToString() == (string?)phone.Screen.Read("RecommendedReading.Items[0].Url"), "the leaflet in the browser");
+
+        // The week's chart, a PDF on the server, opens in the viewer.
+        Assert.Equal("Fetal growth chart", phone.Screen.Read("RecommendedReading.Items[1].Title"));
+        await phone.RunAsync("tap OpenLeafletCommand RecommendedReading.Items[1].IdString");
+        await phone.ShownAsync("PdfViewerPage");
+        await phone.WaitForAsync(() => phone.Screen.Read("PdfDocumentStream") is Stream { Length: > 0 }, "the chart");
     }
 
     [Fact]

@@ -210,6 +210,17 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
         await SignedInAsync();
         await MenuAsync(SystemTour, "SystemTourPage");
         Assert.Equal(AppResources.SystemTourWelcomeTitle, phone.Screen.Read("SystemTourItems[0].Title"));
+
+        // Next steps to the last slide, where Skip reads Close and Next hides; Back steps back.
+        var views = phone.Screen.VisiblePage!.GetVisualTreeDescendants();
+        var carousel = views.OfType<CarouselView>().Single();
+        Button Button(string id) => views.OfType<Button>().Single(b => b.AutomationId == id);
+        var last = ((System.Collections.ICollection)phone.Screen.Read("SystemTourItems")!).Count - 1;
+        for (var slide = 0; slide < last; slide++)
+            await phone.RunAsync("press Next button");
+        Assert.Equal((last, AppResources.Close, 0.0, 1.0), (carousel.Position, Button("Skip tour button").Text, Button("Next button").Opacity, Button("Back button").Opacity));
+        await phone.RunAsync("press Back button");
+        Assert.Equal((last - 1, AppResources.GenericSkip), (carousel.Position, Button("Skip tour button").Text));
         await phone.RunAsync("tap SystemTourItems[1].ButtonCommand");
         await phone.ShownAsync("NotificationModifyPage");
         await phone.RunAsync("tap CancelCommand");
