@@ -112,9 +112,7 @@ namespace BadgerNotes.Helpers
                         EntryNumberKey = entry.EntryNumberKey,
                         EntryNumberDisplay = entry.EntryNumberDisplay,
                         EntryDescriptor = entry.EntryDescriptor,
-                        Caption = isPastCancelled
-                            ? $"{AppResources.CancelledLabelUpperCase}: {AppResources.Appointment} {appointment.DateReadable}"
-                            : AppResources.Appointment + " " + appointment.DateReadable,
+                        Caption = AppointmentCaption(appointment),
                         IsBooked = true,
                         AppointmentId = appointment.NoteSessionID,
                         IsCancelled = isPastCancelled,
@@ -197,6 +195,17 @@ namespace BadgerNotes.Helpers
         /// Returns the base icon name for an item type. Several types share an icon, and unmapped
         /// types use "other".
         /// </summary>
+        /// <summary>
+        /// An appointment's caption, on the timeline and the pre-booking card: a cancelled one reads
+        /// cancelled, whatever its date.
+        /// </summary>
+        public static string AppointmentCaption(AppointmentBaseModel appointment)
+        {
+            return appointment.StatusEnum == AppointmentStatus.Cancelled
+                ? $"{AppResources.CancelledLabelUpperCase}: {AppResources.Appointment} {appointment.DateReadable}"
+                : AppResources.Appointment + " " + appointment.DateReadable;
+        }
+
         public static string ConvertTypeToImageName(TimelineEntryItemType type)
         {
             switch (type)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using BadgerNotes.Helpers;
 using BadgerNotes.Models.CareRecord;
 using BadgerNotes.Models.MessageTypes;
 using BadgerNotes.Models.Timeline;
@@ -11,7 +12,6 @@ using BadgerNotes.Services.Core.Interfaces;
 using BadgerNotes.Services.Interfaces;
 using BadgerNotes.ViewModels.BaseViewModels;
 using Microsoft.Maui.Networking;
-using Priderel.PatientPortal.ServiceModels.Appointments;
 using Priderel.PatientPortal.ServiceModels.BabiesTimeline;
 using Priderel.PatientPortal.ServiceModels.Timeline;
 using Priderel.Shared.Mobile.Framework.Logging;
@@ -278,10 +278,8 @@ public class CarePlanPageViewModel : AppBaseViewModel
             HasError = response == null;
             ShowQuestionnaireLink = !questionnaireSent;
             ShowPreBookingDisabledMessage = questionnaireSent;
-            // A cancelled appointment reads cancelled, as on the timeline (TimelineHelper).
-            Appointments = upcoming.Select((appointment, index) => new AppointmentDisplayModel(appointment, appointment.StatusEnum == AppointmentStatus.Cancelled
-                ? $"{AppResources.CancelledLabelUpperCase}: {AppResources.Appointment} {appointment.DateReadable}"
-                : $"{AppResources.Appointment} {appointment.DateReadable}", index == upcoming.Count - 1)).ToList();
+            // A cancelled appointment reads cancelled, as on the timeline.
+            Appointments = upcoming.Select((appointment, index) => new AppointmentDisplayModel(appointment, TimelineHelper.AppointmentCaption(appointment), index == upcoming.Count - 1)).ToList();
         }
 
         if (token.IsCancellationRequested)
