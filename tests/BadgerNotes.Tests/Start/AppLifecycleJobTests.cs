@@ -78,17 +78,24 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
         await phone.RunAsync($"type Pin {PhoneAppFixture.JanePin}", $"type RetypedPin {PhoneAppFixture.JanePin}", "tap NextCommand");
         await phone.WaitForAsync(() => phone.Screen.PageStack.Contains("MainTabsPage"), "the main tabs");
 
-        // NHS login revokes the app's token; the next start refreshes the session with it (483).
-        phone.Server(s => s.NhsAccounts.ForEach(n =>
+        // NHS login revokes the app's token (and, told to, no longer knows the patient); the next start
+        // refreshes the session with it (483): after the PIN, the re-authentication message.
+        async Task RevokedAtTheNextStartAsync(bool forgetPatient)
         {
-            n.RevokedTokens.AddRange(n.RefreshTokens);
-            n.RefreshTokens.Clear();
-        }));
-        await phone.StartAsync(samePhone: true);
-        await phone.RunAsync($"type Pin {PhoneAppFixture.JanePin}", "tap NextCommand");
+            phone.Server(s => s.NhsAccounts.ForEach(n =>
+            {
+                n.RevokedTokens.AddRange(n.RefreshTokens);
+                n.RefreshTokens.Clear();
+                if (forgetPatient)
+                    n.UserId = null;
+            }));
+            await phone.StartAsync(samePhone: true);
+            await phone.RunAsync($"type Pin {PhoneAppFixture.JanePin}", "tap NextCommand");
+            await phone.WaitForAsync(() => phone.Screen.PopupText?.Contains(AppResources.RequiresReauthentication) == true, "the re-authentication message");
+            await phone.RunAsync("tap ConfirmCommand");
+        }
 
-        await phone.WaitForAsync(() => phone.Screen.PopupText?.Contains(AppResources.RequiresReauthentication) == true, "the re-authentication message");
-        await phone.RunAsync("tap ConfirmCommand");
+        await RevokedAtTheNextStartAsync(forgetPatient: false);
         // NHS login signs the user in again (a new token): back to the PIN, then into the app.
         await phone.ShownAsync("EnterPinPage");
         Assert.False(Phone.Preferences.Get(SettingsKeys.RequiresReauthentication, false));
@@ -100,16 +107,7 @@ public class AppLifecycleJobTests(PhoneAppFixture phone)
         var accounts = phone.Server(s => s.NhsAccounts.Select(n => (Nhs: n, n.UserId)).ToList());
         try
         {
-            phone.Server(s => accounts.ForEach(a =>
-            {
-                a.Nhs.RevokedTokens.AddRange(a.Nhs.RefreshTokens);
-                a.Nhs.RefreshTokens.Clear();
-                a.Nhs.UserId = null;
-            }));
-            await phone.StartAsync(samePhone: true);
-            await phone.RunAsync($"type Pin {PhoneAppFixture.JanePin}", "tap NextCommand");
-            await phone.WaitForAsync(() => phone.Screen.PopupText?.Contains(AppResources.RequiresReauthentication) == true, "the re-authentication message");
-            await phone.RunAsync("tap ConfirmCommand");
+            await RevokedAtTheNextStartAsync(forgetPatient: true);
             await phone.ShownAsync("NhsLoginErrorPage");
             await phone.RunAsync("tap CloseCommand");
             await phone.SignInAsync();
