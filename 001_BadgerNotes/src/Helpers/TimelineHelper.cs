@@ -159,11 +159,13 @@ namespace BadgerNotes.Helpers
                             EntryDescriptor = entry.EntryDescriptor,
                             Caption = model.TimelineEventTypes.FirstOrDefault(t => t.Key == item).Value?.Caption,
                             IsBooked = true,
+                            LikelyEventKey = item,
                             TimelineDate = new TimelineDate(entry.StartDateUtc, entry.EndDateUtc),
+                            TimelineEventMetadata = model.TimelineEventTypes.FirstOrDefault(t => t.Key == item).Value
                         });
                 }
 
-                // Predicted events are not booked and keep their key and event metadata.
+                // Predicted events are not booked; like the events that happened, they keep their key and event metadata.
                 foreach (var key in entry.PredictedEventKeys)
                 {
                     tempDisplayModel.Items.Add(
@@ -192,10 +194,6 @@ namespace BadgerNotes.Helpers
         }
 
         /// <summary>
-        /// Returns the base icon name for an item type. Several types share an icon, and unmapped
-        /// types use "other".
-        /// </summary>
-        /// <summary>
         /// An appointment's caption, on the timeline and the pre-booking card: a cancelled one reads
         /// cancelled, whatever its date.
         /// </summary>
@@ -206,6 +204,10 @@ namespace BadgerNotes.Helpers
                 : AppResources.Appointment + " " + appointment.DateReadable;
         }
 
+        /// <summary>
+        /// Returns the base icon name for an item type. Several types share an icon, and unmapped
+        /// types use "other".
+        /// </summary>
         public static string ConvertTypeToImageName(TimelineEntryItemType type)
         {
             switch (type)

@@ -169,6 +169,7 @@ namespace BadgerNotes.ViewModels
             _selectedImageIndex = BabyDiaryImageThumbnails.FindIndex(x => x.ImageId == _selectedImageId);
             AltText = selectedThumbnail.AltText;
 
+            SelectedThumbnail = selectedThumbnail;
             await InvokeAsync(async () => await LoadDataAsync().ConfigureAwait(false));
 
             Busy = false;

@@ -193,6 +193,13 @@ public class CarePlanJobTests(PhoneAppFixture phone)
         var recordings = phone.Server(s => s.Records[Pregnancy].Hypertensive!.Recordings!.ToList());
         try
         {
+            // An event that has happened opens with its details, as a likely one does.
+            await phone.RunAsync("press Label_Caption_Blood testsWeek 12Dating scan");
+            await phone.WaitForAsync(() => phone.Screen.Top == "EventDetailPage" && phone.Screen.Read("IsEventVisible") is true, "the past event");
+            Assert.Equal("Blood tests offered to every pregnant woman.", phone.Screen.Read("EventTypeMetadata.Description"));
+            await phone.RunAsync("tap BackCommand");
+            await phone.ShownAsync("CarePlanPage");
+
             await phone.RunAsync("press Label_Caption_Home blood pressureWeek 20Anomaly scan");
             await phone.WaitForAsync(() => phone.Screen.Top == "EventDetailPage" && phone.Screen.Read("BloodPressureRecordings") is System.Collections.ICollection { Count: 2 }, "the event");
             await phone.RunAsync("tap AddRecordingCommand");
@@ -251,16 +258,16 @@ public class CarePlanJobTests(PhoneAppFixture phone)
             phone.Server(s => s.Records[Pregnancy].DiaryEntries.RemoveAll(entry => entry.EntryNumberKey == 13));
         }
 
-        // The baby diary: a day's picture, then a day's video, played.
+        // The baby diary: a day's picture, then a day's picture and video, the video chosen by its thumbnail and played.
         await ChooseRecordAsync(BabyDiary, "CarePlanPage");
         await CarePlanShownAsync();
         await phone.RunAsync("tap ViewBabyDiaryTopImageCommand TimelineModel.Entries[0].BabyDiaryEntries[0]");
         await phone.WaitForAsync(() => phone.Screen.Top == "ImagePage" && phone.Screen.Read("ImagePath") is string path && File.Exists(Path.Combine(Path.GetTempPath(), path)), "the picture");
         await phone.RunAsync("tap CancelCommand");
         await phone.ShownAsync("CarePlanPage");
-        await phone.RunAsync("tap ViewBabyDiaryTopImageCommand TimelineModel.Entries[1].BabyDiaryEntries[0]");
+        await phone.RunAsync("tap ViewBabyDiaryLeftImageCommand TimelineModel.Entries[1].BabyDiaryEntries[0]");
         await phone.ShownAsync("ImagePage");
-        await phone.RunAsync("tap OpenVideoPlayerCommand");
+        await phone.RunAsync("tap SelectThumbnailCommand BabyDiaryImageThumbnails[1]", "tap OpenVideoPlayerCommand");
         await phone.WaitForAsync(() => phone.Screen.Top == "VideoPlayerPage" && phone.Screen.Read("Busy") is false, "the video");
         Assert.StartsWith($"{phone.BaseUrl}api/BabyDiaryApi/DownloadVideo/{BabyDiary}", (string?)phone.Screen.Read("VideoStreamUrl"));
     }
