@@ -170,6 +170,8 @@ namespace BadgerNotes.ViewModels
 
             CareRecords = careRecords;
             SelectedCareRecord = careRecords.FirstOrDefault(careRecord => careRecord.IsSelected);
+            // The system tour follows the selected record's type; with none selected it is the maternity one.
+            _appInstanceService.DefaultCareRecordType = SelectedCareRecord?.RecordType ?? default;
         }
 
         internal async Task NavigateToFlyoutRouteAsync(FlyoutNavigationItem item)

@@ -13,7 +13,7 @@ namespace BadgerNotes.Tests.Jobs;
 [Collection(PhoneAppCollection.Name)]
 public class LibraryJobTests(PhoneAppFixture phone)
 {
-    private static readonly Guid Pregnancy = new("22222222-2222-2222-2222-222222222221");
+    private static readonly Guid Pregnancy = new("22222222-2222-2222-2222-222222222221"), BabyDiary = new("44444444-4444-4444-4444-444444444441");
 
     private T Server<T>(Func<PortalServer.Record, T> read)
     {
@@ -48,6 +48,25 @@ public class LibraryJobTests(PhoneAppFixture phone)
         await phone.ShownAsync("ReportPage");
         await phone.WaitForAsync(() => phone.Screen.Read("HtmlContent") is string html && html.Contains("The placenta is clear of the cervix."), "the report");
         Assert.Equal("Anomaly scan", phone.Screen.Read("Title"));
+
+        // Alfie's baby diary lists its report in its Reports tab, chosen, then after the PIN, then after a theme change.
+        async Task BabyDiaryReportListedAsync()
+        {
+            await phone.WaitForAsync(() => phone.Screen.Top == "CarePlanPage" && phone.Screen.Read("SelectedCareRecord") is Models.CareRecord.CareRecordModel { Id: var id } && id == BabyDiary, "the baby diary");
+            await phone.RunAsync("tab Reports");
+            await phone.WaitForAsync(() => Count("ReportSummaryItems") == 1, "the baby care record");
+        }
+        var records = ((IEnumerable<Models.CareRecord.CareRecordModel>)phone.Screen.Read("CareRecords")!).ToList();
+        await phone.RunAsync($"tap NavigateToCareRecordCommand CareRecords[{records.FindIndex(record => record.Id == BabyDiary)}]");
+        await BabyDiaryReportListedAsync();
+        await phone.StartAsync(samePhone: true);
+        await phone.ShownAsync("EnterPinPage");
+        await phone.RunAsync($"type Pin {PhoneAppFixture.JanePin}", "tap NextCommand");
+        await BabyDiaryReportListedAsync();
+        await phone.RunAsync("tap NavigateToFlyoutRouteCommand FlyoutNavigationItems[7]", "tap NavigateToPageCommand Notifications.Items[1]");
+        await phone.ShownAsync("SettingsColorPage");
+        await phone.RunAsync("tap SetThemeCommand AppThemes[1]", "tap ConfirmCommand");
+        await BabyDiaryReportListedAsync();
     }
 
     [Fact]

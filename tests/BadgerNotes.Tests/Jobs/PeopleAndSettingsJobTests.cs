@@ -236,5 +236,11 @@ public class PeopleAndSettingsJobTests(PhoneAppFixture phone)
         await phone.ShownAsync("SystemTourPage");
         await phone.RunAsync("tap CloseCommand");
         await phone.ShownAsync("CarePlanPage");
+
+        // Mary, whose only record is a baby diary, gets the baby diary's tour.
+        await phone.StartAsync();
+        await phone.SignInAsync("mary.doe@example.test", "Grandma1!");
+        await MenuAsync(SystemTour, "SystemTourPage");
+        Assert.Equal(AppResources.SystemTourBabyDiaryWelcomeDescription, phone.Screen.Read("SystemTourItems[0].Description"));
     }
 }

@@ -237,6 +237,13 @@ namespace BadgerNotes.ViewModels.Auth
                         {NavigationParams.CareRecordType, careRecordType}
                     };
 
+                    // A baby diary's tabs read its reports access from the route, as after the privacy notice.
+                    if (careRecordType == CareRecordType.BabyDiary)
+                    {
+                        navParams.Add(NavigationParams.HasBabyCareRecordReportsAccess,
+                            await _membershipService.HasBabyCareRecordReportsAccessAsync(user.SelectedEntityId).ConfigureAwait(false));
+                    }
+
                     // Preferences are only fetched when a record is selected, because Guid.Empty
                     // means there is no entity to load them for.
                     if ((await _membershipService.HasOpenRecords()) && user.SelectedEntityId != Guid.Empty)

@@ -70,6 +70,9 @@ namespace BadgerNotes.ViewModels.Settings
             // An absolute route rebuilds the stack, so this page cannot be returned to; it is the
             // selected record's own route (main tabs, or the no-selection or no-data page).
             var route = await _membershipService.GetRoleNavigationRouteAsync(user.SelectedEntityId).ConfigureAwait(false);
+            // A baby diary's tabs read its reports access from the route, as after the PIN; other records have none.
+            var hasBabyCareRecordReportsAccess = careRecordType == CareRecordType.BabyDiary
+                && await _membershipService.HasBabyCareRecordReportsAccessAsync(user.SelectedEntityId).ConfigureAwait(false);
 
             DeviceService.BeginInvokeOnMainThread(async () =>
             {
@@ -77,7 +80,8 @@ namespace BadgerNotes.ViewModels.Settings
                 {
                     { "selectedEntityId", user.SelectedEntityId },
                     { "careRecordType", careRecordType },
-                    { "animated", false }
+                    { "animated", false },
+                    { "hasBabyCareRecordReportsAccess", hasBabyCareRecordReportsAccess }
                 };
                 await Navigation.NavigateAsync(route, navParams);
                 // Busy is cleared only after the posted navigation completes. The base call below
