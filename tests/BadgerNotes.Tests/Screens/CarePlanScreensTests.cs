@@ -96,7 +96,8 @@ public class CarePlanScreensTests(ScreensFixture screens)
         var cuddle = alfie.TimelineModel.Entries[0].BabyDiaryEntries.Single();
         Assert.True(cuddle.ShowTopImage);
         Assert.NotNull(cuddle.TopImage.Source);
-        Assert.Equal(BabyDiaryMediaType.Video, alfie.TimelineModel.Entries[1].BabyDiaryEntries.Single().TopImage.Type);
+        var bath = alfie.TimelineModel.Entries[1].BabyDiaryEntries.Single();
+        Assert.Equal((BabyDiaryMediaType.Image, BabyDiaryMediaType.Video), (bath.BottomLeftImage.Type, bath.BottomRightImage.Type));
     }
 
     [Fact]
