@@ -145,29 +145,14 @@ namespace BadgerNotes.Helpers
                     }
                 }
 
-                // Appointment keys are skipped because appointments were already added from
-                // AppointmentSummaries above.
-                foreach (var item in entry.ActualEventKeys.Where(key => key != "appointment"))
+                // The events that happened are booked, the predicted ones are not; each keeps its key and
+                // event metadata. Appointment keys are skipped because appointments were already added
+                // from AppointmentSummaries above.
+                var eventKeys = entry.ActualEventKeys.Where(key => key != "appointment").Select(key => (key, isBooked: true))
+                    .Concat(entry.PredictedEventKeys.Select(key => (key, isBooked: false)));
+                foreach (var (key, isBooked) in eventKeys)
                 {
-                    tempDisplayModel.Items.Add(
-                        new TimelineEntryItemDisplayModel
-                        {
-                            Type = GetTimelineEntryItemTypeFromKey(item),
-                            IsBirthWeek = isBirthWeek,
-                            EntryNumberKey = entry.EntryNumberKey,
-                            EntryNumberDisplay = entry.EntryNumberDisplay,
-                            EntryDescriptor = entry.EntryDescriptor,
-                            Caption = model.TimelineEventTypes.FirstOrDefault(t => t.Key == item).Value?.Caption,
-                            IsBooked = true,
-                            LikelyEventKey = item,
-                            TimelineDate = new TimelineDate(entry.StartDateUtc, entry.EndDateUtc),
-                            TimelineEventMetadata = model.TimelineEventTypes.FirstOrDefault(t => t.Key == item).Value
-                        });
-                }
-
-                // Predicted events are not booked; like the events that happened, they keep their key and event metadata.
-                foreach (var key in entry.PredictedEventKeys)
-                {
+                    var eventMetadata = model.TimelineEventTypes.FirstOrDefault(t => t.Key == key).Value;
                     tempDisplayModel.Items.Add(
                         new TimelineEntryItemDisplayModel
                         {
@@ -176,12 +161,11 @@ namespace BadgerNotes.Helpers
                             EntryNumberKey = entry.EntryNumberKey,
                             EntryNumberDisplay = entry.EntryNumberDisplay,
                             EntryDescriptor = entry.EntryDescriptor,
-                            Caption = model.TimelineEventTypes.FirstOrDefault(t => t.Key == key).Value?.Caption,
-                            IsBooked = false,
+                            Caption = eventMetadata?.Caption,
+                            IsBooked = isBooked,
                             LikelyEventKey = key,
                             TimelineDate = new TimelineDate(entry.StartDateUtc, entry.EndDateUtc),
-
-                            TimelineEventMetadata = model.TimelineEventTypes.FirstOrDefault(t => t.Key == key).Value
+                            TimelineEventMetadata = eventMetadata
                         });
                 }
 
