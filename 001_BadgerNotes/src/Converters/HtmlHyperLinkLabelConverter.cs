@@ -140,7 +140,7 @@ namespace BadgerNotes.Converters
 
         /// <summary>
         /// On Android the "OutofProcessActivity" preference is set to true before the browser
-        /// opens. Nothing here clears it again.
+        /// opens. It is cleared again here only if the browser fails to open.
         /// </summary>
         async Task OpenUrlAsync(string url)
         {
@@ -154,6 +154,9 @@ namespace BadgerNotes.Converters
             }
             catch (Exception ex)
             {
+
+                if (Microsoft.Maui.Devices.DeviceInfo.Current.Platform == DevicePlatform.Android)
+                    _prefrences.Set("OutofProcessActivity", false);
 
                 // The popup is shown first. The URL is then added to the exception data so the log
                 // entry records which link failed.
