@@ -251,7 +251,7 @@ namespace BadgerNotes.Helpers
                         new DigItemsToHideShow()
                         {
                             SectionId = "grpFatherGP",
-                            LineItemId = "lnUsualGPAddress3",
+                            LineItemId = "lnFatherGPAddress3",
                             Hide = hideFatherItems
                         },
                         new DigItemsToHideShow()
