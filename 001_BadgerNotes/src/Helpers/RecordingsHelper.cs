@@ -43,10 +43,10 @@ namespace BadgerNotes.Helpers
                         var lineItem = ((MaternityDIGLine) element).LineItems.First();
                         if (lineItem != null && !IsDigitsOnly(lineItem.StoredStringWorking))
                         {
-                            // A pick list with a non-numeric value stops checking the rest of this
-                            // group's lines, not just this line, and moves on to the next group.
+                            // A pick list with a non-numeric value skips only this line; the rest
+                            // of this group's lines are still checked.
                             if (lineItem.GetType() == typeof(MaternityDIGPickList))
-                                break;
+                                continue;
                             else
                             {
                                 await _popupService.ShowInformationPopup(AppResources.SubmitRecordingError);
