@@ -75,7 +75,6 @@ namespace BadgerNotes
                     if (ContainerLocator.Container.Resolve<IConnectivity>().NetworkAccess == NetworkAccess.Internet)
                     {
                         InitialiseFirebase();
-                        FirebaseMessaging.Instance.GetToken().AddOnSuccessListener(this);
                     }
                 }
                 else
@@ -119,9 +118,8 @@ namespace BadgerNotes
         }
 
         /// <summary>
-        /// Async void: callers do not wait, so the token request in
-        /// InitialiseAndroidPushNotifications can start before the Firebase app exists, and
-        /// _firebaseInitialised may still be false there.
+        /// Async void: callers do not wait, so _firebaseInitialised may still be false in
+        /// InitialiseAndroidPushNotifications; the token is requested here once the Firebase app exists.
         /// </summary>
         private async void InitialiseFirebase()
         {
@@ -157,6 +155,8 @@ namespace BadgerNotes
                     // call tries again.
                     _firebaseInitialised = true;
                 }
+
+                FirebaseMessaging.Instance.GetToken().AddOnSuccessListener(this);
             }
             catch (Exception ex)
             {
@@ -255,11 +255,16 @@ namespace BadgerNotes
                     {
                         if (nav.CurrentPage is TabbedPage tb)
                         {
-                            // Inside a tab, a veto only stops the press; if allowed it still falls
-                            // through to the double-tap exit check below.
-                            if (tb.CurrentPage is NavigationPage && nav.Navigation.NavigationStack.Count > 1)
+                            // Inside a tab with a pushed page, a veto stops the press; if allowed the
+                            // press goes back within the tab.
+                            if (tb.CurrentPage is NavigationPage tabNav && tabNav.Navigation.NavigationStack.Count > 1)
+                            {
                                 if (!await PrismAllowBackNavigation())
                                     return;
+
+                                base.OnBackPressed();
+                                return;
+                            }
                         }
                         else if (nav.Navigation.NavigationStack.Count > 0) //below prism navigation stack level
                         {
