@@ -311,7 +311,7 @@ public static class MauiProgram
 
                     // The page is pushed modally and not animated, so it covers the current stack
                     // without resetting it, unlike the forced logout.
-                    await ContainerLocator.Container.Resolve<INavigationService>().NavigateAsync("/NhsLoginPage", navigationParams);
+                    await ContainerLocator.Container.Resolve<INavigationService>().NavigateAsync("NhsLoginPage", navigationParams);
                     await ContainerLocator.Container.Resolve<IPopupService>().ShowInformationPopup(AppResources.RequiresReauthentication, null, use_markdown: true);
                 });
             }
