@@ -71,7 +71,7 @@ namespace BadgerNotes.Migrations
                 var itemValue = await _legacySecureStorage.GetAsync(itemName);
 
                 // A key absent from the old store is skipped and counts as success.
-                if (itemValue == null)
+                if (string.IsNullOrEmpty(itemValue))
                     return true;
 
                 await _secureStorage.SetAsync(itemName, itemValue);
