@@ -68,6 +68,7 @@ namespace BadgerNotes.Models.Timeline
                     RaisePropertyChanged(nameof(ShowLikelyEvents));
                     RaisePropertyChanged(nameof(ShowDiaryEntry));
                     RaisePropertyChanged(nameof(ShowAppointments));
+                    RaisePropertyChanged(nameof(ShowBabyDiaryEntries));
                     RaisePropertyChanged(nameof(ShowRecommendedReading));
                     RaisePropertyChanged(nameof(HasRecommendedReadingAndDiaryEntry));
                     RaisePropertyChanged(nameof(HasRecommendedReadingOrDiaryEntry));
@@ -81,9 +82,8 @@ namespace BadgerNotes.Models.Timeline
         }
 
         /// <summary>
-        /// IsHiddenByAppliedFilters and ShowAppointments are the only flags raised here.
-        /// ShowBabyDiaryEntries and RequiresRecommendedReadingAndDiaryEntryDivider also read this
-        /// flag but get no notification, so they only update when another property raises them.
+        /// IsHiddenByAppliedFilters, ShowAppointments, ShowBabyDiaryEntries and
+        /// RequiresRecommendedReadingAndDiaryEntryDivider read this flag and are raised here.
         /// </summary>
         public bool IsAppointmentFilterApplied
         {
@@ -94,6 +94,8 @@ namespace BadgerNotes.Models.Timeline
                 {
                     RaisePropertyChanged(nameof(IsHiddenByAppliedFilters));
                     RaisePropertyChanged(nameof(ShowAppointments));
+                    RaisePropertyChanged(nameof(ShowBabyDiaryEntries));
+                    RaisePropertyChanged(nameof(RequiresRecommendedReadingAndDiaryEntryDivider));
                 }
             }
         }
@@ -162,6 +164,8 @@ namespace BadgerNotes.Models.Timeline
                     RaisePropertyChanged(nameof(Appointments));
                     RaisePropertyChanged(nameof(ShowAppointments));
                     RaisePropertyChanged(nameof(Recordings));
+                    RaisePropertyChanged(nameof(ShowRecordings));
+                    RaisePropertyChanged(nameof(RequiresRecordingsDivider));
                     RaisePropertyChanged(nameof(LikelyEvents));
                     RaisePropertyChanged(nameof(ShowLikelyEvents));
                     RaisePropertyChanged(nameof(RequiresRecommendedReadingAndDiaryEntryDivider));
