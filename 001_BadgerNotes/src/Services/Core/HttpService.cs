@@ -109,8 +109,7 @@ public class HttpService : IHttpService
     public string BaseUrl { get; set; }
     public bool IsTracingEnabled { get; set; }
     /// <summary>
-    /// Read by SetupClientAsync as seconds, so 30000 gives a client timeout of 30000 seconds, not
-    /// 30.
+    /// Read by SetupClientAsync as milliseconds, so 30000 gives a client timeout of 30 seconds.
     /// </summary>
     public int Timeout { get; set; }
 
@@ -305,18 +304,12 @@ public class HttpService : IHttpService
 
         if (response.IsSuccessStatusCode)
         {
-            // Header lookup is by exact key; without Content-Disposition the name and extension
-            // end up empty.
-            IEnumerable<string> headerValues = response.Content.Headers.FirstOrDefault(header => header.Key == "Content-Disposition").Value;
-
-            var headerValue = (headerValues == null ? null : headerValues.FirstOrDefault()?.ToString()) ?? string.Empty;
-
-            // Takes the second space-separated token, e.g. "attachment; filename=notes.pdf" gives
-            // "notes.pdf"; a quoted name keeps its quotes.
-            string fileFullName = headerValue.Contains(' ') ? headerValue.Split(' ')[1].Replace("filename=", string.Empty) : string.Empty;
-            // Takes the text after the first dot, e.g. "filename=notes.pdf" gives ".pdf";
-            // "a.b.pdf" would give ".b".
-            string fileExtension = headerValue.Contains('.') ? "." + headerValue.Split('.')[1] : string.Empty;
+            // Uses the parsed disposition, preferring the extended file name, with quotes removed;
+            // without Content-Disposition the name and extension end up empty.
+            ContentDispositionHeaderValue disposition = response.Content.Headers.ContentDisposition;
+            string fileFullName = (disposition?.FileNameStar ?? disposition?.FileName)?.Trim('"') ?? string.Empty;
+            // Takes the text from the last dot of the file name, e.g. "a.b.pdf" gives ".pdf".
+            string fileExtension = Path.GetExtension(fileFullName);
 
             FileDownloadResponse fileDownload = new FileDownloadResponse()
             {
@@ -346,9 +339,14 @@ public class HttpService : IHttpService
 
         try
         {
-            // The status code is not checked; an error response with a body is written to disk as
-            // video data.
+            // An error status is tracked and reported as a failure before the body is read.
             var streamResult = await _client.GetAsync(url, cancellationToken);
+            if (!streamResult.IsSuccessStatusCode)
+            {
+                HandleNullResponseStatusDescription(streamResult);
+                TrackFailure(streamResult, isOffline);
+                return Result<string>.WasFailure(string.Empty);
+            }
             var videoData = await streamResult.Content.ReadAsByteArrayAsync();
 
             // An empty body is reported as a failure with its own message because no exception or
@@ -598,8 +596,8 @@ public class HttpService : IHttpService
     }
 
     /// <summary>
-    /// Rebuilds _client from the stored cookie; this handler follows redirects and uses cookies,
-    /// unlike the login client.
+    /// Rebuilds _client from the stored cookie; this handler uses cookies and, like the login
+    /// client, does not follow redirects.
     /// </summary>
     private async Task SetupClientAsync()
     {
@@ -609,12 +607,13 @@ public class HttpService : IHttpService
         HttpClientHandler handler = new HttpClientHandler
         {
             CookieContainer = _cookieContainer,
+            AllowAutoRedirect = false
         };
 
         _client = new HttpClient(handler);
         _client.BaseAddress = new Uri(BaseUrl);
 
-        _client.Timeout = TimeSpan.FromSeconds(Timeout);
+        _client.Timeout = TimeSpan.FromMilliseconds(Timeout);
     }
 
     private async Task<CookieContainer> SetupCookieContainerAsync()
