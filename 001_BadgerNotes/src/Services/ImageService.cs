@@ -98,6 +98,6 @@ public class ImageService : IImageService
 
     public void DeleteAllCachedImages()
     {
-        Directory.Delete(RootDir);
+        Directory.Delete(RootDir, true);
     }
 }
