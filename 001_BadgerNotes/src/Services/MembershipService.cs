@@ -257,7 +257,7 @@ namespace BadgerNotes.Services
             {
                 // The navigation parameters object is formatted into the route string as a query,
                 // carrying the no-data message to the page.
-                route = $"NoDataPage?={new NavigationParameters { { "noDataMessage", AppResources.NoDataCareRecords } }}";
+                route = $"NoDataPage{new NavigationParameters { { "noDataMessage", AppResources.NoDataCareRecords } }}";
             }
             else
             {
