@@ -54,15 +54,15 @@ namespace BadgerNotes.Services
                     _appInstanceService.LastRefreshedUtc["MotherRegistrationService"] = DateTime.UtcNow;
 
                     var response = await _httpService.Post<BookedDetails>($"api/MothersRegistrationApi/GetMaternityRecordBookedDetails/{entityId}", new Dictionary<string, string>(), cancellationToken).ConfigureAwait(false);
-                    // In this branch response may be null, and its Message is then read for
-                    // logging.
+                    // In this branch response may be null, and its Message, if any, is then
+                    // read for logging.
                     if (response != null && response.Success && response.HasValue)
                     {
                         await _motherRegistrationRepository.UpsertMotherBookedDetailsAsync(response.Value.RecordHasBeenBooked, entityId).ConfigureAwait(false);
                     }
                     else
                     {
-                        await _logService.LogExceptionAsync(CompilerHelpers.GetCurrentMethod($"{nameof(GetMotherBookedDetailsAsync)}"), new Exception(response.Message), false).ConfigureAwait(false);
+                        await _logService.LogExceptionAsync(CompilerHelpers.GetCurrentMethod($"{nameof(GetMotherBookedDetailsAsync)}"), new Exception(response?.Message), false).ConfigureAwait(false);
                     }
                 }
             }
