@@ -44,7 +44,7 @@ namespace BadgerNotes.Services
                     {
                         await _supportTeamRepository.UpsertOfflineUserSupportTeamAsync(entityId, result.Value).ConfigureAwait(false);
                     }
-                    else // remove the value from the local cache as it is no longer present on the server
+                    else if (result.Success) // remove the value from the local cache as it is no longer present on the server
                     {
                         await _supportTeamRepository.DeleteAsync(entityId).ConfigureAwait(false);
                     }
