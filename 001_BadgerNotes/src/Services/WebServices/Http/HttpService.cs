@@ -309,10 +309,11 @@ namespace BadgerNotes.Services.WebServices.Http
 
                 if (response.IsSuccessful)
                 {
-                    // The returned stream is positioned at its end after Write, so a reader may
-                    // need to seek to the start first.
+                    // The returned stream is rewound to its start after Write, so a reader can
+                    // read it directly.
                     var ms = new System.IO.MemoryStream();
                     ms.Write(response.RawBytes, 0, response.RawBytes.Length);
+                    ms.Position = 0;
                     return ms;
                 }
             }
@@ -354,9 +355,9 @@ namespace BadgerNotes.Services.WebServices.Http
                 // For example, "attachment; filename=report.pdf" gives the name "report.pdf", with
                 // the extension still included. A quoted file name keeps its quotes.
                 string name = details.Contains(' ') ? details.Split(' ')[1].Replace("filename=", string.Empty) : string.Empty;
-                // The text after the first dot is used, so "filename=report.pdf" gives ".pdf",
-                // while "filename=a.b.pdf" gives ".b".
-                string extenstion = details.Contains('.') ? $".{details.Split('.')[1]}" : string.Empty;
+                // The text after the last dot is used, without quotes, so "filename=report.pdf"
+                // gives ".pdf", and "filename=a.b.pdf" also gives ".pdf".
+                string extenstion = details.Contains('.') ? $".{details.Split('.').Last().Trim('"')}" : string.Empty;
 
                 return Result<FileDownloadResponse>.WasSuccess(new FileDownloadResponse
                 {
@@ -387,9 +388,10 @@ namespace BadgerNotes.Services.WebServices.Http
 
                 try
                 {
-                    // A synchronous call, and the cancellation token is not passed to it. An empty
-                    // byte array counts as failure, the same as null.
-                    var bytes = _client.DownloadData(request);
+                    // An asynchronous call that honours the cancellation token. An error status,
+                    // an empty byte array and null all count as failure.
+                    var response = await _client.ExecuteAsync(request, cancellationToken).ConfigureAwait(false);
+                    var bytes = response.IsSuccessful ? response.RawBytes : null;
 
                     if (bytes == null || !bytes.Any())
                     {
