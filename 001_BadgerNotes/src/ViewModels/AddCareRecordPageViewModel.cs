@@ -288,7 +288,7 @@ namespace BadgerNotes.ViewModels
 
                     if (identityProvider == IdentityProviderType.Standard)
                     {
-                        var verificationCode = await _signUpService.SendVerificationCode(_currentUser.Username,
+                        var verificationCode = await _signUpService.SendVerificationCode(username,
                             ActivationPhrase, GetCurrentCancellationToken());
 
                         // A null response and a response with Sent false are both treated as
