@@ -237,7 +237,10 @@ public class AddRecordingPageViewModel : BaseDigEditorViewModel
             // The recording key is logged with the exception so the failing record can be
             // identified.
             await LogService.LogExceptionAsync(CompilerHelpers.GetCurrentMethod() + "(" + _noteCreatedOnUtcUrlSafe + ")", ex).ConfigureAwait(false);
-            await PopupService.ShowInformationPopup(AppResources.ViewRecordingError);
+            DeviceService.BeginInvokeOnMainThread(async () =>
+            {
+                await PopupService.ShowInformationPopup(AppResources.ViewRecordingError);
+            });
         }
 
         Busy = false;
@@ -292,7 +295,10 @@ public class AddRecordingPageViewModel : BaseDigEditorViewModel
         catch (Exception ex)
         {
             await LogService.LogExceptionAsync(CompilerHelpers.GetCurrentMethod() + "(" + _noteCreatedOnUtcUrlSafe + ")", ex).ConfigureAwait(false);
-            await PopupService.ShowInformationPopup(AppResources.ViewRecordingError);
+            DeviceService.BeginInvokeOnMainThread(async () =>
+            {
+                await PopupService.ShowInformationPopup(AppResources.ViewRecordingError);
+            });
         }
 
         Busy = false;
