@@ -120,7 +120,7 @@ public class DemographicDriftCheckPageViewModel : AppBaseViewModel
             await PopupService.ShowInformationPopup(AppResources.ErrorOpeningBrowser);
 
             await _logService.LogExceptionAsync(CompilerHelpers.GetCurrentMethod(),
-	            ex).ConfigureAwait(false);
+	            ex);
         }
 
         // Sign-out runs even when the browser failed to open, so the user always leaves the app
@@ -133,47 +133,51 @@ public class DemographicDriftCheckPageViewModel : AppBaseViewModel
     internal async Task UpdateBadgerNotesAsync()
     {
         Busy = true;
-
-        // The parse result is discarded; if the stored value is not a valid enum name,
-        // identityProviderType keeps its default value rather than the fallback passed to the
-        // repository.
-        _ = Enum.TryParse((await _configurationRepository.GetOrDefaultConfigurationAsync(
-	        "IDENTITY_PROVIDER_TYPE",
-	        IdentityProviderType.Standard.ToString())).Value,
-	        out IdentityProviderType identityProviderType);
-
-        var refreshToken = await _configurationRepository.GetConfigurationAsync("REFRESH_TOKEN");
-        var appInstanceId = await _configurationRepository.GetGuidConfigurationItemAsync("APP_INSTANCE_ID").ConfigureAwait(false);
-
-        var resolveDirft = new ResolveDemographicDrift(appInstanceId, identityProviderType, refreshToken?.Value);
-
-        Result<bool> result =
-	        await _authService.DriftCheckResolutionAsync(resolveDirft, GetCurrentCancellationToken());
-
-        // Both the call and the returned value must succeed; a successful call that returns false
-        // is treated as a failure.
-        if (result.Success && result.Value)
+        try
         {
-	        // Navigation is queued on the main thread and not awaited, so Busy is cleared before
-	        // the page change completes.
-	        MainThread.BeginInvokeOnMainThread(async () =>
-	        {
-		        // _navParams is shared state; this page is built to navigate once, because adding
-		        // an existing key again to the parameters would conflict with the earlier entry.
-		        _navParams.Add("useModalNavigation", true);
-		        await Navigation.NavigateAsync(_route, _navParams);
-	        });
+            // The parse result is discarded; if the stored value is not a valid enum name,
+            // identityProviderType keeps its default value rather than the fallback passed to the
+            // repository.
+            _ = Enum.TryParse((await _configurationRepository.GetOrDefaultConfigurationAsync(
+    	        "IDENTITY_PROVIDER_TYPE",
+    	        IdentityProviderType.Standard.ToString())).Value,
+    	        out IdentityProviderType identityProviderType);
+
+            var refreshToken = await _configurationRepository.GetConfigurationAsync("REFRESH_TOKEN");
+            var appInstanceId = await _configurationRepository.GetGuidConfigurationItemAsync("APP_INSTANCE_ID");
+
+            var resolveDirft = new ResolveDemographicDrift(appInstanceId, identityProviderType, refreshToken?.Value);
+
+            Result<bool> result =
+    	        await _authService.DriftCheckResolutionAsync(resolveDirft, GetCurrentCancellationToken());
+
+            // Both the call and the returned value must succeed; a successful call that returns false
+            // is treated as a failure.
+            if (result.Success && result.Value)
+            {
+    	        // Navigation is queued on the main thread and not awaited, so Busy is cleared before
+    	        // the page change completes.
+    	        MainThread.BeginInvokeOnMainThread(async () =>
+    	        {
+    		        // _navParams is shared state; this page is built to navigate once, because adding
+    		        // an existing key again to the parameters would conflict with the earlier entry.
+    		        _navParams.Add("useModalNavigation", true);
+    		        await Navigation.NavigateAsync(_route, _navParams);
+    	        });
+            }
+            else
+            {
+                await PopupService.ShowInformationPopup(AppResources.UpdateBadgerNotesAccountFailed);
+
+                await _logService.LogExceptionAsync(CompilerHelpers.GetCurrentMethod(),
+    	            new Exception("Drift check resolution failed. API result: " + result.Success + "Success value: " +
+    	                          result.Value));
+            }
         }
-        else
+        finally
         {
-            await PopupService.ShowInformationPopup(AppResources.UpdateBadgerNotesAccountFailed);
-
-            await _logService.LogExceptionAsync(CompilerHelpers.GetCurrentMethod(),
-	            new Exception("Drift check resolution failed. API result: " + result.Success + "Success value: " +
-	                          result.Value)).ConfigureAwait(false);
+            Busy = false;
         }
-
-        Busy = false;
     }
 
     /// <summary>
