@@ -222,13 +222,13 @@ namespace BadgerNotes.ViewModels
                 var rolesResult = await _membershipService.GetUserRolesAsync(GetCurrentCancellationToken()).ConfigureAwait(false);
 
                 // Navigate to page to select a new record.
-                var oldList = _cachedRoles.ToList();
+                var oldList = _cachedRoles?.ToList();
 
                 // Keeps only entity ids that are absent from the old snapshot, with duplicates
                 // removed. For example, old {A, B} and new {A, B, C, C} give [C].
                 var result = rolesResult
                     .ToList()
-                    .Where(entity => oldList.All(careRecord => careRecord.EntityId != entity.EntityId))
+                    .Where(entity => oldList == null || oldList.All(careRecord => careRecord.EntityId != entity.EntityId))
                     .Select(entity => entity.EntityId)
                     .Distinct()
                     .ToList();
@@ -327,7 +327,7 @@ namespace BadgerNotes.ViewModels
                         case IdentityProviderType.BadgerAccountManagement:
                             {
                                 // Send verification code to mobile user using the respective medthod.
-                                VerificationCodeSendResult result = await _signUpService.SendVerificationCode(_currentUser.Username, ActivationPhrase, GetCurrentCancellationToken());
+                                VerificationCodeSendResult result = await _signUpService.SendVerificationCode(userName, ActivationPhrase, GetCurrentCancellationToken());
 
                                 if (result is not null && result.Sent)
                                 {
