@@ -140,6 +140,7 @@ namespace BadgerNotes.ViewModels
             {
                 //A different child has been selected
                 ReleaseCurrentCancellationToken();
+                UserSupportTeamGroups = null;
 
                 // Clearing these raises the Has* flags to false, so the old child's sections
                 // disappear while the new ones load.
