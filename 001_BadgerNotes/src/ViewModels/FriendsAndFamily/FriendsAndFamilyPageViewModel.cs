@@ -163,6 +163,7 @@ public class FriendsAndFamilyPageViewModel: AppBaseViewModel
 
         ConvertResponseToGroups(_model);
 
+        HasError = false;
         DataLoaded = true;
     }
 
