@@ -49,6 +49,7 @@ public class GlossaryViewModel : AppBaseViewModel, IActiveAware
     private bool _shouldShowLanguageSelector;
     private Guid _cachedEntityId;
     private List<Knibblet> _cachedResults;
+    private bool _isSelectingForLoad;
     #endregion
     #region Events
     public event EventHandler IsActiveChanged;
@@ -112,9 +113,9 @@ public class GlossaryViewModel : AppBaseViewModel, IActiveAware
         {
             SetProperty(ref _selectedLanguage, value);
             // Setting a language reloads terms only once a care location id has arrived through
-            // navigation; the constructor's default selection runs before that and so triggers no
-            // request.
-            if(SelectedLanguage is not null && _cachedEntityId != Guid.Empty)
+            // navigation; the constructor's default selection runs before that, and LoadData's own
+            // selection fetches the terms itself, so neither triggers a request here.
+            if(SelectedLanguage is not null && _cachedEntityId != Guid.Empty && !_isSelectingForLoad)
             {
                 FilterByLanguageCode(SelectedLanguage);
             }
@@ -347,7 +348,15 @@ public class GlossaryViewModel : AppBaseViewModel, IActiveAware
         SupportedLanguages = await GetSupportedLanguages();
         // Falls back to the default language when the user's preferred language is not in the
         // supported list.
-        SelectPreferredLanguage();
+        _isSelectingForLoad = true;
+        try
+        {
+            SelectPreferredLanguage();
+        }
+        finally
+        {
+            _isSelectingForLoad = false;
+        }
         var careLocationPreferences = await _preferencesService.GetOfflineCareLocationPreferencesAsync(_cachedEntityId)
             .ConfigureAwait(false);
 
