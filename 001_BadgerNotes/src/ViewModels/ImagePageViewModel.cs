@@ -159,6 +159,7 @@ namespace BadgerNotes.ViewModels
                 return;
             }
 
+            HasError = false;
             ImagePath = imagePath;
         }
 
@@ -212,6 +213,7 @@ namespace BadgerNotes.ViewModels
                     navigationParameters.Add("selectedBabyDiaryVideoTimestamp", _selectedThumbnail.VideoTimeStamp);
                     navigationParameters.Add("shareVideo", true);
                     await Navigation.NavigateAsync("VideoPlayerPage", navigationParameters);
+                    return;
                 }
 
                 if (!string.IsNullOrEmpty(ImagePath))
@@ -220,12 +222,20 @@ namespace BadgerNotes.ViewModels
                     // ConfigureAwait(false) may resume on a worker thread.
                     DeviceService.BeginInvokeOnMainThread(async () =>
                     {
-                        await Microsoft.Maui.ApplicationModel.DataTransfer.Share.RequestAsync((new Microsoft.Maui.ApplicationModel.DataTransfer.ShareFileRequest()
+                        try
                         {
-                            Title = AppResources.BabyDiaryImageTitle,
-                            File = new Microsoft.Maui.ApplicationModel.DataTransfer.ShareFile(ImagePath),
-                            PresentationSourceBounds = new Rect(0, 20, 0, 0)
-                        }));
+                            await Microsoft.Maui.ApplicationModel.DataTransfer.Share.RequestAsync((new Microsoft.Maui.ApplicationModel.DataTransfer.ShareFileRequest()
+                            {
+                                Title = AppResources.BabyDiaryImageTitle,
+                                File = new Microsoft.Maui.ApplicationModel.DataTransfer.ShareFile(ImagePath),
+                                PresentationSourceBounds = new Rect(0, 20, 0, 0)
+                            }));
+                        }
+                        catch (Exception ex)
+                        {
+                            await PopupService.ShowInformationPopup(AppResources.ImageSharingError);
+                            await LogService.LogExceptionAsync($"{CompilerHelpers.GetCurrentMethod(nameof(ShareImageAsync))}: there was a problem sharing image: {_selectedImageId}", ex).ConfigureAwait(false);
+                        }
                     });
                 }
             }
