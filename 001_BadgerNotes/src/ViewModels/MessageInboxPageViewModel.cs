@@ -101,12 +101,13 @@ namespace BadgerNotes.ViewModels
                     await PopupService.ShowInformationPopup(AppResources.MessageInboxFailure);
                 }
 
-                // Only cleared on the non-throwing path; after an exception the refresh indicator
-                // stays as it was.
+                // Cleared here on the non-throwing path; the catch block clears it after an
+                // exception.
                 IsRefreshing = false;
             }
             catch (Exception ex)
             {
+                IsRefreshing = false;
                 await PopupService.ShowInformationPopup(AppResources.MessageInboxFailure);
 
                 // The last argument set is false, so logging failure does not raise here.
