@@ -33,7 +33,7 @@ namespace BadgerNotes.ViewModels
 
             // Offline use is refused here as well, before the add screen opens, so the user is
             // warned before typing an activation phrase.
-            if (ConnectivityService.NetworkAccess != NetworkAccess.Internet)
+            if (ConnectivityService.NetworkAccess != Microsoft.Maui.Networking.NetworkAccess.Internet)
             {
                 await PopupService.ShowInformationPopup(AppResources.CareRecordAddOfflineWarning);
                 Busy = false;
