@@ -154,7 +154,7 @@ namespace BadgerNotes.ViewModels.Reports
                 _isOnline = ConnectivityService.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.Internet;
 
                 var report = await _reportService.DownloadReportAsync(_isMaternity, GetCurrentEntityId(), _reportModel.ReportTypeId,
-                    _reportModel.ReportQueryId, _isOnline, GetCurrentCancellationToken()).ConfigureAwait(false);
+                    _reportModel.ReportQueryId, _isOnline, GetCurrentCancellationToken());
 
                 // NavigateBack leaves Busy false, so returning early and skipping the final reset
                 // does not leave the page busy.
@@ -170,8 +170,7 @@ namespace BadgerNotes.ViewModels.Reports
                 Title = report.Name;
 
                 /* Get the report CSS */
-                var localCss = await _fileService.GetOfflineFileAsync(ReportService.ReportRendererCssOfflineFileKeyAppOverride)
-                    .ConfigureAwait(false);
+                var localCss = await _fileService.GetOfflineFileAsync(ReportService.ReportRendererCssOfflineFileKeyAppOverride);
 
                 if (localCss is null)
                 {
