@@ -8,8 +8,14 @@ using System.Collections.Generic;
 namespace BadgerNotes.Views;
 
 public partial class CarePlanPage : ContentPage, IDestructible {
-	public List<BabyModel> BabyList { get; set; }
-	public Guid PregnancyEntityId { get; set; }
+	public List<BabyModel> BabyList {
+		get => (List<BabyModel>)GetValue(BabyListProperty);
+		set => SetValue(BabyListProperty, value);
+	}
+	public Guid PregnancyEntityId {
+		get => (Guid)GetValue(PregnancyEntityIdProperty);
+		set => SetValue(PregnancyEntityIdProperty, value);
+	}
 
 	/// <summary>
 	/// OneWayToSource bindings copy the page's value into the bound source, and changes in the
