@@ -8,5 +8,6 @@ public partial class SystemTourPage : ContentPage
 	{
 		// Builds the XAML layout; its bindings and size triggers need a binding context.
 		InitializeComponent();
+		BindingContext = systemTourPageViewModel;
 	}
 }
