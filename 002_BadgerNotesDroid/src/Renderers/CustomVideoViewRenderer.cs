@@ -37,10 +37,14 @@ namespace BadgerNotes.Droid.Renderers
             {
                 if (customVideoView?.VideoStreamUrl != null && customVideoView.Token != null)
                 {
+                    bool isFirstPlayer = _player == null;
+                    _player?.Stop();
+                    _player?.Release();
                     _player = new SimpleExoPlayer.Builder(Application.Context).Build();
                     _playerView.Player = _player;
                     _playerView.SetBackgroundColor(Color.Black);
-                    customVideoView.Children.Add(_playerView);
+                    if (isFirstPlayer)
+                        customVideoView.Children.Add(_playerView);
                     string url = customVideoView.VideoStreamUrl;
                     string format = "format=m3u8-aapl";
                     // The "-v3" suffix goes straight after the format marker, for example
