@@ -533,7 +533,7 @@ namespace UKMatClient
                         },
                         new DigItemsToHideShow
                         {
-                            SectionId = "grpAllergies2",
+                            SectionId = "grpAllergies3",
                             LineItemId = "lnSubstanceAllergy3",
                             Hide = hideNonMedication
                         }
@@ -554,7 +554,7 @@ namespace UKMatClient
                         },
                         new DigItemsToHideShow
                         {
-                            SectionId = "grpAllergies2",
+                            SectionId = "grpAllergies4",
                             LineItemId = "lnSubstanceAllergy4",
                             Hide = hideNonMedication
                         }
