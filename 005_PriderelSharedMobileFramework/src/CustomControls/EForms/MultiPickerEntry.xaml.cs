@@ -121,13 +121,13 @@ namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
 
         private string GetDisplayText()
         {
-            // Value and PlaceholderText must both be non-null here, because this runs on every
+            // Value and PlaceholderText may be null here, because this runs on every
             // Value change.
-            var list = Value.ToList();
+            var list = Value?.ToList() ?? new List<object>();
             var plural = list.Count != 1 ? "s" : string.Empty;
             // The count of 1 is the only singular case, so 0 and 2 both get the "s". For example,
             // 3 items with PlaceholderText " Item " reads "3 Items", and 1 item reads "1 Item".
-            return $"{list.Count} {PlaceholderText.Trim()}{plural}";
+            return $"{list.Count} {PlaceholderText?.Trim()}{plural}";
         }
     }
 }
