@@ -44,6 +44,7 @@ namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
                 }
                 else
                 {
+                    GridLayout.IsVisible = true;
                     GridLayout.Margin = new Thickness(10, 0, 10, 0);
                 }
             }
