@@ -60,8 +60,8 @@ namespace ReferenceLibraryXPlatform
             string selectedLanguageCode, string defaultLeafletLanguageCode)
         {
             var result = new List<ExtendedLocalizedKnibblet>();
-            // This changes the caller's items in place, and it prefixes the key again on every
-            // call. Processing the same objects twice gives keys that no longer match.
+            // This changes the caller's items in place. A key that already carries the library
+            // prefix is left as it is, so processing the same objects again keeps keys matching.
             allKnibblets = EnforceLocalizationKeyUniqueness(allKnibblets);
             var knibbletsGroupedByKey = allKnibblets.GroupBy(x => x.LocalizationKey);
 
@@ -160,7 +160,11 @@ namespace ReferenceLibraryXPlatform
                     var libraryId = knibblet.RelatedLibraryIds == null || knibblet.RelatedLibraryIds.Count == 0
                         ? Guid.Empty
                         : knibblet.RelatedLibraryIds.First();
-                    knibblet.LocalizationKey = $"{libraryId}_{knibblet.LocalizationKey}";
+                    var prefix = $"{libraryId}_";
+                    if (!knibblet.LocalizationKey.StartsWith(prefix, StringComparison.Ordinal))
+                    {
+                        knibblet.LocalizationKey = prefix + knibblet.LocalizationKey;
+                    }
                 }
             }
 
