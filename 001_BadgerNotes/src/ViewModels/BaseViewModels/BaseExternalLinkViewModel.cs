@@ -28,7 +28,7 @@ public class BaseExternalLinkViewModel : AppBaseViewModel
     /// <summary>
     /// On Android the browser is another activity, so OutofProcessActivity is set first: the
     /// return from it (App.OnResume) then skips the upgrade and PIN checks. A failure to open the
-    /// browser reaches the caller, whose InvokeAsync reports it.
+    /// browser clears the flag again and reaches the caller, whose InvokeAsync reports it.
     /// </summary>
     protected async Task OpenLink(string url)
     {
@@ -37,6 +37,14 @@ public class BaseExternalLinkViewModel : AppBaseViewModel
             PreferencesService.Set(SettingsKeys.OutofProcessActivity, true);
         }
 
-        await _browser.OpenAsync(url, BrowserLaunchMode.SystemPreferred);
+        try
+        {
+            await _browser.OpenAsync(url, BrowserLaunchMode.SystemPreferred);
+        }
+        catch
+        {
+            PreferencesService.Set(SettingsKeys.OutofProcessActivity, false);
+            throw;
+        }
     }
 }
