@@ -92,7 +92,7 @@ public class HelperRulesTests
         foreach (var (answer, father, partner) in new[] { ("n", true, false), ("y", false, true), ("", true, true) })
         {
             var hidden = Hidden("lnInRelationshipWithBioFather", answer, extra);
-            Assert.Equal((father, partner), (hidden["lnFatherGPName"], hidden["lnForenamePartner"]));
+            Assert.Equal((father, father, partner), (hidden["lnFatherGPName"], hidden["lnFatherGPAddress3"], hidden["lnForenamePartner"]));
         }
 
         // A line with no sub-group rule gets 004's rules alone.

@@ -51,6 +51,8 @@ public class SignInJobTests(PhoneAppFixture phone)
         await phone.ShownAsync("WelcomePage");
         Assert.Equal("WelcomePage", phone.Screen.PageStack);
         Assert.Equal("Eng", phone.Screen.Read("SelectedLanguageCode"));
+        // The secure storage migration copies only what the old store held: nothing on a new phone.
+        Assert.Null(await Phone.SecureStorage.GetAsync(SettingsKeys.InviteId));
     }
 
     [Fact]

@@ -69,10 +69,13 @@ public class CarePlanScreensTests(ScreensFixture screens)
         TimelineFilter Filter(TimelineEntryItemType type) => timeline.TimelineFilters.Single(filter => filter.TimelineEntryItemType == type);
         var (appointments, reading, diary) = (Filter(TimelineEntryItemType.Appointment), Filter(TimelineEntryItemType.RecommendedReading), Filter(TimelineEntryItemType.DiaryEntry));
         timeline.ToggleFilterCommand.Execute(appointments);
-        // A shown entry shows only what the filters select.
+        // A shown entry shows only what the filters select, and tells its view of each section that changes.
         var week12 = timeline.TimelineModel.Entries[0];
         Assert.Equal((true, false, false, false), (week12.ShowAppointments, week12.ShowDiaryEntry, week12.ShowRecommendedReading, week12.ShowLikelyEvents));
+        var raised = new List<string?>();
+        week12.PropertyChanged += (_, e) => raised.Add(e.PropertyName);
         timeline.ToggleFilterCommand.Execute(appointments);
+        Assert.Contains(nameof(week12.ShowBabyDiaryEntries), raised);
         timeline.ToggleFilterCommand.Execute(reading);
         Assert.Equal([12], Shown(timeline));
         timeline.ToggleFilterCommand.Execute(diary);

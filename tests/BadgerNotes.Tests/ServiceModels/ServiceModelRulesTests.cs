@@ -23,6 +23,11 @@ public class ServiceModelRulesTests
         Assert.True(Hidden(employed, "lnLastOccupationMother"));
 
         Assert.Empty(MotherRegistrationDetailsDigHelpers.ShouldItemBeShown("lnNoSuchLine", "y"));
+
+        // Each allergy group's substance type shows the substance line of its own group.
+        foreach (var group in new[] { 3, 4 })
+            Assert.Equal($"grpAllergies{group}", MotherRegistrationDetailsDigHelpers.ShouldItemBeShown($"lnAllergySubstanceType{group}", "nonMedication")
+                .Single(i => i.LineItemId == $"lnSubstanceAllergy{group}").SectionId);
     }
 
     [Fact]
