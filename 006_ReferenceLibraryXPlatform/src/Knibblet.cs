@@ -78,9 +78,9 @@ namespace ReferenceLibraryXPlatform
             if (!String.IsNullOrEmpty(HTMLContent))
             {
                 // This string will need to be literal in JavaScript as well if we want it to work with multiple clients.
-                string jsPagePararamInsertPattern = @"'{{pageParameters}}'";      
+                string jsPageParamInsertPattern = @"'{{pageParameters}}'";      
 
-                HTMLContent = HTMLContent.Replace($"_htmlRenderPageParameters={jsPagePararamInsertPattern};", $"_htmlRenderPageParameters = {pageParameters};");
+                HTMLContent = HTMLContent.Replace($"_htmlRenderPageParameters={jsPageParamInsertPattern};", $"_htmlRenderPageParameters = {pageParameters};");
             }
         }
     }

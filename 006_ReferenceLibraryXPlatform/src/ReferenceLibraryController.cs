@@ -11,7 +11,7 @@ namespace ReferenceLibraryXPlatform
         private readonly IReferenceLibrarySearchApi _searchApi;
         private readonly TimeSpan _cacheDelay;
 
-        #region Async Mtehods
+        #region Async Methods
 
         public async Task<Library> DownloadLibraryTreeAsync(ClientLibraryRequest request)
         {
@@ -82,8 +82,8 @@ namespace ReferenceLibraryXPlatform
 
             foreach (var request in requests)
             {
-                var tmp = await GetLibraryAsync(request.Id);
-                libraries.Add(tmp);
+                var library = await GetLibraryAsync(request.Id);
+                libraries.Add(library);
             }
 
             return DownloadTreeKnibblets(libraries, requests);
@@ -315,7 +315,7 @@ namespace ReferenceLibraryXPlatform
         {
             // This set is never cleared between trees, so later trees also walk ids from earlier
             // ones. Those ids are already in clientKnibbletDictionary and are not requested again.
-            var flat = new Dictionary<Guid, bool>();
+            var knibbletIds = new Dictionary<Guid, bool>();
 
             // Build a consistent list of knibblets to download as a set
             var clientKnibbletRequests = new List<ClientKnibbletRequest>();
@@ -334,17 +334,17 @@ namespace ReferenceLibraryXPlatform
             {
                 if (tree != null)
                 {
-                    FlattenLibraryTree(tree.Root, flat);
+                    FlattenLibraryTree(tree.Root, knibbletIds);
 
-                    foreach (var item in flat)
+                    foreach (var item in knibbletIds)
                     {
                         if (!clientKnibbletDictionary.ContainsKey(item.Key))
                         {
                             // This throws KeyNotFoundException if a returned library id has no
                             // matching request. Requests and trees must be keyed by the same ids.
-                            var tmp = new ClientKnibbletRequest(item.Key, requestDictionary[tree.Id].ContentOptions);
-                            clientKnibbletDictionary[item.Key] = tmp;
-                            clientKnibbletRequests.Add(tmp);
+                            var knibbletRequest = new ClientKnibbletRequest(item.Key, requestDictionary[tree.Id].ContentOptions);
+                            clientKnibbletDictionary[item.Key] = knibbletRequest;
+                            clientKnibbletRequests.Add(knibbletRequest);
                         }
                     }
                 }

@@ -73,8 +73,8 @@ namespace ReferenceLibraryXPlatform
                     // the default, are passed through unchanged with no fallback step.
                     if (knibbletGroup.Key == null || (selectedLanguageCode == defaultLeafletLanguageCode))
                     {
-                        var tmp = knibbletGroup.Select(x => new ExtendedLocalizedKnibblet(x)).ToList();
-                        result.AddRange(tmp);
+                        var unlocalised = knibbletGroup.Select(x => new ExtendedLocalizedKnibblet(x)).ToList();
+                        result.AddRange(unlocalised);
                         continue;
                     }
 

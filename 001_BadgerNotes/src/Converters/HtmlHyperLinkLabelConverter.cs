@@ -24,15 +24,15 @@ namespace BadgerNotes.Converters
     /// </summary>
     public class HtmlHyperLinkLabelConverter : IValueConverter
     {
-        private readonly IPreferences _prefrences;
+        private readonly IPreferences _preferences;
         private readonly ILogService _logService;
         private readonly IBrowser _browser;
         private readonly IPopupService _popupService;
 
         public DelegateCommand<string> LaunchUrlCommand { get; }
-        public HtmlHyperLinkLabelConverter(IPreferences prefrences, ILogService logService, IBrowser browser, IPopupService popupService)
+        public HtmlHyperLinkLabelConverter(IPreferences preferences, ILogService logService, IBrowser browser, IPopupService popupService)
         {
-            _prefrences = prefrences;
+            _preferences = preferences;
             _logService = logService;
             _browser = browser;
             _popupService = popupService;
@@ -47,7 +47,7 @@ namespace BadgerNotes.Converters
         /// </summary>
         public HtmlHyperLinkLabelConverter()
         {
-            _prefrences = ContainerLocator.Current.Resolve<IPreferences>();
+            _preferences = ContainerLocator.Current.Resolve<IPreferences>();
             _logService = ContainerLocator.Current.Resolve<ILogService>();
             _browser = ContainerLocator.Current.Resolve<IBrowser>();
             _popupService = ContainerLocator.Current.Resolve<IPopupService>();
@@ -145,7 +145,7 @@ namespace BadgerNotes.Converters
         async Task OpenUrlAsync(string url)
         {
             if (Microsoft.Maui.Devices.DeviceInfo.Current.Platform == DevicePlatform.Android)
-                _prefrences.Set("OutofProcessActivity", true);
+                _preferences.Set("OutofProcessActivity", true);
 
             try
             {
@@ -156,7 +156,7 @@ namespace BadgerNotes.Converters
             {
 
                 if (Microsoft.Maui.Devices.DeviceInfo.Current.Platform == DevicePlatform.Android)
-                    _prefrences.Set("OutofProcessActivity", false);
+                    _preferences.Set("OutofProcessActivity", false);
 
                 // The popup is shown first. The URL is then added to the exception data so the log
                 // entry records which link failed.

@@ -66,11 +66,11 @@ namespace BadgerNotes.Helpers
                             {
                                 // This cast assumes these four ids are always text boxes with
                                 // numeric details; any other line type throws.
-                                var v = (MaternityDIGTextBox)lineItem;
+                                var textBox = (MaternityDIGTextBox)lineItem;
                                 // The range bounds are truncated to int, so a Min of 35.7 becomes
                                 // 35 and a Max of 42.9 becomes 42.
-                                int min = (int)v.NumericDetails.NumberRange.Min;
-                                int max = (int)v.NumericDetails.NumberRange.Max;
+                                int min = (int)textBox.NumericDetails.NumberRange.Min;
+                                int max = (int)textBox.NumericDetails.NumberRange.Max;
 
                                 if (enteredValue < min || enteredValue > max)
                                 {

@@ -11,16 +11,12 @@ namespace BadgerNotes.Services
     {
         private readonly IReferenceLibraryController _referenceLibraryController;
 
-        /// <summary>
-        /// The cache argument is named as a controller but is the cache the library controller
-        /// stores downloads in.
-        /// </summary>
-        public ReferenceLibraryControllerService(IReferenceLibraryCache referenceLibraryController, IReferenceLibrarySearchApi referenceLibrarySearchApi)
+        public ReferenceLibraryControllerService(IReferenceLibraryCache referenceLibraryCache, IReferenceLibrarySearchApi referenceLibrarySearchApi)
         {
             // The thirty-minute span is handed to the controller with the cache and search API;
             // every method below shares this single instance and its settings.
             this._referenceLibraryController =
-                new ReferenceLibraryController(referenceLibraryController, referenceLibrarySearchApi, new TimeSpan(0, 30, 0));
+                new ReferenceLibraryController(referenceLibraryCache, referenceLibrarySearchApi, new TimeSpan(0, 30, 0));
 
         }
 

@@ -152,7 +152,7 @@ namespace BadgerNotes.ViewModels
 
             var identityProvider = await _appInstanceService.GetIdentityProviderTypeAsync();
             var success = false;
-            var isDemopgraphicsCheckFailure = false;
+            var isDemographicsCheckFailure = false;
 
             // Internal accounts are created with the invite id and the code from the verification
             // page. The stored password is passed for both password arguments.
@@ -168,8 +168,8 @@ namespace BadgerNotes.ViewModels
                 // MicrosoftB2C path.
                 await SecureStorage.SetAsync("InviteId", _inviteId.ToString());
 
-                var inviteId = await _configurationRepository.GetConfigurationAsync("REFRESH_TOKEN");
-                var result = await _signUpService.CreateAccountAsync(inviteId.Value, GetCurrentCancellationToken(), _currentUser.Passcode).ConfigureAwait(false);
+                var refreshToken = await _configurationRepository.GetConfigurationAsync("REFRESH_TOKEN");
+                var result = await _signUpService.CreateAccountAsync(refreshToken.Value, GetCurrentCancellationToken(), _currentUser.Passcode).ConfigureAwait(false);
 
                 success = result.Success && result.HasValue;
 
@@ -178,7 +178,7 @@ namespace BadgerNotes.ViewModels
                     // The failure reason arrives as a message string, so it is matched against the
                     // name of the custom status code.
                     if (result.Message == Priderel.PatientPortal.ServiceModels.Http.HttpStatusCode.CustomHttpStatusCode.InvalidDemographics.ToString())
-                        isDemopgraphicsCheckFailure = true;
+                        isDemographicsCheckFailure = true;
                 }
             }
 
@@ -223,7 +223,7 @@ namespace BadgerNotes.ViewModels
             }
             else
             {
-                if (isDemopgraphicsCheckFailure)
+                if (isDemographicsCheckFailure)
                     ErrorText = AppResources.DemopgraphicsChecksFailed;
                 else
                     ErrorText = AppResources.CareRecordAddActivationFailure;

@@ -340,7 +340,7 @@ public class ConversationListPageViewModel : AppBaseViewModel, IActiveAware
         // type, for example Birth gives GenericBirth.
         var navParams = new NavigationParameters
         {
-            { "conversationId", model },
+            { "conversation", model },
             { "conversationTitle", model.EditMode == DigEditMode.NewDig ? GetPageTitle(model.ConversationType) : model.PageTitle},
             { "useModalNavigation", true }  
         };
@@ -376,7 +376,7 @@ public class ConversationListPageViewModel : AppBaseViewModel, IActiveAware
         {
             var navParams = new NavigationParameters
             {
-                {"conversationId", model},
+                {"conversation", model},
                 {"conversationTitle", model.PageTitle},
                 { "useModalNavigation", true }  
             };

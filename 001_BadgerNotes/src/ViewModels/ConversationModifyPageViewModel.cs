@@ -46,11 +46,9 @@ namespace BadgerNotes.ViewModels
         {
             // The parameter is only read on a fresh navigation, so returning to this page from a
             // child page does not reload the conversation and discard edits.
-            if (parameters.ContainsKey("conversationId") && parameters.GetNavigationMode() == NavigationMode.New)
+            if (parameters.ContainsKey("conversation") && parameters.GetNavigationMode() == NavigationMode.New)
             {
-                // Despite its key name, this parameter carries the whole conversation item, not
-                // just its id.
-                _selectedConversation = (ConversationItemModel)parameters["conversationId"];
+                _selectedConversation = (ConversationItemModel)parameters["conversation"];
                 await InvokeAsync(async () => await LoadDataAsync().ConfigureAwait(false));
             }
             else

@@ -383,8 +383,8 @@ public class EventDetailPageViewModel : BaseExternalLinkViewModel
         }
         else if (RecordingLabel == AppResources.AddPulseOximetryRecording)
         {
-            PulseOximetryRecording recordingNote2 = new PulseOximetryRecording(Guid.Empty, "Submit a recording", null, isEditable: true, noteDateTimeUtc: null);
-            await ViewPulseOximetryRecording(recordingNote2);
+            PulseOximetryRecording recordingNote = new PulseOximetryRecording(Guid.Empty, "Submit a recording", null, isEditable: true, noteDateTimeUtc: null);
+            await ViewPulseOximetryRecording(recordingNote);
         }
     }
 

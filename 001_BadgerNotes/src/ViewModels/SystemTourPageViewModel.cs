@@ -54,7 +54,7 @@ namespace BadgerNotes.ViewModels
         public override Task OnNavigatedToNewAsync(INavigationParameters parameters)
         {
             // Note -- Add additional items here
-            Application.Current.Resources.TryGetValue("Bars", out var bologna);
+            Application.Current.Resources.TryGetValue("Bars", out var barsGlyph);
 
             // Any type other than BabyDiary, including a future one, gets the maternity tour.
             if (_appInstanceService.DefaultCareRecordType == CareRecordType.BabyDiary)
@@ -67,7 +67,7 @@ namespace BadgerNotes.ViewModels
                         Description = AppResources.SystemTourBabyDiaryWelcomeDescription,
                         MainImageSource = ImageSource.FromFile("systemtourwelcomebanner.png"),
                         IsFullWidthImage = true,
-                        SupplementaryIcon = bologna?.ToString(),
+                        SupplementaryIcon = barsGlyph?.ToString(),
                     },
                     new()
                     {
@@ -87,7 +87,7 @@ namespace BadgerNotes.ViewModels
                         Description = AppResources.SystemTourBabyDiaryHelpDescription,
                         MainImageSource = ImageSource.FromFile("systemtourhelpbanner.png"),
                         IsFullWidthImage = true,
-                        SupplementaryIcon = bologna?.ToString(),
+                        SupplementaryIcon = barsGlyph?.ToString(),
                     }
                 };
             }
@@ -104,7 +104,7 @@ namespace BadgerNotes.ViewModels
                         Description = AppResources.SystemTourMaternityWelcomeDescription,
                         MainImageSource = ImageSource.FromFile("systemtourwelcomebanner.png"),
                         IsFullWidthImage = true,
-                        SupplementaryIcon = bologna?.ToString(),
+                        SupplementaryIcon = barsGlyph?.ToString(),
                     },
                     new()
                     {
@@ -153,7 +153,7 @@ namespace BadgerNotes.ViewModels
                         Description = AppResources.SystemTourMaternityHelpDescription,
                         MainImageSource = ImageSource.FromFile("systemtourhelpbanner.png"),
                         IsFullWidthImage = true,
-                        SupplementaryIcon = bologna?.ToString(),
+                        SupplementaryIcon = barsGlyph?.ToString(),
                     }
                 };
             }

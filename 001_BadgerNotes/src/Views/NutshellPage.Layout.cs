@@ -181,7 +181,7 @@ namespace BadgerNotes.Views
                 Margin = new Thickness(0d)
             };
             birthsStack.SetBinding(BindableLayout.ItemsSourceProperty, "Overview.ListOfBirths");
-            BindableLayout.SetItemTemplate(birthsStack, new DataTemplate(new dg { root = this }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(birthsStack, new DataTemplate(new BirthCardTemplate { root = this }.LoadDataTemplate));
             scrollContent.Children.Add(birthsStack);
 
             // Timeline entries

@@ -7,7 +7,7 @@ namespace BadgerNotes.Views
 {
 	public partial class NutshellPage : ContentPage
 	{
-		private sealed partial class dg
+		private sealed partial class BirthCardTemplate
 		{
 			internal NutshellPage root;
 

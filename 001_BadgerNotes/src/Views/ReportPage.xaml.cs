@@ -32,14 +32,14 @@ public partial class ReportPage : ContentPage, IDestructible
 			// yields.
 			e.Cancel = true;
 			// The Guid is whatever follows "rowid", with any trailing slash trimmed.
-			var cli = Guid.Parse(e.Url.Split(new string[] { "rowid" }, StringSplitOptions.RemoveEmptyEntries)[1].TrimEnd('/'));
-			await _vm.ShowGridViewRowDetailsAsync(cli);
+			var rowId = Guid.Parse(e.Url.Split(new string[] { "rowid" }, StringSplitOptions.RemoveEmptyEntries)[1].TrimEnd('/'));
+			await _vm.ShowGridViewRowDetailsAsync(rowId);
 		}
 		else if (e.Url.Contains("csharp.openglossary"))
         {
 			e.Cancel = true;
-			var cli = Guid.Parse(e.Url.Split(new string[] { "knibbletid" }, StringSplitOptions.RemoveEmptyEntries)[1].TrimEnd('/'));
-			await _vm.OpenGlossaryAsync(cli);
+			var knibbletId = Guid.Parse(e.Url.Split(new string[] { "knibbletid" }, StringSplitOptions.RemoveEmptyEntries)[1].TrimEnd('/'));
+			await _vm.OpenGlossaryAsync(knibbletId);
 		}
 	}
 }

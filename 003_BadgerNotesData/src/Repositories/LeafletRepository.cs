@@ -24,8 +24,8 @@ public class LeafletRepository : ILeafletRepository
 
         foreach (var item in knibbletGroups)
         {
-            var offlinemodel = OnlineKnibbletGroupToOfflineKnibbletGroup(entityId,item);
-            await _databaseContextService.InsertAsync(offlinemodel);
+            var offlineGroup = OnlineKnibbletGroupToOfflineKnibbletGroup(entityId,item);
+            await _databaseContextService.InsertAsync(offlineGroup);
         }
     }
 

@@ -116,9 +116,9 @@ namespace BadgerNotes.Data.Repositories
         /// </summary>
         public async Task<PreferencesContainer> GetOfflinePreferencesAsync(Guid pregnancyEntityId)
         {
-            var preferences = await GetCareLocationPreferencesAsync(pregnancyEntityId);
-            var dueDate = await GetMotherPreferencesAsync(pregnancyEntityId);
-            return new PreferencesContainer(preferences, dueDate);
+            var careLocationPreferences = await GetCareLocationPreferencesAsync(pregnancyEntityId);
+            var motherPreferences = await GetMotherPreferencesAsync(pregnancyEntityId);
+            return new PreferencesContainer(careLocationPreferences, motherPreferences);
         }
 
         /// <summary>

@@ -102,11 +102,11 @@ namespace BadgerNotes.Data.Repositories
         /// </summary>
         public List<IPregnancyPlannerOverview> GetOverviewModelJSON(Guid entityId)
         {
-            var offlines = _databaseContextService.QueryAsync<PregnancyPlannerOverview>(
+            var overviewsQuery = _databaseContextService.QueryAsync<PregnancyPlannerOverview>(
                 "SELECT * FROM PregnancyPlannerOverview WHERE EntityId = ?",
                 entityId);
 
-            return offlines?.Result.Cast<IPregnancyPlannerOverview>().ToList() ?? new List<IPregnancyPlannerOverview>();
+            return overviewsQuery?.Result.Cast<IPregnancyPlannerOverview>().ToList() ?? new List<IPregnancyPlannerOverview>();
         }
 
         private async Task<bool> HasDiaryEntryAsync(Guid pregnancyEntityId, int entryNumberKey)

@@ -118,9 +118,9 @@ namespace BadgerNotes.Data.Repositories
 
             // The join yields one row per matching pair, so duplicates are removed here; this
             // relies on OfflineKnibblet equality.
-            var offlinekn = _databaseContextService.Query<OfflineKnibblet>(sqlQuery, args.ToArray()).DistinctBy(k => k.Id);
+            var offlineKnibblets = _databaseContextService.Query<OfflineKnibblet>(sqlQuery, args.ToArray()).DistinctBy(k => k.Id);
             List<Knibblet> offlineToReturn = new List<Knibblet>();
-            foreach (var item in offlinekn)
+            foreach (var item in offlineKnibblets)
             {
                 var tags = ReferenceLibraryRepositoryHelpers.ConvertOfflineToOnline(GetOfflineDisplayIdPairs(item.Id, DisplayIdPairType.Tags));
                 var convertedKnibblet = ReferenceLibraryRepositoryHelpers.ConvertOfflineToOnline(item, tags);

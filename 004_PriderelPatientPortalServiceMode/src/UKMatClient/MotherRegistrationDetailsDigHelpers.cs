@@ -313,70 +313,69 @@ namespace UKMatClient
                     }
                 case  "lnBioFatherIsNOK":
                 {
-                    // Despite its name, true means hide: the next of kin fields are hidden unless
-                    // the answer is exactly "n".
-                    var showQ = lineCurrentValue != "n";
+                    // The next of kin fields are hidden unless the answer is exactly "n".
+                    var hideNextOfKin = lineCurrentValue != "n";
                     return new List<DigItemsToHideShow>
                         {
                             new DigItemsToHideShow
                             {
                                 SectionId = "grpNextOfKin",
                                 LineItemId = "lnFirstNameNOK",
-                                Hide = showQ
+                                Hide = hideNextOfKin
                             },
                             new DigItemsToHideShow
                             {
                                 SectionId = "grpNextOfKin",
                                 LineItemId = "lnLastNameNOK",
-                                Hide = showQ
+                                Hide = hideNextOfKin
                             },
                             new DigItemsToHideShow
                             {
                                 SectionId = "grpNextOfKin",
                                 LineItemId = "lnAddress1NOK",
-                                Hide = showQ
+                                Hide = hideNextOfKin
                             },
                             new DigItemsToHideShow
                             {
                                 SectionId = "grpNextOfKin",
                                 LineItemId = "lnAddress2NOK",
-                                Hide = showQ
+                                Hide = hideNextOfKin
                             },
                             new DigItemsToHideShow
                             {
                                 SectionId = "grpNextOfKin",
                                 LineItemId = "lnAddress3NOK",
-                                Hide = showQ
+                                Hide = hideNextOfKin
                             },
                             new DigItemsToHideShow
                             {
                                 SectionId = "grpNextOfKin",
                                 LineItemId = "lnPostcodeNOK",
-                                Hide = showQ
+                                Hide = hideNextOfKin
                             },
                             new DigItemsToHideShow
                             {
                                 SectionId = "grpNextOfKin",
                                 LineItemId = "lnTelephoneNumberHomeNOK",
-                                Hide = showQ
+                                Hide = hideNextOfKin
                             },
                             new DigItemsToHideShow
                             {
                                 SectionId = "grpNextOfKin",
                                 LineItemId = "lnTelephoneNumberMobileNOK",
-                                Hide = showQ
+                                Hide = hideNextOfKin
                             },
                             new DigItemsToHideShow
                             {
                                 SectionId = "grpNextOfKin",
                                 LineItemId = "lnTelephoneNumberWorkNOK",
-                                Hide = showQ
+                                Hide = hideNextOfKin
                             },
                             new DigItemsToHideShow
                             {
                                 SectionId = "grpNextOfKin",
                                 LineItemId = "lnRelationshipNOK",
-                                Hide = showQ
+                                Hide = hideNextOfKin
                             }
                         };
                 }

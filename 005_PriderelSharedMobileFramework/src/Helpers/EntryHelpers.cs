@@ -15,7 +15,7 @@ namespace Priderel.Shared.Mobile.Framework.Helpers
         /// <summary>
         /// Leaves only the digits of the text in the entry; digits-only text is left as it is.
         /// </summary>
-        public static void RemoveNonNumericChracters(Entry entry, string text)
+        public static void RemoveNonNumericCharacters(Entry entry, string text)
         {
             var digits = new string((text ?? string.Empty).Where(char.IsDigit).ToArray());
             if (digits != text)

@@ -410,14 +410,14 @@ public class HttpService : IHttpService
         // Clears old session and verification cookies so the login page issues a fresh token pair.
         _httpHelper.ForceRemovalOfSessionAndRequestVerificationCookies();
 
-        using (HttpClientHandler handler2 = new HttpClientHandler()
+        using (HttpClientHandler loginPageHandler = new HttpClientHandler()
         {
             AllowAutoRedirect = false,
             CookieContainer = _cookieContainer,
             UseCookies = true
         })
 
-        using (HttpClient client = new HttpClient(handler2)
+        using (HttpClient client = new HttpClient(loginPageHandler)
         {
             BaseAddress = new Uri(BaseUrl)
         })

@@ -146,10 +146,10 @@ public class DemographicDriftCheckPageViewModel : AppBaseViewModel
             var refreshToken = await _configurationRepository.GetConfigurationAsync("REFRESH_TOKEN");
             var appInstanceId = await _configurationRepository.GetGuidConfigurationItemAsync("APP_INSTANCE_ID");
 
-            var resolveDirft = new ResolveDemographicDrift(appInstanceId, identityProviderType, refreshToken?.Value);
+            var resolveDrift = new ResolveDemographicDrift(appInstanceId, identityProviderType, refreshToken?.Value);
 
             Result<bool> result =
-    	        await _authService.DriftCheckResolutionAsync(resolveDirft, GetCurrentCancellationToken());
+    	        await _authService.DriftCheckResolutionAsync(resolveDrift, GetCurrentCancellationToken());
 
             // Both the call and the returned value must succeed; a successful call that returns false
             // is treated as a failure.

@@ -262,11 +262,11 @@ namespace BadgerNotes.ViewModels.Auth
                             // same call.
                             if (refreshSessionResult.Success)
                             {
-                                var cr = await _appInstanceService.GetAppInitModelAsync().ConfigureAwait(false);
+                                var appInit = await _appInstanceService.GetAppInitModelAsync().ConfigureAwait(false);
 
-                                if (!Equals(cr, null))
+                                if (!Equals(appInit, null))
                                 {
-                                    if (cr.ShowPrivacyNoticePrompt)
+                                    if (appInit.ShowPrivacyNoticePrompt)
                                     {
                                         route = "NavigationPage/PrivacyNoticePage";
 

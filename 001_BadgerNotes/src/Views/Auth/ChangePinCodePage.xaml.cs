@@ -44,7 +44,7 @@ namespace BadgerNotes.Views.Auth
             // Filters only when the text grows, so deleting digits never triggers a rewrite of the
             // entry.
             if (e.NewTextValue?.Length > e.OldTextValue?.Length)
-                EntryHelpers.RemoveNonNumericChracters((Entry)sender, e.NewTextValue);
+                EntryHelpers.RemoveNonNumericCharacters((Entry)sender, e.NewTextValue);
         }
 
         private void OnContentPageUnloaded(object sender, EventArgs e)

@@ -43,7 +43,7 @@ public partial class CreatePinPage
                 {
                     // Both PIN entries share this handler, so the sender decides which entry is
                     // cleaned.
-                    EntryHelpers.RemoveNonNumericChracters((Entry)sender, e.NewTextValue);
+                    EntryHelpers.RemoveNonNumericCharacters((Entry)sender, e.NewTextValue);
                 }
             }
             catch (Exception ex)

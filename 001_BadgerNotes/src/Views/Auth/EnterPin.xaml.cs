@@ -31,7 +31,7 @@ namespace BadgerNotes.Views.Auth
             {
                 // Only runs when text grows, so deleting digits skips the filter; pasted or typed
                 // non-digits are stripped even with the numeric keyboard.
-                EntryHelpers.RemoveNonNumericChracters((Entry)sender, e.NewTextValue);
+                EntryHelpers.RemoveNonNumericCharacters((Entry)sender, e.NewTextValue);
             }
         }
     }

@@ -34,10 +34,10 @@ namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
                                 // none of these checks and is ignored.
                                 if (gChild.GetType() == typeof(BorderlessEntry))
                                 {
-                                    BorderlessEntry be = gChild as BorderlessEntry;
+                                    BorderlessEntry control = gChild as BorderlessEntry;
                                     if (gChild is BorderlessEntry)
                                     {
-                                        be.Focus();
+                                        control.Focus();
                                     }
                                     // This break leaves only the inner loop, so only the first
                                     // matching control in this StackLayout is activated. The outer
@@ -48,46 +48,46 @@ namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
                                 }
                                 if (gChild.GetType() == typeof(MinMaxIntEntry))
                                 {
-                                    MinMaxIntEntry be = gChild as MinMaxIntEntry;
+                                    MinMaxIntEntry control = gChild as MinMaxIntEntry;
                                     if (gChild is MinMaxIntEntry)
                                     {
-                                        be.Focus();
+                                        control.Focus();
                                     }
                                     break;
                                 }
                                 if (gChild.GetType() == typeof(MultiEditPickerEntry))
                                 {
-                                    MultiEditPickerEntry be = gChild as MultiEditPickerEntry;
+                                    MultiEditPickerEntry control = gChild as MultiEditPickerEntry;
                                     if (gChild is MultiEditPickerEntry)
                                     {
-                                        be.ShowPicker();
+                                        control.ShowPicker();
                                     }
                                     break;
                                 }
                                 if (gChild.GetType() == typeof(TextEntry))
                                 {
-                                    TextEntry be = gChild as TextEntry;
+                                    TextEntry control = gChild as TextEntry;
                                     if (gChild is TextEntry)
                                     {
-                                        be.ShowTextEditor();
+                                        control.ShowTextEditor();
                                     }
                                     break;
                                 }
                                 if (gChild.GetType() == typeof(BaselineDatePicker))
                                 {
-                                    BaselineDatePicker be = gChild as BaselineDatePicker;
+                                    BaselineDatePicker control = gChild as BaselineDatePicker;
                                     if (gChild is BaselineDatePicker)
                                     {
-                                        be.ShowDatePicker();
+                                        control.ShowDatePicker();
                                     }
                                     break;
                                 }
                                 if (gChild.GetType() == typeof(ToggleSwitch))
                                 {
-                                    ToggleSwitch be = gChild as ToggleSwitch;
+                                    ToggleSwitch control = gChild as ToggleSwitch;
                                     if (gChild is ToggleSwitch)
                                     {
-                                        be.ToggleSwitchValue();
+                                        control.ToggleSwitchValue();
                                     }
                                     break;
                                 }
@@ -98,46 +98,46 @@ namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
                 // are never examined.
                 if (c.GetType() == typeof(BorderlessEntry))
                 {
-                    BorderlessEntry be = c as BorderlessEntry;
+                    BorderlessEntry control = c as BorderlessEntry;
                     if (c is BorderlessEntry)
                     {
-                        be.Focus();
+                        control.Focus();
                     }
                     break;
                 }
                 if (c.GetType() == typeof(MultiEditPickerEntry))
                 {
-                    MultiEditPickerEntry be = c as MultiEditPickerEntry;
+                    MultiEditPickerEntry control = c as MultiEditPickerEntry;
                     if (c is MultiEditPickerEntry)
                     {
-                        be.ShowPicker();
+                        control.ShowPicker();
                     }
                     break;
                 }
                 if (c.GetType() == typeof(TextEntry))
                 {
-                    TextEntry be = c as TextEntry;
+                    TextEntry control = c as TextEntry;
                     if (c is TextEntry)
                     {
-                        be.ShowTextEditor();
+                        control.ShowTextEditor();
                     }
                     break;
                 }
                 if (c.GetType() == typeof(BaselineDatePicker))
                 {
-                    BaselineDatePicker be = c as BaselineDatePicker;
+                    BaselineDatePicker control = c as BaselineDatePicker;
                     if (c is BaselineDatePicker)
                     {
-                        be.ShowDatePicker();
+                        control.ShowDatePicker();
                     }
                     break;
                 }
                 if (c.GetType() == typeof(MinMaxIntEntry))
                 {
-                    MinMaxIntEntry be = c as MinMaxIntEntry;
+                    MinMaxIntEntry control = c as MinMaxIntEntry;
                     if (c is MinMaxIntEntry)
                     {
-                        be.Focus();
+                        control.Focus();
                     }
                     break;
                 }
@@ -145,10 +145,10 @@ namespace Priderel.Shared.Mobile.Framework.CustomControls.EForms
                 // changes state rather than only moving focus.
                 if (c.GetType() == typeof(ToggleSwitch))
                 {
-                    ToggleSwitch be = c as ToggleSwitch;
+                    ToggleSwitch control = c as ToggleSwitch;
                     if (c is ToggleSwitch)
                     {
-                        be.ToggleSwitchValue();
+                        control.ToggleSwitchValue();
                     }
                     break;
                 }
