@@ -1,3 +1,4 @@
+using BadgerNotes.Models;
 using BadgerNotes.Services.Core.Interfaces;
 using Priderel.Shared.Mobile.Framework.EventTracker.Enums;
 using Prism.Ioc;
@@ -49,7 +50,7 @@ public partial class App
                 }
             }
 
-            if(TimeElapsedSinceSleep() > 60)
+            if(TimeElapsedSinceSleep() > SettingsKeys.PinTimeoutInSeconds)
             {
                 await MauiProgram.ShowPinEntryLockScreenAsync();
             }

@@ -414,7 +414,7 @@ namespace BadgerNotes.ViewModels.Auth
             switch (_incorrectAttemptsCounter)
             {
                 case 3:
-                    StartTimerFor(TimeSpan.FromMinutes(5));
+                    StartTimerFor(TimeSpan.FromMinutes(SettingsKeys.FiveMinLockout));
 
                     PreferencesService.Set(SettingsKeys.Lockout, SettingsKeys.FiveMinLockout);
                     
@@ -422,7 +422,7 @@ namespace BadgerNotes.ViewModels.Auth
                     break;
 
                 case 6:
-                    StartTimerFor(TimeSpan.FromMinutes(15));
+                    StartTimerFor(TimeSpan.FromMinutes(SettingsKeys.FifteenMinLockout));
 
                     PreferencesService.Set(SettingsKeys.Lockout, SettingsKeys.FifteenMinLockout);
 
@@ -430,7 +430,7 @@ namespace BadgerNotes.ViewModels.Auth
                     break;
 
                 case 9:
-                    StartTimerFor(TimeSpan.FromMinutes(60));
+                    StartTimerFor(TimeSpan.FromMinutes(SettingsKeys.SixtyMinLockout));
                     
                     PreferencesService.Set(SettingsKeys.Lockout, SettingsKeys.SixtyMinLockout);
 
