@@ -82,8 +82,7 @@ namespace ReferenceLibraryXPlatform
 
             foreach (var request in requests)
             {
-                var library = await GetLibraryAsync(request.Id);
-                libraries.Add(library);
+                libraries.Add(await GetLibraryAsync(request.Id));
             }
 
             return DownloadTreeKnibblets(libraries, requests);
@@ -473,13 +472,11 @@ namespace ReferenceLibraryXPlatform
             // cache throws at cacheResults.Count.
             var cacheResults = _cache.Search(searchParams);
 
-            var resultSet = new KnibbletSearchResponse
+            return new KnibbletSearchResponse
             {
                 Knibblets = cacheResults,
                 ResultCount = cacheResults.Count
             };
-
-            return resultSet;
         }
 
         /// <summary>

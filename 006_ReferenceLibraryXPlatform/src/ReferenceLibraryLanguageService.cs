@@ -73,8 +73,7 @@ namespace ReferenceLibraryXPlatform
                     // the default, are passed through unchanged with no fallback step.
                     if (knibbletGroup.Key == null || (selectedLanguageCode == defaultLeafletLanguageCode))
                     {
-                        var unlocalised = knibbletGroup.Select(x => new ExtendedLocalizedKnibblet(x)).ToList();
-                        result.AddRange(unlocalised);
+                        result.AddRange(knibbletGroup.Select(x => new ExtendedLocalizedKnibblet(x)));
                         continue;
                     }
 

@@ -56,13 +56,11 @@ namespace BadgerNotes.Services
                 }
 
                 //Process the result
-                var result = new GetPhotoResult
+                return new GetPhotoResult
                 {
                     Status = GetPhotoStatus.Success,
                     Data = await GetImageData(file)
                 };
-
-                return result;
             }
             catch (MediaPermissionException)
             {
@@ -115,13 +113,11 @@ namespace BadgerNotes.Services
                 }
 
                 //Process the result
-                var result = new GetPhotoResult
+                return new GetPhotoResult
                 {
                     Status = GetPhotoStatus.Success,
                     Data = await GetImageData(file)
                 };
-
-                return result;
             }
             catch (MediaPermissionException)
             {
@@ -178,8 +174,7 @@ namespace BadgerNotes.Services
             {
                 using var ms = new MemoryStream();
                 await fileStream.CopyToAsync(ms);
-                var img = ms.ToArray();
-                return img;
+                return ms.ToArray();
             }
             finally
             {

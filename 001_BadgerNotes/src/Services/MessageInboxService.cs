@@ -103,15 +103,12 @@ namespace BadgerNotes.Services
             // This read runs on every path, including after an exception, so the caller gets
             // whatever is stored locally.
             var offlineMessages = await _inboxRepository.GetMessageInboxAsync();
-            var messageList = new MessageInboxResult(offlineMessages, actionSuccess);
-
-            return messageList;
+            return new MessageInboxResult(offlineMessages, actionSuccess);
         }
 
         public async Task<List<Message>> GetOfflineMessageInbox()
         {
-            var messages = await _inboxRepository.GetMessageInboxAsync();
-            return messages;
+            return await _inboxRepository.GetMessageInboxAsync();
         }
 
         /// <summary>

@@ -51,8 +51,7 @@ namespace BadgerNotes.Services
 
             };
 
-            var result = await _httpService.Post<SignUpResponse>("api/RegisterApi/CheckInvite", body, cancellationToken, false);
-                return result;
+            return await _httpService.Post<SignUpResponse>("api/RegisterApi/CheckInvite", body, cancellationToken, false);
         }
 
         /// <summary>
@@ -98,8 +97,7 @@ namespace BadgerNotes.Services
                 {"VerificationCode",verificationCode }
             };
 
-            var result = await _httpService.Post<VerifyCodeResponse>("api/RegisterApi/VerifyVerificationCode", body, cancellationToken, false);
-            return result;
+            return await _httpService.Post<VerifyCodeResponse>("api/RegisterApi/VerifyVerificationCode", body, cancellationToken, false);
         }
         /// <summary>
         /// Create account

@@ -21,7 +21,7 @@ public partial class ReportPage : ContentPage, IDestructible
 	protected override void OnAppearing()
 	{
 		base.OnAppearing();
-		this._vm = ((BindableObject)this).BindingContext as ReportPageViewModel;
+		this._vm = BindingContext as ReportPageViewModel;
 	}
 
 	private async void WebView_Navigating(object sender, WebNavigatingEventArgs e)

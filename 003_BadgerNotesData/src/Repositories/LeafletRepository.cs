@@ -42,7 +42,6 @@ public class LeafletRepository : ILeafletRepository
 
     private OfflineKnibbletGroup OnlineKnibbletGroupToOfflineKnibbletGroup(Guid entityId, KnibbletGroupModel online)
     {
-        var retval = new OfflineKnibbletGroup(entityId, online.PrimaryLibraryId, online.Title, online.LibraryIds, online.KnibbletIds);
-        return retval;
+        return new OfflineKnibbletGroup(entityId, online.PrimaryLibraryId, online.Title, online.LibraryIds, online.KnibbletIds);
     }
 }

@@ -29,12 +29,10 @@ namespace BadgerNotes.Data.Repositories
         {
             // The string is interpolated but has no holes, and the id is still passed as a bound
             // parameter. Returns null when nothing is stored.
-            var motherRegistration = ( await _databaseContextService.QueryAsync<MotherRegistration>(
+            return ( await _databaseContextService.QueryAsync<MotherRegistration>(
                                                                           $"SELECT * FROM MotherRegistration WHERE PregnancyEntityId =?",
                                                                           pregnancyEntityId))
                                      .FirstOrDefault();
-
-            return motherRegistration;
         }
 
         public async Task UpsertMotherBookedDetailsAsync(bool isBooked, Guid entityId)

@@ -31,9 +31,7 @@ namespace BadgerNotes.Data.Repositories
             {
                 // Tags are stored separately as display/id pairs and are joined back on read.
                 var tags = ReferenceLibraryRepositoryHelpers.ConvertOfflineToOnline(GetOfflineDisplayIdPairs(offlineKnibblet.Id, DisplayIdPairType.Tags));
-                var convertedKnibblet = ReferenceLibraryRepositoryHelpers.ConvertOfflineToOnline(offlineKnibblet, tags);
-
-                return convertedKnibblet;
+                return ReferenceLibraryRepositoryHelpers.ConvertOfflineToOnline(offlineKnibblet, tags);
             }
             return null;
         }
@@ -41,8 +39,7 @@ namespace BadgerNotes.Data.Repositories
         public Library? GetLibrary(Guid libraryId)
         {
             var items = _databaseContextService.Query<OfflineLibrary>("SELECT * FROM OfflineLibrary WHERE Id = ?", libraryId);
-            var convertedLibrary = ReferenceLibraryRepositoryHelpers.ConvertOfflineToOnline(items.FirstOrDefault());
-            return convertedLibrary;
+            return ReferenceLibraryRepositoryHelpers.ConvertOfflineToOnline(items.FirstOrDefault());
         }
 
         /// <summary>
@@ -68,8 +65,7 @@ namespace BadgerNotes.Data.Repositories
         public TreeNode? GetHeadingTree(Guid headingId)
         {
             var items = _databaseContextService.Query<OfflineTreeNode>("SELECT * FROM OfflineTreeNode WHERE Id = ?", headingId);
-            var convertedTreeNode = ReferenceLibraryRepositoryHelpers.ConvertOfflineToOnline(items.FirstOrDefault());
-            return convertedTreeNode;
+            return ReferenceLibraryRepositoryHelpers.ConvertOfflineToOnline(items.FirstOrDefault());
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ public class TempRepository : ITempRepository
         var list = await _databaseContextService.QueryAsync<TempModel>("SELECT * FROM TempModel").ConfigureAwait(false);
 
         // A null query result becomes an empty list, so callers never get null back.
-        return list != null ? list.Cast<TempModel>().ToList() : new List<TempModel>();
+        return list ?? new List<TempModel>();
     }
 
     /// <summary>

@@ -228,8 +228,7 @@ public class DatabaseContextService : IDatabaseContextService
     {
         await AttemptAndRetry(async () =>
         {
-            var result = await _connectionAsync.DeleteAsync(item);
-            return result;
+            return await _connectionAsync.DeleteAsync(item);
         }).ConfigureAwait(false);
     }
 
@@ -237,8 +236,7 @@ public class DatabaseContextService : IDatabaseContextService
     {
         await AttemptAndRetry(async () =>
         {
-            var result = await _connectionAsync.DeleteAsync<T>(id);
-            return result;
+            return await _connectionAsync.DeleteAsync<T>(id);
         }).ConfigureAwait(false);
     }
 
@@ -246,8 +244,7 @@ public class DatabaseContextService : IDatabaseContextService
     {
         await AttemptAndRetry(async () =>
         {
-            var result = await _connectionAsync.DeleteAsync<T>(id);
-            return result;
+            return await _connectionAsync.DeleteAsync<T>(id);
         }).ConfigureAwait(false);
     }
 
@@ -276,8 +273,7 @@ public class DatabaseContextService : IDatabaseContextService
     {
         await AttemptAndRetry(async () =>
         {
-            var result = await _connectionAsync.InsertAsync(item).ConfigureAwait(false);
-            return result;
+            return await _connectionAsync.InsertAsync(item).ConfigureAwait(false);
         });
     }
 
@@ -306,8 +302,7 @@ public class DatabaseContextService : IDatabaseContextService
     {
         await AttemptAndRetry(async () =>
         {
-            var result = await _connectionAsync.UpdateAsync(item);
-            return result;
+            return await _connectionAsync.UpdateAsync(item);
         }).ConfigureAwait(false);
     }
 

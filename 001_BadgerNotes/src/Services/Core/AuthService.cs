@@ -96,9 +96,7 @@ namespace BadgerNotes.Services.Core
                 { "VerificationCode", verificationCode }
             };
 
-            var result = await _httpService.Post<VerifyCodeResponse>("api/RegisterApi/VerifyVerificationCode", propertyList, cancellationToken);
-
-            return result;
+            return await _httpService.Post<VerifyCodeResponse>("api/RegisterApi/VerifyVerificationCode", propertyList, cancellationToken);
         }
 
         public string GetPasswordUrl()
