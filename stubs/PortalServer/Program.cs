@@ -1,7 +1,7 @@
 // Stand-in for the patient-portal server the BadgerNotes app signs in to and reads from: the sign-in
 // form and maternityNotes cookie, a stand-in NHS login, and every route the app's services call
-// (../../../shared/notes/server-api.md §3, plus routes chosen here for appointments, babies, the baby
-// diary, reports, report CSS and log upload), served from State. Listens on http://127.0.0.1:5080
+// (those the server documents, plus routes chosen here for appointments, babies, the baby diary,
+// reports, report CSS and log upload), served from State. Listens on http://127.0.0.1:5080
 // unless given --urls or ASPNETCORE_URLS; --seed picks another seed file.
 using System.Net;
 using System.Text;
@@ -62,7 +62,7 @@ public static class PortalServerApp
 
     static string Page(string title, string body) => $"<!DOCTYPE html><html><head><title>{title}</title></head><body><h1>{title}</h1>{body}</body></html>";
 
-    // A1/A2 sign-in form, browser pages and the NHS login stand-in (server-api.md §2).
+    // The sign-in form, browser pages and the NHS login stand-in.
     static void MapSignIn(WebApplication app, State s)
     {
         IResult LoginForm(HttpContext ctx, string? error)
@@ -139,7 +139,7 @@ public static class PortalServerApp
         });
     }
 
-    // A3-A11 registration and external sign-in, B app, C membership and friends & family, D push.
+    // Registration and external sign-in, the app, membership and friends & family, push.
     static void MapAccounts(Routes r)
     {
         r.Post("api/RegisterApi/SendVerificationCode", c =>
@@ -361,7 +361,7 @@ public static class PortalServerApp
         });
     }
 
-    // E timeline, planner and diary; appointments and babies (new routes); O baby-diary video and images.
+    // Timeline, planner and diary; appointments and babies (new routes); baby-diary video and images.
     static void MapTimeline(Routes r)
     {
         static TimelineModel Timeline(Record rec)
@@ -473,7 +473,7 @@ public static class PortalServerApp
             : new ImageData(id, f.MimeType, f.Bytes, ext, Enum.TryParse<NoteImageType>(c.Arg("imageType"), out var t) ? t : NoteImageType.FullSize);
     }
 
-    // F conversations, G recordings, H contacts and team, J inbox, K/L/M/N registration, preferences, privacy,
+    // Conversations, recordings, contacts and team, inbox, registration, preferences, privacy,
     // questionnaires; reports and logs (new routes).
     static void MapCare(Routes r)
     {
@@ -650,7 +650,7 @@ public static class PortalServerApp
         }, anonymous: true);
     }
 
-    // I leaflets, reference library and glossary.
+    // Leaflets, reference library and glossary.
     static void MapLibrary(Routes r)
     {
         r.Post("api/LeafletsApi/GetMaternityKnibbletGroups/{entityId}", c => { c.Rec(); return c.S.MaternityKnibbletGroups; });

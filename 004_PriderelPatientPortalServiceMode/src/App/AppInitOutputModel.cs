@@ -23,7 +23,7 @@ namespace Priderel.PatientPortal.ServiceModels.App
 		/// <summary>
 		/// Kept only so that older clients still deserialize; the server no longer sets it.
 		/// </summary>
-		[Obsolete("As of the Badger Notes force app upgrade patch, the value of LatestVersion is no longer set by the server-side API. See ticket 97956 for details.")]
+		[Obsolete("As of the Badger Notes force app upgrade patch, the value of LatestVersion is no longer set by the server-side API.")]
 		public string LatestVersion { get; set; }
 
 		public MobileAppHelpers.Platform Platform { get; set; }
