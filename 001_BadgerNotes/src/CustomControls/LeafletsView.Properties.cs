@@ -5,7 +5,7 @@ using Prism.Commands;
 namespace BadgerNotes.CustomControls;
 
 /// <summary>
-/// The properties of the bindable properties in LeafletsView.2, which the pages set and the view's
+/// The properties of the bindable properties in LeafletsView.BindableProperties, which the pages set and the view's
 /// own bindings read.
 /// </summary>
 public partial class LeafletsView

@@ -1,4 +1,4 @@
-// Views/Timeline.xaml.cs
+// Views/Timeline.BabyDiaryEntry.cs
 using BadgerNotes.Enums;
 using BadgerNotes.ViewModels;
 using CommunityToolkit.Maui.Views;
