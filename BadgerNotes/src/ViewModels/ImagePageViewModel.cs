@@ -219,23 +219,16 @@ namespace BadgerNotes.ViewModels
                 if (!string.IsNullOrEmpty(ImagePath))
                 {
                     // Share.RequestAsync is marshalled to the main thread, because the earlier
-                    // ConfigureAwait(false) may resume on a worker thread.
-                    DeviceService.BeginInvokeOnMainThread(async () =>
+                    // ConfigureAwait(false) may resume on a worker thread, and awaited there, so a
+                    // failed share reaches the catch below.
+                    await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        try
+                        await Microsoft.Maui.ApplicationModel.DataTransfer.Share.RequestAsync((new Microsoft.Maui.ApplicationModel.DataTransfer.ShareFileRequest()
                         {
-                            await Microsoft.Maui.ApplicationModel.DataTransfer.Share.RequestAsync((new Microsoft.Maui.ApplicationModel.DataTransfer.ShareFileRequest()
-                            {
-                                Title = AppResources.BabyDiaryImageTitle,
-                                File = new Microsoft.Maui.ApplicationModel.DataTransfer.ShareFile(ImagePath),
-                                PresentationSourceBounds = new Rect(0, 20, 0, 0)
-                            }));
-                        }
-                        catch (Exception ex)
-                        {
-                            await PopupService.ShowInformationPopup(AppResources.ImageSharingError);
-                            await LogService.LogExceptionAsync($"{CompilerHelpers.GetCurrentMethod(nameof(ShareImageAsync))}: there was a problem sharing image: {_selectedImageId}", ex).ConfigureAwait(false);
-                        }
+                            Title = AppResources.BabyDiaryImageTitle,
+                            File = new Microsoft.Maui.ApplicationModel.DataTransfer.ShareFile(ImagePath),
+                            PresentationSourceBounds = new Rect(0, 20, 0, 0)
+                        }));
                     });
                 }
             }
