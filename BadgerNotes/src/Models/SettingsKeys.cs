@@ -63,6 +63,11 @@ namespace BadgerNotes.Models
         public const string Lockout = "LockoutTime";
 
         /// <summary>
+        /// Key to store when the lockout began
+        /// </summary>
+        public const string LockoutStart = "LockoutStart";
+
+        /// <summary>
         /// Key to store lockout is active
         /// </summary>
         public const string IsLockedOut = "IsLockedOut";

@@ -225,6 +225,11 @@ public class SignInJobTests(PhoneAppFixture phone)
             await phone.ShownAsync("EnterPinPage");
             await phone.RunAsync("type Pin 111111", "tap NextCommand");
             Assert.Equal(AppResources.IncorrectPin, phone.Screen.Read("ErrorText"));
+            // The third wrong PIN locks the PIN out for 5 minutes, counted from then, not from the phone's last sleep an hour ago.
+            Phone.Preferences.Set(SettingsKeys.AppLastSleep, DateTime.Now.AddHours(-1));
+            await phone.RunAsync("type Pin 111112", "tap NextCommand", "type Pin 111113", "tap NextCommand", $"type Pin {Pin}", "tap NextCommand");
+            Assert.Equal(string.Format(AppResources.IncorrectPinLockOut, SettingsKeys.FiveMinLockout), phone.Screen.Read("ErrorText"));
+            Phone.Preferences.Set(SettingsKeys.LockoutStart, DateTime.Now.AddMinutes(-6));
             await phone.RunAsync($"type Pin {Pin}", "tap NextCommand");
             await phone.ShownAsync("PrivacyNoticePage");
             await phone.RunAsync("tap AcceptCommand");

@@ -202,7 +202,7 @@ namespace BadgerNotes.ViewModels.Auth
                 {
                     if (PreferencesService.Get(SettingsKeys.IsPinSetup, false))
                     {
-                        await _idleActivityService.StartTrackSessionAsync().ConfigureAwait(false);
+                        await _idleActivityService.StartTrackSessionAsync();
                     }
                     await Navigation.GoBackAsync();
                 }
@@ -335,7 +335,7 @@ namespace BadgerNotes.ViewModels.Auth
         }
 
         /// <summary>
-        /// Returns true once the stored lockout period has passed since the last sleep, clearing
+        /// Returns true once the stored lockout period has passed since the lockout began, clearing
         /// the lock. Example: a 15-minute lockout with 10 minutes passed restarts the timer for 5
         /// minutes and returns false.
         /// </summary>
@@ -343,7 +343,7 @@ namespace BadgerNotes.ViewModels.Auth
         {
             var lockoutTime = PreferencesService.Get(SettingsKeys.Lockout, SettingsKeys.FiveMinLockout);
 
-            var timePassed = TimeElapsedSinceSleep();
+            var timePassed = TimeElapsedSinceLockout();
 
             // LockoutTime is in minutes; the TimerElapsed handler sets it to 0, so any elapsed
             // time above zero then unlocks.
@@ -417,6 +417,7 @@ namespace BadgerNotes.ViewModels.Auth
                     StartTimerFor(TimeSpan.FromMinutes(SettingsKeys.FiveMinLockout));
 
                     PreferencesService.Set(SettingsKeys.Lockout, SettingsKeys.FiveMinLockout);
+                    PreferencesService.Set(SettingsKeys.LockoutStart, DateTime.Now);
                     
                     ErrorText = string.Format(Resources.Strings.AppResources.IncorrectPinLockOut, SettingsKeys.FiveMinLockout);
                     break;
@@ -425,6 +426,7 @@ namespace BadgerNotes.ViewModels.Auth
                     StartTimerFor(TimeSpan.FromMinutes(SettingsKeys.FifteenMinLockout));
 
                     PreferencesService.Set(SettingsKeys.Lockout, SettingsKeys.FifteenMinLockout);
+                    PreferencesService.Set(SettingsKeys.LockoutStart, DateTime.Now);
 
                     ErrorText = string.Format(Resources.Strings.AppResources.IncorrectPinLockOut, SettingsKeys.FifteenMinLockout);
                     break;
@@ -433,6 +435,7 @@ namespace BadgerNotes.ViewModels.Auth
                     StartTimerFor(TimeSpan.FromMinutes(SettingsKeys.SixtyMinLockout));
                     
                     PreferencesService.Set(SettingsKeys.Lockout, SettingsKeys.SixtyMinLockout);
+                    PreferencesService.Set(SettingsKeys.LockoutStart, DateTime.Now);
 
                     ErrorText = string.Format(Resources.Strings.AppResources.IncorrectPinLockOut, SettingsKeys.SixtyMinLockout);
 
@@ -531,13 +534,13 @@ namespace BadgerNotes.ViewModels.Auth
             _timer.Stop();
         }
 
-        private TimeSpan TimeElapsedSinceSleep()
+        private TimeSpan TimeElapsedSinceLockout()
         {
-            // If no LastSleep value has been saved, the fallback is the current time, so the
+            // If no lockout start has been saved, the fallback is the current time, so the
             // elapsed time is close to zero and a saved lockout still counts as fully remaining.
-            var lastSleep = PreferencesService.Get("LastSleep", DateTime.Now);
+            var lockoutStart = PreferencesService.Get(SettingsKeys.LockoutStart, DateTime.Now);
 
-            return DateTime.Now - lastSleep;
+            return DateTime.Now - lockoutStart;
         }
 
         internal async Task ForceLogoutAsync()
