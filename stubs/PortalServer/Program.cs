@@ -670,11 +670,10 @@ public static class PortalServerApp
             c.Rec();
             return c.Read<List<ClientLibraryRequest>>().Select(q => (q, l: c.S.Libraries.FirstOrDefault(l => l.Id == q.Id))).Where(x => x.l != null && x.l.LastUpdatedUtc > x.q.LastUpdatedUtc).Select(x => x.l).DistinctBy(l => l!.Id).ToList();
         });
-        // Heading trees (a JSON array of requests) and knibblet search (a KnibbletSearchParams object) share this route.
+        r.Post("api/v1/ReferenceLibraryApi/SearchKnibblets/{entityId}", c => { c.Rec(); return c.S.Search(c.Read<KnibbletSearchParams>()); });
         r.Post("api/v1/ReferenceLibraryApi/GetHeadingTrees/{entityId}", c =>
         {
             c.Rec();
-            if (!c.Body.TrimStart().StartsWith('[')) return c.S.Search(c.Read<KnibbletSearchParams>());
             return c.Read<List<ClientHeadingRequest>>().Select(q => (q, h: c.S.Heading(q.Id))).Where(x => x.h != null && x.h.LastUpdatedUtc > x.q.LastUpdatedUtc).Select(x => x.h).DistinctBy(h => h!.Id).ToList();
         });
 

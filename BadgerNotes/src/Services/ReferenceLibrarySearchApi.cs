@@ -97,8 +97,7 @@ namespace BadgerNotes.Services
         {
             if (_connectivity.NetworkAccess == NetworkAccess.Internet)
             {
-                // This posts to the heading-tree endpoint and expects a search response body.
-                var knibbletSearchResult = Task.Run(async () => await _httpService.Post<KnibbletSearchResponse>($"api/v1/ReferenceLibraryApi/GetHeadingTrees/{GetCurrentEntityId()}", searchParams, CancellationToken.None, showConnectionErrorToast: false)).Result;
+                var knibbletSearchResult = Task.Run(async () => await _httpService.Post<KnibbletSearchResponse>($"api/v1/ReferenceLibraryApi/SearchKnibblets/{GetCurrentEntityId()}", searchParams, CancellationToken.None, showConnectionErrorToast: false)).Result;
                 if (!knibbletSearchResult.Success)
                 {
                     return new KnibbletSearchResponse

@@ -85,9 +85,8 @@ public class ReferenceLibrarySearchApi(IHttpService httpService, IAuthService au
 	{
         if (_connectivity.NetworkAccess == NetworkAccess.Internet)
         {
-            // This posts to the same GetHeadingTrees route as GetHeadingTrees, and a successful
-            // response is returned as sent by the server.
-            var result = Task.Run(async () => { return await _httpService.Post<KnibbletSearchResponse>($"api/v1/ReferenceLibraryApi/GetHeadingTrees/{GetCurrentEntityId()}",
+            // A successful response is returned as sent by the server.
+            var result = Task.Run(async () => { return await _httpService.Post<KnibbletSearchResponse>($"api/v1/ReferenceLibraryApi/SearchKnibblets/{GetCurrentEntityId()}",
                 searchParams, new CancellationToken()); }).Result;
 
             return !result.Success ?
