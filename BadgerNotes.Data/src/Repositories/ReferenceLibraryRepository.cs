@@ -174,9 +174,10 @@ namespace BadgerNotes.Data.Repositories
                                     Type =tagDisplayIdPair.Type
                                 };
 
-                                // Pair ids can already exist from another item, so an existing
-                                // pair is updated rather than inserted twice.
-                                if (HasOfflineDisplayIdPair(tagDisplayIdPair.Id))
+                                // Each item keeps its own row of a tag that other items share;
+                                // a pair already stored for this knibblet is updated rather than
+                                // inserted twice.
+                                if (HasOfflineDisplayIdPair(tagDisplayIdPair.Id, knibblet.Id))
                                 {
                                     _databaseContextService.Update(offlineDisplayIdPair);
                                 }
@@ -255,9 +256,9 @@ namespace BadgerNotes.Data.Repositories
             return _databaseContextService.Query<OfflineDisplayIdPair>("SELECT * FROM OfflineDisplayIdPair WHERE RelatedItemId = ? AND Type = ?", relatedItemId, type.ToString());
         }
 
-        private bool HasOfflineDisplayIdPair(Guid id)
+        private bool HasOfflineDisplayIdPair(Guid id, Guid relatedItemId)
         {
-            return _databaseContextService.ExecuteScalar<int>("SELECT COUNT(*) FROM OfflineDisplayIdPair WHERE Id = ?", id) > 0;
+            return _databaseContextService.ExecuteScalar<int>("SELECT COUNT(*) FROM OfflineDisplayIdPair WHERE Id = ? AND RelatedItemId = ?", id, relatedItemId) > 0;
         }
     }
 }

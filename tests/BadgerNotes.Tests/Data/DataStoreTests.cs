@@ -151,6 +151,10 @@ public class DataStoreTests(DataStoreFixture store) : IClassFixture<DataStoreFix
         knibblet.Tags = new() { sleep };
         cache.Persist(request, knibblet);
         Assert.Empty(cache.Search(new KnibbletSearchParams { Tags = new("diet") }));
+        // A second knibblet with the same tag: both keep it.
+        var restWell = new Knibblet { Id = Guid.NewGuid(), Title = "Resting well", LastUpdatedUtc = DateTime.UtcNow, Tags = new() { sleep } };
+        cache.Persist(new ClientKnibbletRequest(restWell.Id, ContentOptions.IncludeContent), restWell);
+        Assert.Equal(new[] { "Eating well", "Resting well" }, cache.Search(new KnibbletSearchParams { Tags = new("sleep") }).Select(k => k.Title).Order());
 
         cache.EvictAll();
         Assert.Null(cache.GetLibrary(library.Id));
