@@ -36,8 +36,10 @@ public partial class Timeline : ContentView, IDestructible
             topImageLoadingIndicator.SetBinding(VisualElement.IsVisibleProperty, nameof(TimelineEntryItemDisplayModel.ShowTopImage));
 
             var topImageTap = new TapGestureRecognizer();
-            // "." passes the whole entry item as the tap parameter, not the picture alone, so a
-            // handler can tell which entry was tapped.
+            // The command is the timeline's, found through the Timeline holding the entry; "."
+            // passes the whole entry item as the tap parameter, not the picture alone, so the
+            // command can tell which entry was tapped.
+            topImageTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ViewBabyDiaryTopImageCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(Timeline))));
             topImageTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
 
             var topImage = new Image();
@@ -75,6 +77,7 @@ public partial class Timeline : ContentView, IDestructible
             bottomLeftLoadingIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "BottomLeftImage.IsLoading");
 
             var bottomLeftTap = new TapGestureRecognizer();
+            bottomLeftTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ViewBabyDiaryLeftImageCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(Timeline))));
             bottomLeftTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
 
             var bottomLeftImage = new Image();
@@ -94,6 +97,7 @@ public partial class Timeline : ContentView, IDestructible
             bottomRightLoadingIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "BottomRightImage.IsLoading");
 
             var bottomRightTap = new TapGestureRecognizer();
+            bottomRightTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ViewBabyDiaryRightImageCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(Timeline))));
             bottomRightTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
 
             var bottomRightImage = new Image();
