@@ -35,11 +35,12 @@ public partial class Timeline : ContentView, IDestructible
             topImageLoadingIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "TopImage.IsLoading");
             topImageLoadingIndicator.SetBinding(VisualElement.IsVisibleProperty, nameof(TimelineEntryItemDisplayModel.ShowTopImage));
 
+            var timeline = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(Timeline));
             var topImageTap = new TapGestureRecognizer();
             // The command is the timeline's, found through the Timeline holding the entry; "."
             // passes the whole entry item as the tap parameter, not the picture alone, so the
             // command can tell which entry was tapped.
-            topImageTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ViewBabyDiaryTopImageCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(Timeline))));
+            topImageTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ViewBabyDiaryTopImageCommand", source: timeline));
             topImageTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
 
             var topImage = new Image();
@@ -77,7 +78,7 @@ public partial class Timeline : ContentView, IDestructible
             bottomLeftLoadingIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "BottomLeftImage.IsLoading");
 
             var bottomLeftTap = new TapGestureRecognizer();
-            bottomLeftTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ViewBabyDiaryLeftImageCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(Timeline))));
+            bottomLeftTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ViewBabyDiaryLeftImageCommand", source: timeline));
             bottomLeftTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
 
             var bottomLeftImage = new Image();
@@ -97,7 +98,7 @@ public partial class Timeline : ContentView, IDestructible
             bottomRightLoadingIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "BottomRightImage.IsLoading");
 
             var bottomRightTap = new TapGestureRecognizer();
-            bottomRightTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ViewBabyDiaryRightImageCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(Timeline))));
+            bottomRightTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ViewBabyDiaryRightImageCommand", source: timeline));
             bottomRightTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
 
             var bottomRightImage = new Image();
