@@ -1,6 +1,7 @@
 using BadgerNotes.Device;
 using BadgerNotes.Models.CareRecord;
 using BadgerNotes.Services.Core.Interfaces;
+using BadgerNotes.Services.Interfaces;
 using BadgerNotes.Tests.Server;
 using BadgerNotes.ViewModels;
 using BadgerNotes.Views;
@@ -99,6 +100,8 @@ public class LibraryScreensTests(ScreensFixture screens)
         try
         {
             await OpenAsync(nameof(LibraryPage), Record(PortalFixture.Pregnancy, CareRecordType.MaternityNotes));
+            // The record's preferences, stored as choosing the record stores them: the glossary shows its terms only for a location with glossary libraries.
+            await screens.Get<IPreferencesService>().GetMaternityPreferencesAsync(PortalFixture.Pregnancy, PortalFixture.Ct, forceRefresh: true);
             var tabs = screens.TopPage!.GetVisualTreeDescendants().OfType<SfTabView>().Single();
             var glossary = Assert.IsType<GlossaryViewModel>(tabs.Items[1].Content.BindingContext);
             List<(string, string, bool)> Terms() => glossary.GlossaryTerms?.Select(term => (term.GroupName, term.Title, term.HasCellSeparator)).ToList() ?? [];
